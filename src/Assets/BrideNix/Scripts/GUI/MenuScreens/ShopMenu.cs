@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ShopMenu : MenuScreen
+{
+    public ShopMenu()
+    {
+
+    }
+
+    public void PartSlotBuy(int _id)
+    {
+    }
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ParticleSystemMultipliers
+{
+    public float LifeTime = 1;
+    public float Speed;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PartSlotLink : MonoBehaviour
+{
+    void Start ()
+    {
+    }
+
+    void Update ()
+    {
+    }
+}

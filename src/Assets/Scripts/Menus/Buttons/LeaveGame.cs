@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LeaveGame : UIButtonClickEvent
+{     
+    protected override void OnClick()
+    {
+		Global.LocalGameStatusManager.LeaveMatch();
+    }
+}

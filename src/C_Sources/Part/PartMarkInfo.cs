@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PartMarkInfo : MonoBehaviour
+{
+    //----------------
+    /* Serialized variables */
+    //----------------
+    public PartModeInfo YinMode;
+    public PartModeInfo YanMode;
+}

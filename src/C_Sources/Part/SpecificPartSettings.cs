@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class SpecificPartSettings : MonoBehaviour
+{
+    //-------------
+    // Methods
+    //-------------
+    #region Init and Updates
+
+    private void Start ()
+    {
+
+    }
+
+
+    private void Update ()
+    {
+
+    }
+
+
+    #endregion
+}

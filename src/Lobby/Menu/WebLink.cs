@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class WebLink : MonoBehaviour
+{
+	public string URL = string.Empty;
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+
+	private void OnClick()
+	{
+		Application.OpenURL(URL);
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PartBuy : MonoBehaviour {
+	
+	void Start () {
+	
+	}
+
+	void Update () {
+	
+	}
+}

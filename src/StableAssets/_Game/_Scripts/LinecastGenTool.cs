@@ -1,0 +1,7 @@
+using UnityEngine;
+public class LinecastGenTool : FiringSystemGenTool
+{
+    public LinecastGenTool()
+    {
+    }
+}

@@ -1,0 +1,131 @@
+using UnityEngine;
+
+public class ProgressBar : MonoBehaviour
+{
+	private const float SHOW_MISSING_BAR_TIME = 2f;
+
+	public bool XAxis = true;
+
+	protected bool m_tooSoonColor;
+
+	protected Color m_barColor;
+
+	protected float m_maxScale;
+
+	protected Transform m_scalableBar;
+
+	protected Transform m_progressBar;
+
+	protected Renderer m_barBackground;
+
+	protected Renderer m_barGraphic;
+
+	private Transform m_barMissing;
+
+	private Renderer m_barMissingGraphic;
+
+	private float m_showMissingBarTimer;
+
+	protected float m_currentValue = 1f;
+
+	public Color BarColor
+	{
+		set
+		{
+			m_barColor = value;
+			if ((bool)m_barGraphic)
+			{
+				m_barGraphic.material.color = value;
+			}
+			else
+			{
+				m_tooSoonColor = true;
+			}
+			if ((bool)m_barBackground)
+			{
+				m_barBackground.material.color = value;
+			}
+			else
+			{
+				m_tooSoonColor = true;
+			}
+		}
+	}
+
+	public float CurrentValue => m_currentValue;
+
+	public Transform ScalableBar => m_scalableBar;
+
+	protected virtual void Awake()
+	{
+		m_scalableBar = base.transform.Find("ScalableBar");
+		m_progressBar = m_scalableBar.Find("Bar");
+		m_barGraphic = m_progressBar.GetComponentInChildren<Renderer>();
+		m_barMissing = base.transform.Find("ScalableBar/MissingBar");
+		if ((bool)m_barMissing)
+		{
+			m_barMissingGraphic = m_barMissing.GetComponentInChildren<Renderer>();
+		}
+		if ((bool)base.transform.Find("ScalableBar/MiddleBackGround"))
+		{
+			m_barBackground = base.transform.Find("ScalableBar/MiddleBackGround").GetComponent<Renderer>();
+		}
+		m_maxScale = (XAxis ? m_progressBar.localScale.x : m_progressBar.localScale.y);
+	}
+
+	protected virtual void Start()
+	{
+		if (m_tooSoonColor)
+		{
+			m_barGraphic.material.color = m_barColor;
+		}
+		if ((bool)m_barBackground && m_tooSoonColor)
+		{
+			m_barBackground.material.color = m_barColor;
+		}
+	}
+
+	public virtual void UpdateProgress(float _value)
+	{
+		m_currentValue = _value;
+		if ((bool)m_progressBar)
+		{
+			float num = Mathf.Lerp(0f, m_maxScale, m_currentValue);
+			if ((bool)m_barMissing)
+			{
+				if (num < (0f - m_barMissing.localPosition.x) && m_showMissingBarTimer > 0f)
+				{
+					m_showMissingBarTimer -= Time.deltaTime;
+					float a = Mathf.Lerp(0f, 1f, m_showMissingBarTimer);
+					Color color = m_barMissingGraphic.renderer.material.color;
+					m_barMissingGraphic.renderer.material.color = new Color(color.r, color.g, color.b, a);
+				}
+				else
+				{
+					m_barMissingGraphic.renderer.enabled = false;
+				}
+			}
+			m_progressBar.localScale = (XAxis ? new Vector3(num, m_progressBar.localScale.y, m_progressBar.localScale.z) : new Vector3(m_progressBar.localScale.x, num, m_progressBar.localScale.z));
+		}
+	}
+
+	public void ShowMissingBar(float _position)
+	{
+		if ((bool)m_barMissing)
+		{
+			m_barMissing.localPosition = new Vector3(0f - _position, m_barMissing.localPosition.y, m_barMissing.localPosition.z);
+			Color color = m_barMissingGraphic.renderer.material.color;
+			m_barMissingGraphic.renderer.material.color = new Color(color.r, color.g, color.b, 1f);
+			m_barMissingGraphic.renderer.enabled = true;
+			m_showMissingBarTimer = 2f;
+		}
+	}
+
+	public void ChangeScalableBarHeight(Vector3 _scale)
+	{
+		base.transform.localScale = _scale;
+		Vector3 localScale = m_progressBar.transform.localScale;
+		localScale.y = 1f;
+		m_progressBar.transform.localScale = localScale;
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class LeavingDockCollision : DockingCollision
+{
+	private void Start()
+	{
+		base.Start();
+	}
+
+	private void Update()
+	{
+		base.Update();
+	}
+
+	protected override void OnTriggerEnter(Collider _collider)
+	{
+		if (_collider.name == "BCollider")
+		{
+			TargetableObject targetableObject = _collider.RetreiveTargetObjFromCollider();
+			if ((bool)targetableObject && targetableObject is ShipTargetableObject)
+			{
+				ShipTargetableObject shipTargetableObject = (ShipTargetableObject)targetableObject;
+				if (shipTargetableObject.OwnerShip.LeavingDock)
+				{
+					shipTargetableObject.OwnerShip.LeavingDock = false;
+				}
+			}
+		}
+	}
+}
