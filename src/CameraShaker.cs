@@ -124,7 +124,7 @@ public class CameraShaker : MonoBehaviour {
 		RandomShake();
 	}
 
-	public void FastShake(bool _start)
+	public void FastShake(bool _start = true)
 	{
 		if(_start)
 		{

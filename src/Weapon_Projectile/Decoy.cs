@@ -419,7 +419,7 @@ public class Decoy : Projectile
 			t_localShip.ResetWeaponLock(					m_OwnerShip.TargetObj);
 		}
 
-		Global.Map.AddTarget(m_targetObj, m_targetObj.ServerTeam != Global.LocalPlayerSystem.TeamID ? MapCursor.CursorAllegiance.ENEMY : MapCursor.CursorAllegiance.ALLY, MapCursor.CursorType.DECOY);
+		Global.Map.AddTarget(m_targetObj, m_targetObj.ServerTeam != Global.LocalPlayerSystem.TeamID ? MapCursor.CursorAllegiance.ENEMY : MapCursor.CursorAllegiance.FRIENDLY, MapCursor.CursorType.DECOY);
 	}
 
 	[RPC]
@@ -436,7 +436,7 @@ public class Decoy : Projectile
 		m_autoWeapon.MountedFS.StopShooting();
 		base.SendProjectileDestroyed(_hitTarget, _position, _localPosition, _targetID);
 
-		Global.Map.RemoveTarget(m_targetObj, m_targetObj.ServerTeam != Global.LocalPlayerSystem.TeamID ? MapCursor.CursorAllegiance.ENEMY : MapCursor.CursorAllegiance.ALLY, MapCursor.CursorType.DECOY);
+		Global.Map.RemoveTarget(m_targetObj, m_targetObj.ServerTeam != Global.LocalPlayerSystem.TeamID ? MapCursor.CursorAllegiance.ENEMY : MapCursor.CursorAllegiance.FRIENDLY, MapCursor.CursorType.DECOY);
 	}
 
 	public void SendActivateKamikazeState(int _lookAtTargetID)

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class DTypeInstance
 {
+    public enum Params { Type, Timer }
+
     public DType Type;
     public bool Refreshed;
     public float Timer;

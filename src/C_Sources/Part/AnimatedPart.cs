@@ -84,7 +84,7 @@ public class AnimatedPart : MonoBehaviour
         {
             Thrusters.SpeedState speedState = m_ship.GetSpeedState();
 
-            if (speedState == Thrusters.SpeedState.STOP)
+            if (speedState == Thrusters.SpeedState.VERY_SLOW)
                 m_animator.SetFloat("Speed", 0f);
             else if (speedState == Thrusters.SpeedState.SLOW)
                 m_animator.SetFloat("Speed", .5f);

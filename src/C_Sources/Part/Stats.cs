@@ -75,8 +75,29 @@ public class Stats : MonoBehaviour
 		Yan
 	}
 
+    public enum WeaponMode
+    {
+        YIN = PartMode.Yin,
+        YAN = PartMode.Yan
+    }
+
+    // Stats columns of a part in the database, in StatName order
+    public enum StatsID
+    {
+        ROLL_SPEED = StatName.Speed,
+        AIM_VELOCITY = StatName.BoostSpeed,
+        COUNT = StatName.COUNT
+    }
+
+    public enum PartStat
+    {
+        CAPACITY = StatName.MaxLockedTarget
+    }
+
     public const int DamageTypeID = 10;
     public const int WeaponSpecificID = 28;
+    public const int NB_STATS = (int)StatName.COUNT;
+    public const int NB_MODE = 2;
 
     // -------------
     // Serialized Variables

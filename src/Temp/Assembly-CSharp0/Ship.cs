@@ -198,18 +198,18 @@ public class Ship : MovableObject {
                         currentPart = (Transform)Instantiate(partPrefab, m_startingPos, m_startingRot);
                         m_shipParts[i] = currentPart.GetComponent<Part>();
 
-                        if (i < (int)Part.PartTypeIDs.SPECIES) { //basics
+                        if (i < (int)Part.PartTypeIDs.DEVICE) { //basics
                             m_shipParts[i].InitPart(m_transform, m_totalStats, mark, i, m_playerID);
-                        } else if (i == (int)Part.PartTypeIDs.PRIMARY_WEAPON) { //main weapon
+                        } else if (i == (int)Part.PartTypeIDs.MAIN_WEAPON) { //main weapon
                             ((ShipMount)m_shipParts[i]).InitPart(m_transform, m_totalStats, mark, i, m_playerID, 0);
                             m_mainWeaponInitialized = true;
                             addPhotonView = true;
-                        } else if (i == (int)Part.PartTypeIDs.WING_WEAPON_0) { //Wing weapon 1
+                        } else if (i == (int)Part.PartTypeIDs.WING_WEAPON1) { //Wing weapon 1
                             ((ShipMount)m_shipParts[i]).InitPart(m_transform, m_totalStats, mark, i, m_playerID, 1);
                             m_wingWeapons[0] = (ShipMount)m_shipParts[i];
                             m_wingWeapon1Initialized = true;
                             addPhotonView = true;
-                        } else if (i == (int)Part.PartTypeIDs.WING_WEAPON_1) { //Wing weapon 2
+                        } else if (i == (int)Part.PartTypeIDs.WING_WEAPON2) { //Wing weapon 2
                             ((ShipMount)m_shipParts[i]).InitPart(m_transform, m_totalStats, mark, i, m_playerID, 2);
                             m_wingWeapons[1] = (ShipMount)m_shipParts[i];
                             m_wingWeapon2Initialized = true;
@@ -217,7 +217,7 @@ public class Ship : MovableObject {
                                 m_currentWingWeaponIndex = 1;
                             }
                             addPhotonView = true;
-                        } else if (i == (int)Part.PartTypeIDs.SPECIES) { //Ability
+                        } else if (i == (int)Part.PartTypeIDs.DEVICE) { //Ability
                             ((ShipMount)m_shipParts[i]).InitPart(m_transform, m_totalStats, mark, i, m_playerID, 3);
                             m_speciesPartInitialized = true;
                             addPhotonView = true;
@@ -236,9 +236,9 @@ public class Ship : MovableObject {
                 } else {
                     if (i == (int)Part.PartTypeIDs.ADD_ON) {
                         m_addOnInitialized = true;
-                    } else if (i == (int)Part.PartTypeIDs.WING_WEAPON_0) {
+                    } else if (i == (int)Part.PartTypeIDs.WING_WEAPON1) {
                         m_wingWeapon1Initialized = true;
-                    } else if (i == (int)Part.PartTypeIDs.WING_WEAPON_1) {
+                    } else if (i == (int)Part.PartTypeIDs.WING_WEAPON2) {
                         m_wingWeapon2Initialized = true;
                     }
                 }
@@ -321,7 +321,7 @@ public class Ship : MovableObject {
 
     protected void Update() {
 
-        if (!m_fixInitDone && Global.Spawn.InitDone[(int)Spawn.LoadingInit.SHIPS]) {
+        if (!m_fixInitDone && Global.Spawn.InitDone[(int)SpawnScript.InitSteps.SHIPS]) {
             FixInit();
         }
 
@@ -550,13 +550,13 @@ public class Ship : MovableObject {
         }
         for (int i = 0; i < m_shipParts.Length; i++) {
             if (m_shipParts[i] != null) {
-                if (i == (int)Part.PartTypeIDs.PRIMARY_WEAPON || i == (int)Part.PartTypeIDs.WING_WEAPON_0 || i == (int)Part.PartTypeIDs.WING_WEAPON_1 || i == (int)Part.PartTypeIDs.ADD_ON || i == (int)Part.PartTypeIDs.SPECIES) {
+                if (i == (int)Part.PartTypeIDs.MAIN_WEAPON || i == (int)Part.PartTypeIDs.WING_WEAPON1 || i == (int)Part.PartTypeIDs.WING_WEAPON2 || i == (int)Part.PartTypeIDs.ADD_ON || i == (int)Part.PartTypeIDs.DEVICE) {
                     if ((ShipMount)m_shipParts[i] != OtherWingWeapon || !_active) {
                         if (m_shipParts[i] != null) {
                             ((ShipMount)m_shipParts[i]).ActivateWeapon(_active);
                         }
                     }
-                } else if (i != (int)Part.PartTypeIDs.SHIELD) {
+                } else if (i != (int)Part.PartTypeIDs.SHIELD_GENERATOR) {
                     m_shipParts[i].gameObject.SetActive(_active);
                 }
             }
@@ -691,14 +691,14 @@ public class Ship : MovableObject {
         }
         TargetObj.UnTargetable = Docked = _docked;
 
-        if (m_shipParts[(int)Part.PartTypeIDs.PRIMARY_WEAPON]) {
-            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.PRIMARY_WEAPON]).ActivateWeapon(!_docked);
+        if (m_shipParts[(int)Part.PartTypeIDs.MAIN_WEAPON]) {
+            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.MAIN_WEAPON]).ActivateWeapon(!_docked);
         }
         if (CurrentWingWeapon) {
             CurrentWingWeapon.ActivateWeapon(!_docked);
         }
-        if (m_shipParts[(int)Part.PartTypeIDs.SPECIES]) {
-            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.SPECIES]).ActivateWeapon(!_docked);
+        if (m_shipParts[(int)Part.PartTypeIDs.DEVICE]) {
+            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.DEVICE]).ActivateWeapon(!_docked);
         }
         if (m_shipParts[(int)Part.PartTypeIDs.ADD_ON]) {
             ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.ADD_ON]).ActivateWeapon(!_docked);
@@ -756,17 +756,17 @@ public class Ship : MovableObject {
 
     [RPC]
     public void SendSpeedState(int _speedState) {
-        ((Thrusters)m_shipParts[(int)Part.PartTypeIDs.ENGINE]).SendSpeedState(_speedState);
+        ((Thrusters)m_shipParts[(int)Part.PartTypeIDs.THRUSTERS]).SendSpeedState(_speedState);
     }
 
     [RPC]
     public void SendActivateBoostCharging(bool _activated) {
-        ((Thrusters)m_shipParts[(int)Part.PartTypeIDs.ENGINE]).SendActivateBoostCharging(_activated);
+        ((Thrusters)m_shipParts[(int)Part.PartTypeIDs.THRUSTERS]).SendActivateBoostCharging(_activated);
     }
 
     [RPC]
     public void SupplyEnergy(float _recoveryAmmount) {
-        ((Thrusters)m_shipParts[(int)Part.PartTypeIDs.ENGINE]).SupplyEnergy(_recoveryAmmount);
+        ((Thrusters)m_shipParts[(int)Part.PartTypeIDs.THRUSTERS]).SupplyEnergy(_recoveryAmmount);
     }
 
     [RPC]
@@ -796,10 +796,10 @@ public class Ship : MovableObject {
 
     [RPC]
     private void SendSwitchWeapon() {
-        if (m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON_1] && m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON_0]) {
-            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON_0 + m_currentWingWeaponIndex]).ActivateWeapon(false);
+        if (m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON2] && m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON1]) {
+            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON1 + m_currentWingWeaponIndex]).ActivateWeapon(false);
             this.m_currentWingWeaponIndex = (m_currentWingWeaponIndex == 0) ? 1 : 0;
-            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON_0 + m_currentWingWeaponIndex]).ActivateWeapon(true);
+            ((ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON1 + m_currentWingWeaponIndex]).ActivateWeapon(true);
         }
     }
 
@@ -931,7 +931,7 @@ public class Ship : MovableObject {
 
     public ShipMount PrimaryWeapon {
         get {
-            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.PRIMARY_WEAPON];
+            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.MAIN_WEAPON];
         }
     }
 
@@ -953,13 +953,13 @@ public class Ship : MovableObject {
 
     public ShipMount CurrentWingWeapon {
         get {
-            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON_0 + m_currentWingWeaponIndex];
+            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON1 + m_currentWingWeaponIndex];
         }
     }
 
     public ShipMount OtherWingWeapon {
         get {
-            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON_1 - m_currentWingWeaponIndex];
+            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.WING_WEAPON2 - m_currentWingWeaponIndex];
         }
     }
 
@@ -971,18 +971,18 @@ public class Ship : MovableObject {
 
     public ShipMount SpeciesAbility {
         get {
-            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.SPECIES];
+            return (ShipMount)m_shipParts[(int)Part.PartTypeIDs.DEVICE];
         }
     }
 
     public Shield ShipShieldGenerator {
         get {
-            return (Shield)m_shipParts[(int)Part.PartTypeIDs.SHIELD];
+            return (Shield)m_shipParts[(int)Part.PartTypeIDs.SHIELD_GENERATOR];
         }
     }
     public Thrusters ShipThrusters {
         get {
-            return (Thrusters)m_shipParts[(int)Part.PartTypeIDs.ENGINE];
+            return (Thrusters)m_shipParts[(int)Part.PartTypeIDs.THRUSTERS];
         }
     }
 
@@ -994,13 +994,13 @@ public class Ship : MovableObject {
 
     public MainComputer ShipComputer {
         get {
-            return (MainComputer)m_shipParts[(int)Part.PartTypeIDs.CENTRAL_COMPUTER];
+            return (MainComputer)m_shipParts[(int)Part.PartTypeIDs.MAIN_COMPUTER];
         }
     }
 
     public WeaponControlUnit ShipWCU {
         get {
-            return (WeaponControlUnit)m_shipParts[(int)Part.PartTypeIDs.WCU];
+            return (WeaponControlUnit)m_shipParts[(int)Part.PartTypeIDs.WEAPON_CONTROL_UNIT];
         }
     }
 
@@ -1139,7 +1139,7 @@ public class Ship : MovableObject {
 
     public override Vector3 GetAngularVelocity() {
         if (ShipThrusters) {
-            return ShipThrusters.CurrentManeuverStatus != Thrusters.ManeuverStatus.NONE ? m_transform.InverseTransformDirection(rigidbody.angularVelocity) : m_transform.InverseTransformDirection(rigidbody.angularVelocity) + ShipThrusters.ManoeuverAngularVelocity;
+            return ShipThrusters.CurrentManeuverStatus != Thrusters.ManeuverStatus.LAST ? m_transform.InverseTransformDirection(rigidbody.angularVelocity) : m_transform.InverseTransformDirection(rigidbody.angularVelocity) + ShipThrusters.ManoeuverAngularVelocity;
         }
         return Vector3.zero;
     }

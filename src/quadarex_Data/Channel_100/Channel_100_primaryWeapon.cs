@@ -164,7 +164,7 @@ public class CannonBattery : CarrierPart
 			{
 				m_shotCollision.position = m_targetPos;
 				m_fxPlaying = true;
-				m_graphicFX.SetActive(state: true);
+				m_graphicFX.SetActive(true);
 				m_shootAnimPlay = true;
 				string text2 = (m_friendly ? "Our Cannon Battery is charging up!" : "Enemy Cannon Battery is charging up!");
 				if ((bool)Global.HudCamera)

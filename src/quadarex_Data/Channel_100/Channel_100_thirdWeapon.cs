@@ -28,7 +28,7 @@ public class ComTower : CarrierPart
 	protected override void PartDestroyed()
 	{
 		base.PartDestroyed();
-		m_carrierOwner.UpdateHealthAlertDisplay(_showAlertIgnoringTargetReceived: false);
+		m_carrierOwner.UpdateHealthAlertDisplay(false);
 		if (TargetObj.ServerTeam == Global.LocalPlayerSystem.TeamID)
 		{
 			Global.Map.CommTowerDestroyed();

@@ -47,7 +47,7 @@ public class PerimeterTurret : CarrierPart
 		}
 		if (m_hasBeenInitialized)
 		{
-			ConnectedShipList.AddTargetableObject(TargetObj, _isTurret: true, _isMini: false);
+			ConnectedShipList.AddTargetableObject(TargetObj, true, false);
 		}
 	}
 

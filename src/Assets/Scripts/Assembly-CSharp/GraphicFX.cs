@@ -179,7 +179,7 @@ public class GraphicFX : MonoBehaviour {
 		}
 	}
 	
-	public virtual void SetLine(Vector3 _position, bool _hitPoint){
+	public virtual void SetLine(Vector3 _position, bool _hitPoint = false){
 	}
 	
 	public virtual bool IsParticlesPlaying(){

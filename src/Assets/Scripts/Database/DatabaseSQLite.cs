@@ -27,7 +27,7 @@ public class DatabaseSQLite : CorsairDBQueries
     {
 		if(m_dbcon==null)
 		{
-			if (File.Exists(Path.GetFullPath(m_dbPath + "\\" + m_dbName)))
+			if (File.Exists(Path.GetFullPath(m_dbPath + "/" + m_dbName)))
 			{
 	            // open the sqlite database
 	            m_dbcon = (IDbConnection) new Mono.Data.Sqlite.SqliteConnection("URI=file:" + m_dbPath + "/" + m_dbName);

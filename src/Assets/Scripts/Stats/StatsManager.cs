@@ -201,7 +201,7 @@ public class StatsManager : MonoBehaviour
 				}
 				else
 				{
-					partTypeID = (int)Part.PartTypeIDs.WEAPON_WING;
+					partTypeID = (int)Part.PartTypeIDs.WING_WEAPON1;
 				}
 
 				if(part.PartCompability != null && part.PartCompability != string.Empty)
@@ -225,7 +225,7 @@ public class StatsManager : MonoBehaviour
 		
 		for(int i = 0; i < m_partPerSpeciePerTypeBuffer.Length; ++i)
 		{
-			m_partPerSpeciePerTypeBuffer[i][(int)Part.PartTypeIDs.CARRIER_TURRET] = m_partPerSpeciePerTypeBuffer[i][(int)Part.PartTypeIDs.WEAPON_WING];
+			m_partPerSpeciePerTypeBuffer[i][(int)Part.PartTypeIDs.WING_WEAPON2] = m_partPerSpeciePerTypeBuffer[i][(int)Part.PartTypeIDs.WING_WEAPON1];
 
 			for(int j = 0; j < m_partPerSpeciePerTypeBuffer[i].Length; ++j)
 			{
@@ -564,19 +564,19 @@ public class StatsManager : MonoBehaviour
 	
 	public static void LocalProcessStats(int _winState)
 	{
-		if(_winState == (int)LobbySystem.ResultMatch.Victory )
+		if(_winState == (int)GameStatusManager.WinStates.WIN )
 			StatsTrack[(int)StatTrackColumns.CREDITS] += 100;
-		else if(_winState == (int)LobbySystem.ResultMatch.Defeat )
+		else if(_winState == (int)GameStatusManager.WinStates.LOSS )
 			StatsTrack[(int)StatTrackColumns.CREDITS] += 50;
-		else if(_winState == (int)LobbySystem.ResultMatch.Draw )
+		else if(_winState == (int)GameStatusManager.WinStates.DRAW )
 			StatsTrack[(int)StatTrackColumns.CREDITS] += 80;
 
 
-		if(_winState == (int)LobbySystem.ResultMatch.Victory )
+		if(_winState == (int)GameStatusManager.WinStates.WIN )
 			StatsTrack[(int)StatTrackColumns.NB_WIN]++;
-		else if(_winState == (int)LobbySystem.ResultMatch.Defeat )
+		else if(_winState == (int)GameStatusManager.WinStates.LOSS )
 			StatsTrack[(int)StatTrackColumns.NB_LOSS]++;
-		else if(_winState == (int)LobbySystem.ResultMatch.Draw )
+		else if(_winState == (int)GameStatusManager.WinStates.DRAW )
 			StatsTrack[(int)StatTrackColumns.NB_DRAW]++;
 	}
 	
@@ -656,31 +656,31 @@ public class StatsManager : MonoBehaviour
 		case (int)Part.PartTypeIDs.THRUSTERS:
 			result = BDPartsEnum.THRUSTERS;
 			break;		
-		case (int)Part.PartTypeIDs.POWER_CORES:
+		case (int)Part.PartTypeIDs.POWER_CORE:
 			result = BDPartsEnum.POWER_CORE;
 			break;		
-		case (int)Part.PartTypeIDs.SHIELD:
+		case (int)Part.PartTypeIDs.SHIELD_GENERATOR:
 			result = BDPartsEnum.SHIELD_GENERATOR;
 			break;
 		case (int)Part.PartTypeIDs.MAIN_COMPUTER:
 			result = BDPartsEnum.MAIN_COMPUTER;
 			break;
-		case (int)Part.PartTypeIDs.CONTROL_UNIT:
+		case (int)Part.PartTypeIDs.WEAPON_CONTROL_UNIT:
 			result = BDPartsEnum.WEAPON_CONTROL_UNIT;
 			break;
-		case (int)Part.PartTypeIDs.SKILL_RACIAL:
+		case (int)Part.PartTypeIDs.DEVICE:
 			result = BDPartsEnum.DEVICE;
 			break;
-		case (int)Part.PartTypeIDs.SKILL_UNIVERSAL:
+		case (int)Part.PartTypeIDs.ADD_ON:
 			result = BDPartsEnum.ADD_ON;
 			break;
-		case (int)Part.PartTypeIDs.WEAPON_MAIN:
+		case (int)Part.PartTypeIDs.MAIN_WEAPON:
 			result = BDPartsEnum.MAIN_WEAPON;
 			break;
-		case (int)Part.PartTypeIDs.WEAPON_WING:
+		case (int)Part.PartTypeIDs.WING_WEAPON1:
 			result = BDPartsEnum.WING_WEAPON;
 			break;
-		case (int)Part.PartTypeIDs.CARRIER_TURRET:
+		case (int)Part.PartTypeIDs.WING_WEAPON2:
 			result = BDPartsEnum.WING_WEAPON;
 			break;
 		}

@@ -12,6 +12,11 @@ public class ConnectPhotonMaster : Photon.MonoBehaviour
 		PhotonNetwork,
 		PhotonOffline,
 	}
+
+	public enum DisconnectionInfo
+	{
+		MATCH_NOT_STARTED_YET,
+	}
 	
 	public PhotonType CurrentPhotonType;
 	public bool UseExternServerManager = false;

@@ -97,7 +97,7 @@ public class AbilityDisplay : MonoBehaviour
                     {
                         m_lastActivatedModeID = (int)m_targetAbility.LastMode;
 
-                        m_activeIcon.spriteName = m_lastActivatedModeID == (int)ShipMount.Mode.Yan &&
+                        m_activeIcon.spriteName = m_lastActivatedModeID == (int)Stats.PartMode.Yan &&
                                                     m_targetAbility.AbilityActiveYanTex != null ?
                                                         m_targetAbility.AbilityActiveYanTex.name :
                                                             m_targetAbility.AbilityActiveTex.name;
@@ -141,7 +141,7 @@ public class AbilityDisplay : MonoBehaviour
                 {
                     m_lastActivatedModeID = (int)m_targetAbility.LastMode;
                 
-                    m_activeIcon.spriteName = (m_lastActivatedModeID == (int)ShipMount.Mode.Yan &&
+                    m_activeIcon.spriteName = (m_lastActivatedModeID == (int)Stats.PartMode.Yan &&
                                                 m_targetAbility.AbilityActiveYanTex != null) ?
                                                     m_targetAbility.AbilityActiveYanTex.name :
                                                         m_targetAbility.AbilityActiveTex.name;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ControlsInput;
 
 public class Alert : MonoBehaviour
 {

@@ -193,7 +193,7 @@ public class MultiPhaseWeapon : FiringSystem {
 				return m_yinPhases;
 			}
 			else{
-				return WeaponMount.PartStats.CurrentMode == PartStatsModifier.Mode.YIN ? m_yinPhases : m_yanPhases;
+				return WeaponMount.PartStats.CurrentMode == Stats.PartMode.Yin ? m_yinPhases : m_yanPhases;
 			}
 		}
 	}

@@ -128,7 +128,7 @@ public class Dock : Photon.MonoBehaviour
 		
 		if (_ship.ShipID != Ship.ShipNumber.DRONE_SHIP)
 		{
-			int altID = (_ship.ShipID == Ship.ShipNumber.SHIP_1) ? (int)Ship.ShipNumber.SHIP_2 : (int)Ship.ShipNumber.SHIP_1;
+			int altID = (_ship.ShipID == Ship.ShipNumber.FIRST_SHIP) ? (int)Ship.ShipNumber.SECOND_SHIP : (int)Ship.ShipNumber.FIRST_SHIP;
 			PlayerSystem player = _ship.OwnerPlayerSystem;
 			Ship altShip = player.PlayerShips[player.ChosenShipsIndex[altID]];
 			if (!altShip.TargetObj.IsTargetDestroyed)

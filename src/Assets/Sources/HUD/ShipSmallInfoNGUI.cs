@@ -58,7 +58,7 @@ public class ShipSmallInfoNGUI : PartSmallInfoNGUI
 		m_weaponsDamageTypes.Clear();
 		
 		PartInfo partInfo = null;
-		ShipInfo.PartID_Mark partIDMark = m_overview.GetEquipedPart((int)PartsManager.PartType.PRIMARY);
+		ShipInfo.PartID_Mark partIDMark = m_overview.GetEquipedPart((int)Part.PartTypeIDs.MAIN_WEAPON);
 		if (partIDMark.ID != 0)
 		{
 			partInfo = StatsManager.GetPart(partIDMark.ID);
@@ -75,7 +75,7 @@ public class ShipSmallInfoNGUI : PartSmallInfoNGUI
 		{
 			isNotInclude = true;
 			
-			partIDMark = m_overview.GetEquipedPart((int)PartsManager.PartType.WING + i);
+			partIDMark = m_overview.GetEquipedPart((int)Part.PartTypeIDs.WING_WEAPON1 + i);
 			if (partIDMark.ID != 0)
 			{
 				partInfo = StatsManager.GetPart(partIDMark.ID);
@@ -98,7 +98,7 @@ public class ShipSmallInfoNGUI : PartSmallInfoNGUI
 	protected float CalculateResistanceAvg()
 	{
 		float resistP = 0f;
-		for (int i = (int)PartsManager.StatsRowNames.LIGHT_RESIST; i <= (int)PartsManager.StatsRowNames.ELEC_RESIST; ++i)
+		for (int i = (int)Stats.StatName.PerforationResistance; i <= (int)Stats.StatName.ComboResistance; ++i)
 		{
 			resistP += m_overview.CurrentModeStats[0][i];
 		}

@@ -542,7 +542,7 @@ public class Carrier : Photon.MonoBehaviour
 
   //--------------------------------------------------------
 
-  public void BoostTurrets(bool _boost)
+  public void BoostTurrets(bool _boost = true)
   {
     if(PhotonNetwork.isMasterClient)
     {

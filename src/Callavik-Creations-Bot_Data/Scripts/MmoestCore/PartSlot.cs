@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mmoest.Gameplay;
 
 public class PartSlot : MonoBehaviour {
 

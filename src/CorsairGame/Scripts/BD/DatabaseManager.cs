@@ -115,16 +115,16 @@ public class DatabaseManager:MonoBehaviour
 
 		Global.LocalPlayerSystem.PlayerShipControls.Initialized = true;
 		
-		float[] statsTrack = new float[(int)FinalBatchReportPanel.ClassID.COUNT];
+		float[] statsTrack = new float[(int)StatsManager.StatTrackColumns.COUNT];
 		for (int ii = 0; ii < statsTrack.Length; ii++)
 		{
 			statsTrack[ii] = float.Parse ( _userInfo[(int)UserInfo.COUNT+ii] );
 		}
         StatsManager.StatsTrack = statsTrack;
-		StatsManager.StatsTrack[(int)FinalBatchReportPanel.ClassID.LAST_SHIP1] = PlayerPrefs.GetInt("LastUsedShip1");		
-		StatsManager.StatsTrack[(int)FinalBatchReportPanel.ClassID.LAST_SHIP2] = PlayerPrefs.GetInt("LastUsedShip2");
+		StatsManager.StatsTrack[(int)StatsManager.StatTrackColumns.LAST_USED_SHIP_1] = PlayerPrefs.GetInt("LastUsedShip1");		
+		StatsManager.StatsTrack[(int)StatsManager.StatTrackColumns.LAST_USED_SHIP_2] = PlayerPrefs.GetInt("LastUsedShip2");
 
-        Global.LocalPlayerSystem.MaxShipInHangar = (int)StatsManager.StatsTrack[(int)FinalBatchReportPanel.ClassID.SHIP_PER_HANGAR];
+        Global.LocalPlayerSystem.MaxShipInHangar = (int)StatsManager.StatsTrack[(int)StatsManager.StatTrackColumns.MAX_SHIP];
 	}
 	
 	public static bool ApplyPreferences()

@@ -132,7 +132,7 @@ public class FrontWLS : WeaponLockingSystem
                 // Check if targetable is in range
                 // (can be false but with at least one of its locking point still valid)
                 float sqrDistance = 0;
-                bool inRange = InRange(_to.GetLockablePointTransformPosition(0), ref sqrDistance) ||
+                bool inRange = InRange(_to.GetLockablePointTransformPosition(0), out sqrDistance) ||
                         sqrDistance - _to.MaxSquareDistanceBetweenLockingPoints < RealMaxLockingRange * RealMaxLockingRange;
 
                 if (inRange)

@@ -211,6 +211,10 @@ public abstract class FiringSystem : Photon.MonoBehaviour
 
     protected virtual void UpdateShooting() { }
 
+    protected virtual bool UpdateAddShooting(bool _isSpread = false) { return false; }
+
+    protected virtual bool UpdateDividShooting() { return false; }
+
     protected virtual void UpdateAmount()
     {
         ++m_amountToUpdate;

@@ -114,7 +114,7 @@ public class Shield : ShipPart
 				if(m_shield < MaxShieldPower * 0.33f) {
 					if(m_shieldAlert == -999) {
 						m_shieldAlert = 5;
-						Global.HudCamera.Hud.Alert("Shields under 33%");
+						Global.HudCamera.Hud.Alert("Shields under 33%", false);
 					}
 				}
 				else if(m_shieldAlert == 0)

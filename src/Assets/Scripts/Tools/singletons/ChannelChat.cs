@@ -258,6 +258,7 @@ public class ChatMessage
         GENERAL_NEUTRAL,
         GENERAL_ALLY,
         GENERAL_ENEMY,
+        ADMIN,
         LAST
     }
 

@@ -23,7 +23,7 @@ public class PlayerSystem : Photon.MonoBehaviour
 	private int m_nbDestroyedShips = 0;
 	protected Vector3 m_startPosition;
 	protected Quaternion m_startRotation;
-	private ControlsInput.ControllerType m_controller 		= ControlsInput.ControllerType.MouseAndKeyboard;
+	private ControlsInput.ControllerType m_controller 		= ControlsInput.ControllerType.MOUSE;
 	private bool m_invertedAxis = false;
 	private bool m_mouseStickMode = false;
 	private ShipControls m_shipControls;

@@ -289,16 +289,16 @@ public class ProjectileLauncher : FiringSystem {
         if (this.DestroyOlderProjectileOnOver && this.IsMaxLaunchedProjectileReached()) m_launchedProjectiles[0].DestroyProjectile(-1);
         return nextid;
     }
-    protected HashSet<int> CurrentModeAvailableProjectileIDs { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == CombatConst.ElementType.Yin) ? m_yinAvailableProjectileIDs : m_yanAvailableProjectileIDs; } }
-    protected Projectile[] CurrentModeProjectilesList { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == CombatConst.ElementType.Yin) ? m_yinProjectilesList : m_yanProjectilesList; } }
+    protected HashSet<int> CurrentModeAvailableProjectileIDs { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == Stats.PartMode.Yin) ? m_yinAvailableProjectileIDs : m_yanAvailableProjectileIDs; } }
+    protected Projectile[] CurrentModeProjectilesList { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == Stats.PartMode.Yin) ? m_yinProjectilesList : m_yanProjectilesList; } }
     protected Projectile[] GetModeProjectilesList(int _mode) { return (_mode == 0) ? m_yinProjectilesList : m_yanProjectilesList; }
     protected int SortLaunchedProjectile(Projectile _p1, Projectile _p2) { int tmpMode = (int)this.WeaponMount.PartStats.CurrentMode; if (_p1.ListID != tmpMode && _p2.ListID == tmpMode) return -1; else if (_p1.ListID == tmpMode && _p2.ListID != tmpMode) return 1; else return 0; }
     private bool IsMaxLaunchedProjectileReached() { return (MaxLaunchedProjectile > 0 && m_launchedProjectiles.Count == MaxLaunchedProjectile); }
-    protected GraphicFX CurrentModeExplosionFX { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == CombatConst.ElementType.Yin) ? m_explosionFX[0] : m_explosionFX[1]; } }
-    protected GraphicFX[] CurrentModeShotFX { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == CombatConst.ElementType.Yin) ? m_shotFX[0] : m_shotFX[1]; } }
+    protected GraphicFX CurrentModeExplosionFX { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == Stats.PartMode.Yin) ? m_explosionFX[0] : m_explosionFX[1]; } }
+    protected GraphicFX[] CurrentModeShotFX { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == Stats.PartMode.Yin) ? m_shotFX[0] : m_shotFX[1]; } }
     public void SetProjectileToAvailableList(Projectile _proj) { m_launchedProjectiles.Remove(_proj); (_proj.ListID == 0 ? m_yinAvailableProjectileIDs : m_yanAvailableProjectileIDs).Add(_proj.ID); }
-    protected int CurrentModeNB_ProjectilesIntantiated { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == CombatConst.ElementType.Yin) ? NB_YinProjectilesInstantiate : NB_YanProjectilesInstantiate; } }
-    protected int CurrentModeNbProjectilesPerTarget { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == CombatConst.ElementType.Yin) ? this.YinNbProjectilesPerTarget : this.YanNbProjectilesPerTarget; } }
+    protected int CurrentModeNB_ProjectilesIntantiated { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == Stats.PartMode.Yin) ? NB_YinProjectilesInstantiate : NB_YanProjectilesInstantiate; } }
+    protected int CurrentModeNbProjectilesPerTarget { get { return (this.UseSameProjectile || this.WeaponMount.PartStats.CurrentMode == Stats.PartMode.Yin) ? this.YinNbProjectilesPerTarget : this.YanNbProjectilesPerTarget; } }
     [RPC] public virtual void SendProjectileShot(int _id, int _target, int _lockPosition, Vector3 _position, Vector3 _velocity) {
         Projectile tmpProjectile = GetCurrentModeProjectile(_id);
         if (tmpProjectile) tmpProjectile.SendProjectileShot(_target, _lockPosition, _position, _velocity);

@@ -45,7 +45,7 @@ public class RegisterMenu : MonoBehaviour
             m_message = "Your confirmed password is not the same as your password.";
         
         bool _emailOk = false;
-        Match match = Regex.Match(_email, PATTERN, RegexOptions.IgnoreCase);
+        System.Text.RegularExpressions.Match match = Regex.Match(_email, PATTERN, RegexOptions.IgnoreCase);
         if (match.Success)
             _emailOk = true;
         else

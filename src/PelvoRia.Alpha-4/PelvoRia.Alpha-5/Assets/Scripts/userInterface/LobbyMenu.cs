@@ -122,7 +122,7 @@ public class LobbyMenu : MonoBehaviour
         Debug.Log(_player);
         string playerConnectedMessage =_player + " has connected.";
 
-        m_lobbyChat.SendChatMessage(playerConnectedMessage, _player.name, (int)LobbyChat.MessageType.SYSTEM_MESSAGE, 0);
+        m_lobbyChat.SendChatMessage(playerConnectedMessage, _player.name, (int)ChatMessage.MessageType.GENERAL_NEUTRAL, 0);
         Debug.Log(playerConnectedMessage);
     }
     
@@ -130,7 +130,7 @@ public class LobbyMenu : MonoBehaviour
     {
         string playerDisconnectedMessage = _player + " has disconnected.";
 
-        m_lobbyChat.SendChatMessage(playerDisconnectedMessage, _player.name, (int)LobbyChat.MessageType.SYSTEM_MESSAGE, 0);
+        m_lobbyChat.SendChatMessage(playerDisconnectedMessage, _player.name, (int)ChatMessage.MessageType.GENERAL_NEUTRAL, 0);
         Debug.Log(playerDisconnectedMessage);
     }
     

@@ -663,7 +663,7 @@ public class TargetableObject : Photon.MonoBehaviour
         m_unTargetable = _unTargetable;
     }
 
-    public int AddObjToAbsorbStack(Object _absorbObj, float _absRatio, float _maxAbsDmg, bool _acceptColDmg, int[] _dtypesID = null)
+    public int AddObjToAbsorbStack(Object _absorbObj, float _absRatio, float _maxAbsDmg, bool _acceptColDmg = false, int[] _dtypesID = null)
     {
         m_absorbStack.Add(new AbsorbStack(m_nextAbsSTackID, _absorbObj, _absRatio, _maxAbsDmg, _acceptColDmg, _dtypesID));
         return m_nextAbsSTackID++;
@@ -698,7 +698,7 @@ public class TargetableObject : Photon.MonoBehaviour
     }
 
     public virtual void ReceiveDamageAndTypes(float _damage, DamageTypes[] _types, float[] _time,
-                                              int _dealerPhotonPlayerID, int _dealerTargetID)
+                                              int _dealerPhotonPlayerID = -1, int _dealerTargetID = -1)
     {
         if (_damage > 0)
         {

@@ -85,7 +85,7 @@ public class ShipPreview : PartHolderPart
 					m_changeColorTimer = SwitchSpeed;
 
 					m_currentEnergyFlux = m_energyFlux[m_currentDisplayedMode];
-					m_currentGradient = (m_currentLoadedPart[(int)Constants.PartTypePlayer.SPECIES] != 0 && m_energyFluxColorG[m_currentDisplayedMode] != null) ? m_energyFluxColorG[m_currentDisplayedMode] : DefaultFluxColor;
+					m_currentGradient = (m_currentLoadedPart[(int)Part.PartTypeIDs.DEVICE] != 0 && m_energyFluxColorG[m_currentDisplayedMode] != null) ? m_energyFluxColorG[m_currentDisplayedMode] : DefaultFluxColor;
 				}
 			}
 		}
@@ -129,7 +129,7 @@ public class ShipPreview : PartHolderPart
 		switch(_partType)
 		{
 			// Hull
-			case (int)Constants.PartTypePlayer.HULL :
+			case (int)Part.PartTypeIDs.HULL :
 				if (IDChanged)
 				{
 					Transform	newHull = m_visualLoader.GetHullVisual(_id);
@@ -157,7 +157,7 @@ public class ShipPreview : PartHolderPart
 				}
 				break;
 			// Cockpit
-			case (int)Constants.PartTypePlayer.COCKPIT :
+			case (int)Part.PartTypeIDs.COCKPIT :
 				if (IDChanged)
 				{
 					Transform	newCockpit = m_visualLoader.GetCockpitVisual(_id);
@@ -178,7 +178,7 @@ public class ShipPreview : PartHolderPart
 				}
 				break;
 			// Wings
-			case (int)Constants.PartTypePlayer.WING :
+			case (int)Part.PartTypeIDs.WINGS :
 				if (IDChanged)
 				{
 					Transform[] newWings = m_visualLoader.GetWingsVisual(_id);
@@ -207,7 +207,7 @@ public class ShipPreview : PartHolderPart
 				}
 				break;
 			// Thrusters
-			case (int)Constants.PartTypePlayer.THRUSTER :
+			case (int)Part.PartTypeIDs.THRUSTERS :
 				if (IDChanged)
 				{
 					Transform[] newThrusters = m_visualLoader.GetThrustersVisual(_id);
@@ -236,7 +236,7 @@ public class ShipPreview : PartHolderPart
 				}
 				break;
 			//Special
-			case (int)Constants.PartTypePlayer.SPECIES :
+			case (int)Part.PartTypeIDs.DEVICE :
 				if (IDChanged && m_currentShipSpecie == Part.SpeciesID.GUANTRI)
 				{
 					bool	changeGradient = false;
@@ -288,14 +288,14 @@ public class ShipPreview : PartHolderPart
 
 			switch (i)
 			{
-				 case (int)Constants.PartTypePlayer.COCKPIT :
+				 case (int)Part.PartTypeIDs.COCKPIT :
 					if (m_cockpit)
 					{
 						m_cockpit.parent = m_tempHolder;
 						m_cockpit.gameObject.SetActive(false);
 					}
 					break;
-				case (int)Constants.PartTypePlayer.WING :
+				case (int)Part.PartTypeIDs.WINGS :
 					if (m_wings[0])
 						for (int j = 0; j < m_wings.Length; ++j)
 						{
@@ -303,7 +303,7 @@ public class ShipPreview : PartHolderPart
 							m_wings[j].gameObject.SetActive(false);
 	}
 					break;
-				case (int)Constants.PartTypePlayer.THRUSTER :
+				case (int)Part.PartTypeIDs.THRUSTERS :
 					if (m_thrusters[0])
 						for (int j = 0; j < m_thrusters.Length; ++j)
 						{
@@ -408,22 +408,22 @@ public class ShipPreview : PartHolderPart
 
 		// Get gradient corresponding to current class
 		m_currentEnergyFlux = m_energyFlux[m_currentDisplayedMode];
-		m_currentGradient = m_currentLoadedPart[(int)Constants.PartTypePlayer.SPECIES] != 0 ? m_energyFluxColorG[m_currentDisplayedMode] : DefaultFluxColor;
+		m_currentGradient = m_currentLoadedPart[(int)Part.PartTypeIDs.DEVICE] != 0 ? m_energyFluxColorG[m_currentDisplayedMode] : DefaultFluxColor;
 
 		// Set Initial colors //
 		if (m_energyFlux[0])
 		{
 			if (m_currentDisplayedMode == 0)
-				m_energyFlux[0].material.color = m_currentLoadedPart[(int)Constants.PartTypePlayer.SPECIES] != 0 && m_energyFluxColorG[0] != null ? m_energyFluxColorG[0].Evaluate(0.0f) : DefaultFluxColor.Evaluate(0.0f);
+				m_energyFlux[0].material.color = m_currentLoadedPart[(int)Part.PartTypeIDs.DEVICE] != 0 && m_energyFluxColorG[0] != null ? m_energyFluxColorG[0].Evaluate(0.0f) : DefaultFluxColor.Evaluate(0.0f);
 			else
-				m_energyFlux[0].material.color = m_currentLoadedPart[(int)Constants.PartTypePlayer.SPECIES] != 0 && m_energyFluxColorG[0] != null ? m_energyFluxColorG[0].Evaluate(1.0f) : DefaultFluxColor.Evaluate(1.0f);
+				m_energyFlux[0].material.color = m_currentLoadedPart[(int)Part.PartTypeIDs.DEVICE] != 0 && m_energyFluxColorG[0] != null ? m_energyFluxColorG[0].Evaluate(1.0f) : DefaultFluxColor.Evaluate(1.0f);
 		}
 		if (m_energyFlux[1])
 		{
 			if (m_currentDisplayedMode == 1)
-				m_energyFlux[1].material.color = m_currentLoadedPart[(int)Constants.PartTypePlayer.SPECIES] != 0 && m_energyFluxColorG[1] != null ? m_energyFluxColorG[1].Evaluate(0.0f) : DefaultFluxColor.Evaluate(0.0f);
+				m_energyFlux[1].material.color = m_currentLoadedPart[(int)Part.PartTypeIDs.DEVICE] != 0 && m_energyFluxColorG[1] != null ? m_energyFluxColorG[1].Evaluate(0.0f) : DefaultFluxColor.Evaluate(0.0f);
 			else
-				m_energyFlux[1].material.color = m_currentLoadedPart[(int)Constants.PartTypePlayer.SPECIES] != 0 && m_energyFluxColorG[1] != null ? m_energyFluxColorG[1].Evaluate(1.0f) : DefaultFluxColor.Evaluate(1.0f);
+				m_energyFlux[1].material.color = m_currentLoadedPart[(int)Part.PartTypeIDs.DEVICE] != 0 && m_energyFluxColorG[1] != null ? m_energyFluxColorG[1].Evaluate(1.0f) : DefaultFluxColor.Evaluate(1.0f);
 		}
 	}
 	void FindWingsShield(Transform []_wings)

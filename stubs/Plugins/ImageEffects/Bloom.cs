@@ -1,0 +1,6 @@
+// Stand-in for the Bloom image effect of Unity 4's Standard Assets; not the real effect (nothing is rendered).
+using UnityEngine;
+
+public class Bloom : MonoBehaviour
+{
+}

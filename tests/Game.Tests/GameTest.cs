@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from an empty engine: no objects, no prefabs, no input, time at zero.
+public abstract class GameTest : IDisposable
+{
+	protected GameTest()
+	{
+		Host.Reset();
+		Host.ThrowExceptions = true;
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+	}
+}
