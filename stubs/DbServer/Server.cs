@@ -16,7 +16,7 @@ namespace DbServer;
 
 public sealed class Server : IDisposable
 {
-	public const string DefaultSecretKey = "CorsairSecretKey";
+	public const string DefaultSecretKey = "CorsairGoDFSecret"; // the game's Global.SecretKey
 	const string TOOL_FOLDER = "corsair_partGeneration_tool";
 	// playerships part columns and the part type each slot takes, in Part.PartTypeIDs order
 	static readonly string[] SLOTS = { "hull", "cockpit", "wings", "thrusters", "powerCore", "shieldGenerator", "mainComputer", "weaponControlUnit", "speciesPart", "addOn", "mainWeapon", "wingWeapon1", "wingWeapon2" };

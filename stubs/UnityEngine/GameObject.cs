@@ -37,11 +37,11 @@ namespace UnityEngine
 		public bool activeInHierarchy => m_activeSelf && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy);
 		internal bool Live => !m_asset && !m_destroyed && activeInHierarchy;
 
-		public void SetActive(bool _value)
+		public void SetActive(bool value)
 		{
-			if (m_activeSelf == _value) return;
+			if (m_activeSelf == value) return;
 			bool was = Live;
-			m_activeSelf = _value;
+			m_activeSelf = value;
 			ActivationChanged(this, was);
 		}
 

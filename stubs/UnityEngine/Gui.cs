@@ -72,10 +72,11 @@ namespace UnityEngine
 		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
 		public static bool enabled = true;
 		public static int depth;
+		public static string LastLabel; // host: the text of the last GUI.Label(Rect, string) drawn
 		public static GUISkin skin { get { return s_skin ?? (s_skin = new GUISkin()); } set { s_skin = value; } }
 
 		public static void Box(Rect _position, string _text) { }
-		public static void Label(Rect _position, string _text) { }
+		public static void Label(Rect _position, string _text) { LastLabel = _text; }
 		public static bool Button(Rect _position, string _text) { return false; }
 		public static string TextField(Rect _position, string _text) { return _text; }
 		public static void DrawTexture(Rect _position, Texture _image) { }
@@ -90,6 +91,7 @@ namespace UnityEngine
 			color = backgroundColor = contentColor = Color.white;
 			enabled = true;
 			depth = 0;
+			LastLabel = null;
 		}
 	}
 

@@ -1,5 +1,4 @@
-// Stand-in for the Unity 4 physics (Physics queries, Collider, Rigidbody...): ray and sphere queries against the scene's
-// sphere and box colliders; no automatic simulation; not the real engine.
+// Stand-in for the Unity 4 physics (Physics, Collider, Rigidbody...): ray/sphere queries against the scene's sphere and box colliders, no simulation; not the real engine.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -10,11 +10,13 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Host.Reset();
+		PhotonNetwork.ResetOffline();
 		Host.ThrowExceptions = true;
 	}
 
 	public void Dispose()
 	{
 		Host.Reset();
+		PhotonNetwork.ResetOffline();
 	}
 }

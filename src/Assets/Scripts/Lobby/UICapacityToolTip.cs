@@ -51,4 +51,11 @@ public class UICapacityToolTip : UITooltip {
 
         m_instance.ShowToolTip( _tooltipText );
     }
+
+    void ShowToolTip(string _tooltipText)
+    {
+        text.text = _tooltipText;
+        foreach (UIWidget widget in GetComponentsInChildren<UIWidget>())
+            widget.alpha = _tooltipText != string.Empty ? 1.0f : 0.0f;
+    }
 }

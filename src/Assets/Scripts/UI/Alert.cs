@@ -1,4 +1,5 @@
 using UnityEngine;
+using static ControlsInput;
 
 public class Alert : MonoBehaviour
 {

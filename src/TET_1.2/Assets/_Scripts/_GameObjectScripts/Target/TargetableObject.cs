@@ -785,7 +785,7 @@ public class TargetableObject : Photon.MonoBehaviour
         }
     }
 
-    public void AddDamageType(int _id, float _time, float _damage, int _dealerPhotonPlayerID, int _dealerTargetID,
+    public void AddDamageType(int _id, float _time, float _damage = 0, int _dealerPhotonPlayerID = -1, int _dealerTargetID = -1,
                               bool _triggeredByCombo = false)
     {
         if (DamageTypesEnabled)
