@@ -25,16 +25,16 @@ public static class DamageTypeManager
         Collapse,
         Genesis,
 
-        // Collisions
-        Kinetic,
-
         // Older types named after the status effect they bring
         BURN,
         CORROSION,
         FREEZE,
         PARALYSIS,
         SILENCE,
-        POISON
+        POISON,
+
+        // Collisions hit as the kinetic base type
+        Kinetic = Perforation
     }
 
     // One component a status each, under the "StatusEffects" object, named after the value
@@ -73,7 +73,7 @@ public static class DamageTypeManager
 
     private static DType[] BuildDamageTypes()
     {
-        DType[] types = new DType[System.Enum.GetValues(typeof(DamageTypes)).Length];
+        DType[] types = new DType[(int)DamageTypes.POISON + 1];
 
         // Base types: priority 1, they combine
         for (int i = 0; i < BaseDTypesCount; i++)
@@ -114,9 +114,6 @@ public static class DamageTypeManager
         AddCombo(types, DamageTypes.Genesis, COMBO_TIER4_MODIFIER, COMBO_TIER4_CAP,
                  new[] { DamageTypes.Perforation, DamageTypes.Distortion, DamageTypes.Overload, DamageTypes.Ignition },
                  new[] { StatusEffects.SHIELD_BURST, StatusEffects.SILENCE }, new[] { new Vector2(300f, 4f), new Vector2(10f, 6f) });
-
-        // Collisions: lowest priority, no combo
-        types[(int)DamageTypes.Kinetic] = new DType(DamageTypes.Kinetic, 0, 1, 1f, 0f);
 
         // Older types: each brings its status effect
         for (int i = (int)DamageTypes.BURN; i < types.Length; i++)

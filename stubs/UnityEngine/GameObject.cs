@@ -51,8 +51,10 @@ namespace UnityEngine
 			bool now = _go.Live;
 			if (now != _was) Propagate(_go, now);
 		}
+		// Like Unity, the subtree is taken before the callbacks run: a child that an Awake moves elsewhere still wakes.
 		static void Propagate(GameObject _go, bool _active)
 		{
+			Transform[] children = _go.m_transform.m_children.ToArray();
 			foreach (Component c in _go.m_components.ToArray())
 				if (c is MonoBehaviour mb)
 				{

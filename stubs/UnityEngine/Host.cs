@@ -12,6 +12,8 @@ namespace UnityEngine
 		public static bool ThrowExceptions;
 		public static List<string> LevelNames = DefaultLevels();
 		public static string LastOpenedUrl;
+		// host: the objects each scene holds, built when that level loads, before OnLevelWasLoaded (scenes are not written)
+		public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 		public static bool QuitRequested;
 		static string s_playerPrefsPath;
 		public static string PlayerPrefsPath
@@ -122,6 +124,7 @@ namespace UnityEngine
 			Application.loadedLevel = 0;
 			Application.loadedLevelName = LevelNames[0];
 			LastOpenedUrl = null;
+			Scenes.Clear();
 			QuitRequested = false;
 			s_playerPrefsPath = null;
 			PlayerPrefs.Forget();
@@ -142,6 +145,7 @@ namespace UnityEngine
 			Application.loadedLevel = _index;
 			Application.loadedLevelName = LevelNames[_index];
 			Time.s_levelLoadTime = Time.s_time;
+			if (Scenes.TryGetValue(LevelNames[_index], out Action build)) build();
 			foreach (GameObject go in s_objects.ToArray())
 				if (!go.m_destroyed) go.SendMessage("OnLevelWasLoaded", _index, SendMessageOptions.DontRequireReceiver);
 		}

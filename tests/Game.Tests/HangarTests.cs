@@ -189,6 +189,14 @@ public class HangarTests : GameTest
 		Add<UILabel>(messageBox.transform, "Message");
 		messageBox.AddComponent<MessageBoxWindow>().IsGeneralMessageBox = true;
 		messageBox.SetActive(true);
+		GameObject tooltip = new GameObject("CapacityToolTip");
+		tooltip.SetActive(false);
+		UICapacityToolTip tip = tooltip.AddComponent<UICapacityToolTip>();
+		tip.text = Add<UILabel>(tooltip.transform, "Text");
+		tip.ToolTipTitle = Add<UILabel>(tooltip.transform, "Title");
+		Node(tooltip.transform, "BonusIcon");
+		Node(tooltip.transform, "MalusIcon");
+		tooltip.SetActive(true);
 
 		GameObject root = new GameObject("Hangar");
 		root.SetActive(false);
@@ -369,14 +377,26 @@ public class HangarTests : GameTest
 		Assert.Equal(480f, ship.Shield);
 		Assert.Equal(132.5f, ship.Energy);
 
-		// a timed bonus on the shield recharge, kept up to date by the master client until it runs out
+		// the player hosts the match: as master client it keeps timed bonuses up to date until they run out,
+		// here one on the shield recharge and a damage amplifier on detonation shots
+		PhotonNetwork.ConnectUsingSettings("1");
+		PhotonNetwork.CreateRoom("Match", true, true, 8);
+		Host.Frame();
 		StatBonus bonus = new StatBonus { ActiveTime = 0.5f, BonusStrength = 5f };
 		bonus.Activate();
 		ship.AddTemporaryBonus((int)Stats.StatName.ShieldRechargeRate, bonus);
+		StatBonus[] amplifiers = new StatBonus[DamageTypeManager.BaseDTypesCount];
+		amplifiers[(int)DamageTypeManager.DamageTypes.Detonation] = new StatBonus { ActiveTime = 0.5f, BonusStrength = 0.5f };
+		amplifiers[(int)DamageTypeManager.DamageTypes.Detonation].Activate();
+		ship.AddTemporaryAmplifiedDamage(amplifiers);
+		DamageType shot = new GameObject("Shot").AddComponent<DamageType>();
+		shot.DTypes = new[] { DamageTypeManager.DamageTypes.Detonation };
 		Host.Frame();
 		Assert.Equal(21f, ship.ShieldRechargeRate);
+		Assert.Equal(1.5f, ship.GetAmplifyDamageModifier(shot));
 		Host.Frames(30);
 		Assert.Equal(16f, ship.ShieldRechargeRate);
+		Assert.Equal(1f, ship.GetAmplifyDamageModifier(shot));
 	}
 
 	#endregion
@@ -400,25 +420,32 @@ public class HangarTests : GameTest
 			Assert.Equal("Aegis I", Text(parts, "PartHolder/Title/Label"));
 			Assert.Equal("Unequip", Text(equip, "Label"));
 			Assert.Equal("[FFFFFF]395[FFFFFF]/[FFFFFF]1400", Text(capacities, "Weight/ConsumptionText"));
+			Transform shipDetails = hangar.ShipManagementHolder.Find("ShipOverview/4Details");
+			Assert.StartsWith("[FFFFFF]402\n", Text(shipDetails, "EnableItems/StatsText"));
 			Transform hull = GameObject.Find("HangarShipPreview").transform.Find("PreviewHolder/V10001(Clone)");
 			Assert.NotNull(hull.Find("Cockpit/V11001(Clone)"));
 			Assert.NotNull(hull.Find("BodyThruster1/Thruster1"));
 			Assert.NotNull(hull.Find("Wing2/Wing2Model/WingThruster2/Thruster1(Clone)"));
 
-			// power cores: the Fusion Core Mk2 is compared with the fit, then equipped
+			// power cores: the Fusion Core Mk2 is compared with the fit (more power, so more shield), then equipped
 			Click(PartTypeButton(hangar, Part.PartTypeIDs.POWER_CORE));
 			Host.Frame();
 			Click(MarkButton(hangar, 1, 2));
 			Assert.Equal("Fusion Core II", Text(parts, "PartHolder/Title/Label"));
 			Assert.Equal("Equip", Text(equip, "Label"));
 			Assert.Equal("[FFFFFF]116[FFFFFF]/[00FF00]172.5", Text(capacities, "Power/ConsumptionText"));
+			Assert.StartsWith("[00FF00]428.25\n", Text(shipDetails, "EnableItems/StatsText"));
 			Click(equip);
 			Assert.Equal("Unequip", Text(equip, "Label"));
 			Assert.Equal("[FFFFFF]116[FFFFFF]/[FFFFFF]172.5", Text(capacities, "Power/ConsumptionText"));
+			capacities.Find("Power").SendMessage("ShowToolTip");
+			Transform tooltip = GameObject.Find("CapacityToolTip").transform;
+			Assert.StartsWith("When Power Capacity is greater", Text(tooltip, "Text"));
+			Assert.Equal("[04C3F2]Power   [9FC690]Bonus[FFFFFF]/[D66B69]Penalties", Text(tooltip, "Title"));
 
-			// thrusters: a double click on the Plasma Drive Mk2 equips it
+			// thrusters: half a second later, a double click on the Plasma Drive Mk2 equips it
 			Click(PartTypeButton(hangar, Part.PartTypeIDs.THRUSTERS));
-			Host.Frame();
+			Host.Frames(25);
 			Click(MarkButton(hangar, 1, 2));
 			Click(MarkButton(hangar, 1, 2));
 			Assert.Equal("Unequip", Text(equip, "Label"));
@@ -474,6 +501,36 @@ public class HangarTests : GameTest
 			Host.Frames(3);
 			Assert.Equal(5, player.PlayerShipsHangar.Count);
 		});
+	}
+
+	[Fact]
+	public void ShipPreviewCameraZoomsAndTurnsUnderTheMouse()
+	{
+		GameObject rig = new GameObject("ShipPreviewCamera");
+		rig.SetActive(false);
+		Camera camera = Add<Camera>(rig.transform, "Camera");
+		ShipPreviewCamera previewCamera = rig.AddComponent<ShipPreviewCamera>();
+		rig.SetActive(true);
+		ShipPreviewCameraCollider area = new GameObject("PreviewArea").AddComponent<ShipPreviewCameraCollider>();
+		area.PreviewCamera = previewCamera;
+		Host.Frame();
+		Quaternion start = rig.transform.localRotation;
+
+		area.SendMessage("OnHover", true);
+		Input.SetAxis("Mouse ScrollWheel", 4f);
+		Host.Frame();
+		Assert.Equal(16f, camera.fieldOfView);
+		Input.SetAxis("Mouse ScrollWheel", -40f);
+		Host.Frame();
+		Assert.Equal(previewCamera.MaxFoV, camera.fieldOfView);
+
+		Input.SetAxis("MouseRight", 1f);
+		area.SendMessage("OnMouseDrag");
+		Assert.NotEqual(start, rig.transform.localRotation);
+		area.SendMessage("OnHover", false);
+		Input.SetAxis("Mouse ScrollWheel", 4f);
+		Host.Frame();
+		Assert.Equal(previewCamera.MaxFoV, camera.fieldOfView);
 	}
 
 	#endregion
@@ -596,7 +653,7 @@ public class HangarTests : GameTest
 	[Fact]
 	public void ShopSellsTheMarksThePlayerCanBuy()
 	{
-		using DbServer.Server server = DbServer.Server.Start(0, Global.SecretKey);
+		using DbServer.Server server = DbServer.Server.Start();
 		Global.OnlineDBAccessAddress = "127.0.0.1";
 		Global.OnlineBDAccessPort = server.Port.ToString();
 		Global.CurrentDBMode = Global.DataBaseMode.Prod;

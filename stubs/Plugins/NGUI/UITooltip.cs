@@ -1,4 +1,4 @@
-// Stand-in for NGUI 2.x UITooltip (Tasharen Entertainment) with the game's patched members; not the real NGUI.
+// Stand-in for NGUI 2.x UITooltip (Tasharen Entertainment); not the real NGUI.
 using UnityEngine;
 
 public class UITooltip : MonoBehaviour
@@ -13,14 +13,6 @@ public class UITooltip : MonoBehaviour
 	protected virtual void OnDestroy()
 	{
 		text = null;
-	}
-
-	// patched member of the game's NGUI copy: shows the text (hides the tooltip when empty)
-	public void ShowToolTip(string _tooltipText)
-	{
-		bool show = !string.IsNullOrEmpty(_tooltipText);
-		if (show && text != null) text.text = _tooltipText;
-		SetAlpha(show ? 1f : 0f);
 	}
 
 	void SetAlpha(float _alpha)

@@ -24,6 +24,17 @@ public class ThrusterFX : MonoBehaviour
 
     private void Awake()
     {
+        FindFX();
+    }
+
+    // Also from the calls: a thruster under an inactive object has not been awoken yet
+    private void FindFX()
+    {
+        if (m_particleSystems != null)
+        {
+            return;
+        }
+
         m_particleSystems = GetComponentsInChildren<ParticleSystem>(true);
         m_baseParticleSpeeds = new float[m_particleSystems.Length];
         m_baseEmissionRates = new float[m_particleSystems.Length];
@@ -61,6 +72,7 @@ public class ThrusterFX : MonoBehaviour
         m_trailsZero = false;
         m_trailsCleared = false;
 
+        FindFX();
         Color trailColor = _friendly ? AllyTrailColor : EnemyTrailColor;
         for (int i = 0; i < m_trails.Length; i++)
         {
@@ -104,6 +116,7 @@ public class ThrusterFX : MonoBehaviour
 
     private void UpdateTrails()
     {
+        FindFX();
         bool shown = m_trailsEmit && !m_trailsHidden;
         bool empty = m_trailsZero || m_trailsCleared;
         for (int i = 0; i < m_trails.Length; i++)
@@ -115,6 +128,7 @@ public class ThrusterFX : MonoBehaviour
 
     private void UpdateParticles()
     {
+        FindFX();
         for (int i = 0; i < m_particleSystems.Length; i++)
         {
             m_particleSystems[i].startSpeed = m_baseParticleSpeeds[i] * m_speedMultiplier * m_speedDirection;

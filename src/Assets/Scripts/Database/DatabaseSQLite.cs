@@ -21,7 +21,7 @@ public class DatabaseSQLite : CorsairDBQueries
     private string m_dbPath = "Resources";
     private string m_dbName = "Corsair_SQLite.goddb";
     private string[] PARTS_ID_DB_COLUMN = new string[13] { "FK_hullID", "FK_cockpitID", "FK_wingsID", "FK_thrustersID", "FK_powerCoreID", "FK_shieldGeneratorID", "FK_mainComputerID", "FK_weaponControlUnitID", "FK_speciesPartID", "FK_addOnID", "FK_mainWeaponID", "FK_wingWeapon1ID", "FK_wingWeapon2ID" };
-    private string[] PARTS_MARK_DB_COLUMN = new string[13] { "hullMark", "cockpitMark", "thrustersMark", "wingsMark", "powerCoreMark", "shieldGeneratorMark", "mainComputerMark", "weaponControlUnitMark", "speciesPartMark", "addOnMark", "mainWeaponMark", "wingWeapon1Mark", "wingWeapon2Mark" };
+    private string[] PARTS_MARK_DB_COLUMN = new string[13] { "hullMark", "cockpitMark", "wingsMark", "thrustersMark", "powerCoreMark", "shieldGeneratorMark", "mainComputerMark", "weaponControlUnitMark", "speciesPartMark", "addOnMark", "mainWeaponMark", "wingWeapon1Mark", "wingWeapon2Mark" };
 
     private void OpenDB()
     {

@@ -4,6 +4,7 @@ public class TextBoxWindow : UIWindow
 {
     protected GUIText3DContainer m_textInput;
     public bool IsGeneralMessageBox;
+    private bool m_shown;
 
     protected void Awake()
     {
@@ -17,7 +18,8 @@ public class TextBoxWindow : UIWindow
 	// Use this for initialization
 	void Start ()
 	{
-        Hide();
+        if (!m_shown)
+            Hide();
 	}
 	
 	// Update is called once per frame
@@ -36,6 +38,7 @@ public class TextBoxWindow : UIWindow
         m_textInput.SetValue(_textContent, false );
         m_textInput.Focus();
         base.Show();
+        m_shown = true;
     }
 
     protected virtual void AcceptButtonPressed()

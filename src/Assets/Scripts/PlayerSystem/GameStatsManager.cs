@@ -122,7 +122,7 @@ public class GameStatsManager : Photon.MonoBehaviour
 	#endregion
 	
 	public float GetStat(int _playerID, GameStats _stat){
-		return m_gameStats[_playerID].Stats[(int)_stat];	
+		return m_gameStats[_playerID -1].Stats[(int)_stat];	
 	}
 	
     public int StatsVersion

@@ -56,7 +56,7 @@ public class DealerStack
 	
 	public int Peek()
 	{ 
-		return m_items[0];
+		return m_items[m_size-1];
 	}
 	
 	public bool Contains(int _value, out int _id)

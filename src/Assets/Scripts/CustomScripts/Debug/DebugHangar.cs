@@ -37,9 +37,9 @@ public class DebugHangar : MonoBehaviour {
 			{
 				int playerID = Global.LocalPlayerSystem.UserDatabaseID;
 				
-				if (!StatsManager.StatsLoadedOnLogin) DatabaseManager.RequestAllPartStats(playerID);
+				if (!StatsManager.StatsLoadedOnLogin) StartCoroutine(DatabaseManager.RequestAllPartStats(playerID));
 				StartCoroutine(DatabaseManager.RequestPlayerShipsCoroutine(playerID));
-				StartCoroutine(StatsManager.InitPlayerHangarCatalog(true));
+				if (StatsManager.StatsLoadedOnLogin) StartCoroutine(StatsManager.InitPlayerHangarCatalog(true));
 			}
 			else
 			{

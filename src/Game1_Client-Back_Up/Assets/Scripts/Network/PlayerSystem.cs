@@ -36,6 +36,8 @@ public class PlayerSystem : Photon.MonoBehaviour
 	private void Awake()
 	{
 		DontDestroyOnLoad(this);
+		if(!MultiplayerPlayerSystem)
+			Global.LocalPlayerSystem = this;
 	}
 
 	// Use this for initialization

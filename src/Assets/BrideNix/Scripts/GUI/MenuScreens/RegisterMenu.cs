@@ -89,6 +89,8 @@ public class RegisterMenu : MonoBehaviour
         }
         else
             m_message = ("One or more fields are left empty.");
+
+        Global.MessageBox.Show(m_message);
     }
     #endregion
 }

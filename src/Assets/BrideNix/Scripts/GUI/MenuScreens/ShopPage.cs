@@ -3,6 +3,7 @@ using UnityEngine;
 public class ShopPage : MonoBehaviour 
 {
     private PartSlot[] m_partSlots;
+    private PartDetails[] m_partDetails;
 
     public ShopPage()
     {
@@ -24,6 +25,12 @@ public class ShopPage : MonoBehaviour
             m_partSlots[i].AfterStatsInit(StatsManager.GetPart(m_partSlots[i].PartID));
         }
 
+        m_partDetails = GetComponentsInChildren<PartDetails>();
+        for (int i = 0; i < m_partDetails.Length; i++)
+        {
+            m_partDetails[i].AfterStatsInit(StatsManager.GetPart(m_partDetails[i].PartID));
+        }
+
         
     }
 
@@ -32,6 +39,10 @@ public class ShopPage : MonoBehaviour
         for (int i = 0; i < m_partSlots.Length; i++)
         {
             m_partSlots[i].UpdateAvailabality();
+        }
+        for (int i = 0; i < m_partDetails.Length; i++)
+        {
+            m_partDetails[i].UpdateAvailabality();
         }
     }
     

@@ -69,6 +69,7 @@ public class LoginMenu : MonoBehaviour
                 if (line.Contains("RememberMe"))
                 {
                     rememberMeChecked = bool.Parse( Global.ExtractPreferenceValue(line) );
+                    m_rememberMe.isChecked = rememberMeChecked;
                     
                     if (rememberMeChecked)
                     {

@@ -84,6 +84,7 @@ public class StatsModifier : Stats {
 		int limit = m_ownerShip.IsLocalPlayer ? NB_STATS : STATS_BONUS_FOR_ALL.Length;
 		if( m_totalBonusHasChanged )	
 		{
+			m_totalBonusHasChanged = false;
 			for(int i = 0; i < limit; i++)
 			{
 				newTotalBonus = 0f;
@@ -99,6 +100,7 @@ public class StatsModifier : Stats {
 					if( temp.IsExpired ==  false )
 					{
 						newTotalBonus += temp.BonusStrength;
+						m_totalBonusHasChanged = true; // checked again next frame until it runs out
 						j++;
 					}
 					else
@@ -110,7 +112,6 @@ public class StatsModifier : Stats {
 				
 				if( m_ownerShip && m_totalBonus[key] != newTotalBonus )//avoid useless modifications by checking new value is different from current value first
 				{
-					m_totalBonusHasChanged = false;
 					m_totalBonus[key] = newTotalBonus;
 					if( key == (int)StatsDefinition.Index.targeting_width )
 					{
@@ -126,6 +127,7 @@ public class StatsModifier : Stats {
 		
 		if( m_totalAmpDmgModHasChanged )
 		{
+			m_totalAmpDmgModHasChanged = false;
 			StatBonus[] ampDmgBonuses = null;
 			for(int i = 0; i < m_totalAmplifyDamageMofidier.Length; i++)
 			{
@@ -138,6 +140,7 @@ public class StatsModifier : Stats {
 					if( ampDmgBonuses[j].IsExpired ==  false )
 					{
 						newTotalBonus += ampDmgBonuses[j].BonusStrength;
+						m_totalAmpDmgModHasChanged = true;
 						j++;
 					}
 					else
@@ -148,7 +151,6 @@ public class StatsModifier : Stats {
 				}
 				m_totalAmplifyDamageMofidier[i] = newTotalBonus;
 			}
-			m_totalAmpDmgModHasChanged = false;
 		}
 	}
 	

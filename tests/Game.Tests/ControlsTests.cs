@@ -1,0 +1,210 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// J4 options, J5 key binding, J6 input
+public class ControlsTests : GameTest
+{
+	#region scene building
+
+	static GameObject Node(Transform _parent, string _path)
+	{
+		Transform t = _parent;
+		foreach (string name in _path.Split('/'))
+		{
+			Transform child = t ? t.Find(name) : null;
+			if (child == null)
+			{
+				child = new GameObject(name).transform;
+				child.parent = t;
+			}
+			t = child;
+		}
+		return t.gameObject;
+	}
+
+	static T Add<T>(Transform _parent, string _path) where T : Component
+	{
+		return Node(_parent, _path).AddComponent<T>();
+	}
+
+	// A slider or checkbox that sends its changes to the receiver's handler, as the editor wires them
+	static T Widget<T>(Transform _parent, string _path, GameObject _receiver, string _function) where T : Component
+	{
+		T widget = Add<T>(_parent, _path);
+		if (widget is UISlider slider) { slider.eventReceiver = _receiver; slider.functionName = _function; }
+		if (widget is UICheckbox box) { box.eventReceiver = _receiver; box.functionName = _function; }
+		if (widget is UIPopupList list) { list.eventReceiver = _receiver; list.functionName = _function; }
+		return widget;
+	}
+
+	static string m_prefsPath;
+
+	// The game's hub (Global with one custom_inputs per controller type, the local PlayerSystem and its ShipControls,
+	// DatabaseManager), the message box and loading screen; prefs in a temp file. A new session: ControlsInput forgets
+	// the input managers of the previous hub (the game keeps them for its whole run)
+	static void BuildHub()
+	{
+		Host.PlayerPrefsPath = m_prefsPath;
+		Host.ThrowExceptions = true;
+		typeof(ControlsInput).GetField("m_customInputManagers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
+		GameObject hub = new GameObject("NetworkEntity");
+		for (int i = 0; i < (int)ControlsInput.ControllerType.LAST; ++i)
+			Add<custom_inputs>(hub.transform, "Inputs" + i);
+		hub.AddComponent<Global>();
+		hub.AddComponent<ShipControls>();
+		Global.LocalPlayerSystem = hub.AddComponent<PlayerSystem>();
+		hub.AddComponent<DatabaseManager>();
+		DatabaseManager.IsOnline = false;
+
+		GameObject ui = new GameObject("UI");
+		ui.SetActive(false);
+		Add<UILabel>(ui.transform, "MessageBox/Message");
+		Node(ui.transform, "MessageBox").AddComponent<MessageBoxWindow>().IsGeneralMessageBox = true;
+		Add<UILabel>(ui.transform, "Loading/LoadingMessage");
+		Add<LoadingScreen>(ui.transform, "Loading");
+		ui.SetActive(true);
+		Host.Frame();
+	}
+
+	// Login of the local pilot: preferences from the local DB, key bindings and audio options from the prefs
+	static void Login()
+	{
+		string message = string.Empty;
+		Assert.True(DatabaseManager.LogUser("Tutorial", string.Empty, ref message));
+	}
+
+	// One row of the key binding list: action name, main and alternate key buttons (click selects, double-click
+	// captures) and mouse movement lists
+	static Transform RowPrefab()
+	{
+		GameObject row = Host.NewPrefab("KeybindListViewElement");
+		row.AddComponent<KeybindListViewElement>();
+		Add<UILabel>(row.transform, "ActionName");
+		foreach (string bind in new[] { "MainBind", "AltBind" })
+		{
+			UIKeybindPressed button = Add<UIKeybindPressed>(row.transform, bind + "/Button");
+			Add<UILabel>(button.transform, "Label");
+			Add<UISprite>(button.transform, "Hover");
+			button.IsAltKeybind = bind == "AltBind";
+			button.EventReceiver = button.DoubleClickEventListener = row;
+			button.FunctionName = "SelectKeybind";
+			button.DoubleClickFunctionName = "StartKeyCapture";
+			Widget<UIPopupList>(row.transform, bind + "/ddSpecialInput", row, bind == "AltBind" ? "OnSetSpecialInput2" : "OnSetSpecialInput1");
+		}
+		return row.transform;
+	}
+
+	// The options panel: controls and audio settings, and the key binding window
+	static OptionsMenu BuildOptions()
+	{
+		GameObject panel = new GameObject("Options");
+		panel.SetActive(false);
+		Transform elements = Node(panel.transform, "OptionElements").transform;
+		Widget<UICheckbox>(elements, "Controls/chkInvertY", panel, "OnInvertMouseYChange");
+		Widget<UISlider>(elements, "Controls/MouseAdvance/sldMouseSensX", panel, "OnMouseSensXChange");
+		Widget<UISlider>(elements, "Controls/MouseAdvance/sldMouseSensY", panel, "OnMouseSensYChange");
+		Widget<UICheckbox>(elements, "Controls/MouseAdvance/chkMouseStick", panel, "OnMouseStickChange");
+		Add<UILabel>(elements, "Controls/MouseAdvance/lblMouseSensXValue");
+		Add<UILabel>(elements, "Controls/MouseAdvance/lblMouseSensYValue");
+		foreach (string volume in new[] { "Master", "Music", "Sounds" })
+		{
+			Add<UILabel>(elements, "Controls/Audio/lbl" + volume + "VolumeValue");
+			Widget<UISlider>(elements, "Controls/Audio/sld" + volume + "Volume", panel, "On" + volume + "VolumeChange");
+		}
+
+		GameObject window = Node(elements, "KeyBindings");
+		window.AddComponent<custom_inputs>();
+		Add<UIGrid>(window.transform, "KeyList/Display/Grid");
+		Widget<UIPopupList>(window.transform, "KeyList/Top/ddProfiles", window, "OnProfileIndexChanged").items.AddRange(new[] { "Profile 1", "Profile 2", "Profile 3", "Profile 4" });
+		Add<UIPopupList>(window.transform, "KeyList/Top/ddControllers");
+		UIButtonPressed reset = Add<UIButtonPressed>(window.transform, "KeyList/Top/btnDefault");
+		reset.EventReceiver = window;
+		reset.FunctionName = "ResetToDefaultBindings";
+		window.AddComponent<KeyBindingWindow>().KeybindListViewElementPrefab = RowPrefab();
+
+		OptionsMenu options = panel.AddComponent<OptionsMenu>();
+		options.OptionElements = elements;
+		panel.SetActive(true);
+		return options;
+	}
+
+	static T Find<T>(Component _root, string _path) where T : Component
+	{
+		return _root.transform.Find(_path).GetComponent<T>();
+	}
+
+	static Transform Row(OptionsMenu _options, ControlsInput.Action _action)
+	{
+		return _options.transform.Find("OptionElements/KeyBindings/KeyList/Display/Grid/" + (int)_action + "Item");
+	}
+
+	static string KeyShown(OptionsMenu _options, ControlsInput.Action _action, bool _alt)
+	{
+		return Find<UILabel>(Row(_options, _action), (_alt ? "AltBind" : "MainBind") + "/Button/Label").text;
+	}
+
+	// Double-click on the key button, then the key
+	static void Rebind(OptionsMenu _options, ControlsInput.Action _action, bool _alt, KeyCode _key)
+	{
+		GameObject button = Row(_options, _action).Find((_alt ? "AltBind" : "MainBind") + "/Button").gameObject;
+		button.SendMessage("OnClick");
+		button.SendMessage("OnClick");
+		Assert.Equal("Press any key...\n (ESC to Cancel capture, Backspace to unbind)", Global.Loading.Text);
+		Input.PressKey(_key);
+		Host.Frame();
+		Input.ReleaseKey(_key);
+		Host.Frame();
+	}
+
+	public ControlsTests()
+	{
+		m_prefsPath = Path.Combine(Path.GetTempPath(), "ControlsTests.prefs");
+		File.Delete(m_prefsPath);
+	}
+
+	#endregion
+
+	[Fact]
+	public void KeyBindingCapturesKeysReportsDuplicatesLoadsPresetsAndSaves()
+	{
+		BuildHub();
+		Login();
+		OptionsMenu options = BuildOptions();
+		Host.Frame();
+		options.SendMessage("ShowKeyBindingsWindow");
+		Host.Frame();
+		Assert.Equal("W", KeyShown(options, ControlsInput.Action.UP_SPEED, false));
+		Assert.Equal("Mouse Up", KeyShown(options, ControlsInput.Action.PIT_UP, false));
+		Assert.Equal("Fire Main Weapon", Find<UILabel>(Row(options, ControlsInput.Action.FIRE_MAIN), "ActionName").text);
+
+		Rebind(options, ControlsInput.Action.FIRE_MAIN, true, KeyCode.F);
+		Assert.Equal("F", KeyShown(options, ControlsInput.Action.FIRE_MAIN, true));
+		Assert.False(Global.Loading.gameObject.activeSelf);
+
+		// Tab is Focus On Target's key: it goes to Decrease Speed and Focus On Target has none
+		Rebind(options, ControlsInput.Action.DOWN_SPEED, false, KeyCode.Tab);
+		Assert.Equal("Tab", KeyShown(options, ControlsInput.Action.DOWN_SPEED, false));
+		Assert.Equal("None", KeyShown(options, ControlsInput.Action.SPECIAL_LOCK, false));
+
+		Transform window = options.transform.Find("OptionElements/KeyBindings");
+		window.SendMessage("Apply");
+		Assert.Equal("F", ControlsInput.CustomInputsManager.GetAltInputString((int)ControlsInput.Action.FIRE_MAIN));
+
+		// The gamepad's default bindings
+		Find<UIPopupList>(window, "KeyList/Top/ddControllers").SetSelectedIndex((int)ControlsInput.ControllerType.GAMEPAD);
+		window.Find("KeyList/Top/btnDefault").SendMessage("OnClick");
+		Assert.Equal("Right Trigger", KeyShown(options, ControlsInput.Action.FIRE_MAIN, false));
+		Assert.Equal("None", KeyShown(options, ControlsInput.Action.FIRE_MAIN, true));
+
+		// The next session loads the saved bindings
+		Host.Reset();
+		BuildHub();
+		Login();
+		Assert.Equal("F", ControlsInput.CustomInputsManager.GetAltInputString((int)ControlsInput.Action.FIRE_MAIN));
+		Assert.Equal("Tab", ControlsInput.CustomInputsManager.GetMainInputString((int)ControlsInput.Action.DOWN_SPEED));
+		Assert.Equal("None", ControlsInput.CustomInputsManager.GetMainInputString((int)ControlsInput.Action.SPECIAL_LOCK));
+	}
+}
