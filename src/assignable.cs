@@ -228,6 +228,7 @@ public class AssignableInput
 			{
 			case 0:
 				m_axisType = (AxisTypes)Enum.Parse(typeof(AxisTypes), perm[0]);
+				AXIS_THRESHOLD = !IsAxis ? 0f : IsMouseMovement ? custom_inputs.use.MouseDeltaDeadZone : custom_inputs.use.AxisPress;
 				break;
 
 			case 1:

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application and AsyncOperation (Unity 4 engine); not the real engine. Scenes have no content.
+// Stand-in for UnityEngine.Application and AsyncOperation (Unity 4 engine); not the real engine. Scenes have no content but what the host builds (Host.Scenes).
 using System;
 using System.IO;
 

@@ -61,7 +61,7 @@ namespace UnityEngine
 					if (_active) mb.Activate();
 					else mb.Deactivate();
 				}
-			foreach (Transform child in _go.m_transform.m_children.ToArray())
+			foreach (Transform child in children)
 				if (child.gameObject.m_activeSelf) Propagate(child.gameObject, _active);
 		}
 

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
 	public struct LayerMask
 	{
-		// Unity's built-in layers, then the game's user layers (ShipShieldTeam1/2 = 15/16 as in Ship.ShipShieldLayersID).
+		// Unity's built-in layers, then the game's user layers (projectiles 11 as in SpawnScript, carrier shields 13/14 as in
+		// Carrier.HangarShieldLayersID, ShipShieldTeam1/2 = 15/16 as in Ship.ShipShieldLayersID).
 		static readonly string[] s_names = new string[32];
 
 		static LayerMask()
@@ -17,9 +18,10 @@ namespace UnityEngine
 			s_names[5] = "UI";
 			s_names[8] = "Terrain";
 			s_names[9] = "Carrier";
-			s_names[10] = "CarrierShieldTeam1";
-			s_names[11] = "CarrierShieldTeam2";
+			s_names[11] = "Projectiles";
 			s_names[12] = "IgnoreMotionBlur";
+			s_names[13] = "CarrierShieldTeam1";
+			s_names[14] = "CarrierShieldTeam2";
 			s_names[15] = "ShipShieldTeam1";
 			s_names[16] = "ShipShieldTeam2";
 		}

@@ -122,8 +122,18 @@ namespace UnityEngine
 		{
 			for (Type type = _from.GetType(); type != null && type != _stop && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!typeof(Delegate).IsAssignableFrom(f.FieldType))
+					if (!typeof(Delegate).IsAssignableFrom(f.FieldType) && Serializable(f.GetValue(_from)))
 						f.SetValue(_to, CopyValue(f.GetValue(_from), _map, _visited));
+		}
+
+		// Unity does not serialize an instance of a plain class that is not [Serializable] (a stack, a dictionary...): the
+		// clone keeps the one its own field initializer made instead of sharing the original's
+		static bool Serializable(object _value)
+		{
+			if (_value == null || _value is Object || _value is string || _value is Array) return true;
+			Type type = _value.GetType();
+			return type.IsValueType || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				|| (type.IsDefined(typeof(SerializableAttribute), false) && !(type.Namespace ?? "").StartsWith("System"));
 		}
 
 		static object CopyValue(object _value, Dictionary<Object, Object> _map, Dictionary<object, object> _visited)

@@ -115,7 +115,7 @@ namespace UnityEngine
 			return Normalize(q);
 		}
 
-		static Quaternion Normalize(Quaternion _q)
+		internal static Quaternion Normalize(Quaternion _q)
 		{
 			float mag = (float)Math.Sqrt(Dot(_q, _q));
 			return mag < Mathf.Epsilon ? identity : new Quaternion(_q.x / mag, _q.y / mag, _q.z / mag, _q.w / mag);

@@ -55,7 +55,8 @@ namespace UnityEngine
 		}
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+		// As Unity, a rotation set on a transform is normalized (a zero quaternion gives the identity)
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = Quaternion.Normalize(value); } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
 		public Vector3 position
@@ -66,7 +67,7 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
-			set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+			set { m_localRotation = Quaternion.Normalize(m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value); }
 		}
 		internal Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 

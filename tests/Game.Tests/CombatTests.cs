@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,12 +8,13 @@ using Xunit;
 // project: the tests build the objects they hold, with the names, hierarchy and fields the scripts look for.
 public class CombatTests : GameTest
 {
-	// One ship in the hangar: part 1 mark 1 in every slot but the add-on and the wing weapons
-	const string SHIP = "1:Falcon:0:1,1;1,1;1,1;1,1;1,1;1,1;1,1;1,1;1,1;0,0;1,1;0,0;0,0";
-	const float WEAPON_DAMAGE = 40f, WEAPON_RANGE = 300f, LOCK_TIME = 0.1f, SHIELD = 500f, ENERGY = 400f;
+	// Part 1 mark 1 in every slot, weapon 2 in the first wing, no add-on nor second wing weapon: one ship in the hangar, the drone
+	const string PARTS = "1,1;1,1;1,1;1,1;1,1;1,1;1,1;1,1;1,1;0,0;1,1;2,1;0,0";
+	const string SHIP = "1:Falcon:0:" + PARTS, DRONE = "0:Drone:1:" + PARTS;
+	const float WEAPON_DAMAGE = 40f, WEAPON_RANGE = 300f, AREA_RANGE = 200f, LOCK_TIME = 0.1f, SHIELD = 500f, ENERGY = 400f;
 
-	PhotonPlayer m_remote;
-	PlayerSystem m_local, m_enemy;
+	PhotonPlayer m_mateOwner, m_enemyOwner;
+	PlayerSystem m_local, m_mate, m_enemy;
 	LoadingScreen m_loading;
 
 	#region Hierarchy helpers
@@ -40,30 +42,27 @@ public class CombatTests : GameTest
 	}
 
 	// A scene root: its objects are made inactive and wake up together once their fields are set, as a scene loads
-	static GameObject Root(string _name, List<GameObject> _scene)
+	static GameObject Root(string _name, List<GameObject> _scene, bool _networked = false)
 	{
 		GameObject go = new GameObject(_name);
 		go.SetActive(false);
+		if (_networked)
+			go.AddComponent<PhotonView>();
 		_scene.Add(go);
 		return go;
 	}
 	#endregion
 
 	#region Prefabs
-	static Stats StatsOf(GameObject _prefab, params float[] _values)
-	{
-		Stats stats = _prefab.AddComponent<Stats>();
-		for (int i = 0; i + 1 < _values.Length; i += 2)
-			stats.YinStats[(int)_values[i]] = stats.YanStats[(int)_values[i]] = _values[i + 1];
-		return stats;
-	}
-
-	// A part as its prefab holds it: the part script on its PhotonView and Stats, and its mark 1 with both modes
+	// A part as its prefab holds it: the part script on its PhotonView and Stats (pairs of Stats.StatName and value), and its
+	// mark 1 with both modes
 	static T PartPrefab<T>(string _path, params float[] _stats) where T : Part
 	{
-		GameObject prefab = Host.NewPrefab(_path + "1");
+		GameObject prefab = Host.NewPrefab(_path);
 		prefab.AddComponent<PhotonView>();
-		StatsOf(prefab, _stats);
+		Stats stats = prefab.AddComponent<Stats>();
+		for (int i = 0; i + 1 < _stats.Length; i += 2)
+			stats.YinStats[(int)_stats[i]] = stats.YanStats[(int)_stats[i]] = _stats[i + 1];
 		T part = prefab.AddComponent<T>();
 		part.ShopID = 1;
 		PartMarkInfo mark = Add<PartMarkInfo>(prefab, "Mark1");
@@ -82,8 +81,6 @@ public class CombatTests : GameTest
 		mount.WLS = mount.gameObject.AddComponent<TWls>();
 		mount.WLS.WeaponMount = mount;
 		mount.WLS.Enemies = mount.WLS.Ships = true;
-		mount.WLS.Passthrough = true;
-		mount.WLS.enabled = false;
 		mount.MountedFS = mount.gameObject.AddComponent<TFs>();
 		mount.MountedFS.WeaponMount = mount;
 		Node(mount.gameObject, "Graphics1");
@@ -97,7 +94,9 @@ public class CombatTests : GameTest
 	{
 		GameObject prefab = Host.NewPrefab(_path);
 		prefab.AddComponent<UIPanel>();
-		Node(prefab, "Indicators/NormalIndicator/MainIndicator").AddComponent<UISprite>();
+		Add<UISprite>(prefab, "Indicators/NormalIndicator/MainIndicator");
+		Add<UILabel>(prefab, "Indicators/NormalIndicator/Distance");
+		Add<UILabel>(prefab, "Indicators/NormalIndicator/Name");
 		prefab.AddComponent<T>();
 		return prefab.transform;
 	}
@@ -113,20 +112,23 @@ public class CombatTests : GameTest
 				? Add<ShieldBurst>(statusEffects, effect.ToString()) : Add<StatusEffect>(statusEffects, effect.ToString());
 			status.StatusType = effect;
 		}
-		Host.NewPrefab("_FX/SupplyFX");
+		GameObject supplyFX = Host.NewPrefab("_FX/SupplyFX");
+		for (int i = 0; i < (int)TargetableObject.SupplyTypes.Count; i++)
+			Add<GraphicFX>(supplyFX, ((TargetableObject.SupplyTypes)i).ToString());
 
 		GameObject ship = Host.NewPrefab("_Ships/Ship");
 		ship.AddComponent<Rigidbody>().useGravity = false;
 		ship.AddComponent<PhotonView>();
 		ship.AddComponent<StatsModifier>();
 		ship.AddComponent<TraitsManager>();
-		ship.AddComponent<TargetingDisplay>();
+		TargetingDisplay targeting = ship.AddComponent<TargetingDisplay>();
 		ShipTargetableObject target = ship.AddComponent<ShipTargetableObject>();
 		target.ScreenAllyIndicatorPrefab = target.ScreenEnemyIndicatorPrefab = Indicator<TargetIndicator>("_HUD/ScreenIndicator");
 		target.OffScreenAllyIndicatorPrefab = target.OffScreenEnemyIndicatorPrefab = Indicator<RadarIndicator>("_HUD/OffScreenIndicator");
 		target.BlipIndicatorPrefab = Indicator<RadarIndicator>("_HUD/BlipIndicator");
 		Ship shipScript = ship.AddComponent<Ship>();
 		shipScript.TargetObj = target;
+		targeting.PlayerShip = shipScript;
 		shipScript.MultiplayerDisable = Node(ship, "MultiplayerDisable");
 		Add<Camera>(ship, "MultiplayerDisable/TeleportCamera");
 		foreach (string snow in new[] { "SpaceSnowFast", "SpaceSnowSlow", "SpaceSnowBoost" })
@@ -137,7 +139,7 @@ public class CombatTests : GameTest
 			Node(ship, "Parts/" + nature);
 
 		// Hull: the ship's own stats, and the visuals every other part attaches to
-		PartPrefab<GunShipHull>(StatsManager.PATH_HULLS, (int)Stats.StatName.Shield, SHIELD, (int)Stats.StatName.ShieldRechargeRate, 10,
+		PartPrefab<GunShipHull>(StatsManager.PATH_HULLS + 1, (int)Stats.StatName.Shield, SHIELD, (int)Stats.StatName.ShieldRechargeRate, 10,
 			(int)Stats.StatName.Energy, ENERGY, (int)Stats.StatName.EnergyRechargeRate, 100, (int)Stats.StatName.Handling, 700,
 			(int)Stats.StatName.Speed, 10, (int)Stats.StatName.BoostSpeed, 10, (int)Stats.StatName.LockingSpeed, 100,
 			(int)Stats.StatName.TargetingWidth, 100, (int)Stats.StatName.TargetingDistance, 100);
@@ -146,9 +148,9 @@ public class CombatTests : GameTest
 			Node(hull, "Body/" + holder);
 		Add<MeshRenderer>(hull, "Body/shieldBody");
 		Add<SphereCollider>(hull, "BCollider").radius = 2f;
-		PartPrefab<Cockpit>(StatsManager.PATH_COCKPITS);
+		PartPrefab<Cockpit>(StatsManager.PATH_COCKPITS + 1);
 		Host.NewPrefab("_Parts/_Visuals/_Cockpits/1_v");
-		PartPrefab<Wings>(StatsManager.PATH_WINGS);
+		PartPrefab<Wings>(StatsManager.PATH_WINGS + 1);
 		GameObject wings = Host.NewPrefab("_Parts/_Visuals/_Wings/1_v");
 		foreach (string wing in new[] { "Wing1Model", "Wing2Model" })
 		{
@@ -158,37 +160,45 @@ public class CombatTests : GameTest
 		}
 		Add<BoxCollider>(wings, "WCollider1");
 		Add<BoxCollider>(wings, "WCollider2");
-		PartPrefab<Thrusters>(StatsManager.PATH_THRUSTERS);
+		PartPrefab<Thrusters>(StatsManager.PATH_THRUSTERS + 1);
 		GameObject thrusters = Host.NewPrefab("_Parts/_Visuals/_Thrusters/1_v");
 		Add<ThrusterFX>(thrusters, "Thruster1/FX");
 		Add<Light>(thrusters, "ThrusterLight");
-		PartPrefab<PowerCore>(StatsManager.PATH_POWER_CORES);
-		PartPrefab<Shield>(StatsManager.PATH_SHIELDS);
-		PartPrefab<MainComputer>(StatsManager.PATH_MAIN_COMPUTERS);
-		PartPrefab<WeaponControlUnit>(StatsManager.PATH_WEAPON_CONTROL_UNITS);
+		PartPrefab<PowerCore>(StatsManager.PATH_POWER_CORES + 1);
+		PartPrefab<Shield>(StatsManager.PATH_SHIELDS + 1);
+		PartPrefab<MainComputer>(StatsManager.PATH_MAIN_COMPUTERS + 1);
+		PartPrefab<WeaponControlUnit>(StatsManager.PATH_WEAPON_CONTROL_UNITS + 1);
 
-		// Species ability: heals its own ship at once, then cools down
-		ShipMount device = MountPrefab<SelfWLS, InstantWeapon, PunctualHealing, CoolDownManager>(StatsManager.PATH_SPECIES_ABILITIES,
+		// Species ability: restores its own ship's shield at once, then cools down
+		ShipMount device = MountPrefab<SelfWLS, InstantWeapon, PunctualHealing, CoolDownManager>(StatsManager.PATH_SPECIES_ABILITIES + 1,
 			ShipMount.DeviceKind.SPECIES_ABILITY, (int)Stats.StatName.MaxLockedTarget, 1, (int)Stats.StatName.MaximumRange, 10);
 		Node(device.gameObject, "Mark1/Yin/ResourceManager").GetComponent<CoolDownManager>().COOLDOWN_TIME = 5f;
+		Node(device.gameObject, "Mark1/Yin/WeaponEffect").GetComponent<PunctualHealing>().Heal = SHIELD;
 		device.MountedFS.EffectDoneByLocalPlayer = true;
 
-		// Main weapon: rockets that hit the target they were locked on
-		ShipMount weapon = MountPrefab<FrontWLS, ProjectileLauncher, PunctualDamage, AmmoManager>(StatsManager.PATH_WEAPONS,
+		// Main weapon: missiles that home on the target they were locked on
+		ShipMount weapon = MountPrefab<FrontWLS, ProjectileLauncher, PunctualDamage, AmmoManager>(StatsManager.PATH_WEAPONS + 1,
 			ShipMount.DeviceKind.MAIN_WEAPON, (int)Stats.StatName.MaximumRange, WEAPON_RANGE, (int)Stats.StatName.LockingTime, LOCK_TIME,
 			(int)Stats.StatName.MaxLockedTarget, 1, (int)Stats.StatName.FireRate, 0.25f, (int)Stats.StatName.Ammo, 3,
 			(int)Stats.StatName.Damage, WEAPON_DAMAGE, (int)Stats.StatName.NumberOfProjectiles, 1);
-		((ProjectileLauncher)weapon.MountedFS).NB_YinProjectilesInstantiate = 3;
 		weapon.MountedFS.YinTargetRequired = true;
-		GameObject rocket = Host.NewPrefab("_Projectiles/Rocket");
-		rocket.AddComponent<PhotonView>();
-		rocket.AddComponent<Rigidbody>().useGravity = false;
-		Rocket rocketScript = rocket.AddComponent<Rocket>();
-		rocketScript.Name = "Rocket";
-		rocketScript.MAX_LIFESPAN = 5f;
-		Add<SphereCollider>(rocket, "NormalGraphics/Projectile/Collider").isTrigger = true;
-		Add<ProjectileCollision>(rocket, "NormalGraphics/Projectile/Collider");
-		Node(weapon.gameObject, "Mark1").GetComponent<PartMarkInfo>().YinMode.MainFX = rocket.transform;
+		((ProjectileLauncher)weapon.MountedFS).NB_YinProjectilesInstantiate = 4;
+
+		// Wing weapon: hits at once every target locked around the ship
+		MountPrefab<AOEWLS, InstantWeapon, PunctualDamage, AmmoManager>(StatsManager.PATH_WEAPONS + 2, ShipMount.DeviceKind.SECONDARY_WEAPON,
+			(int)Stats.StatName.MaximumRange, AREA_RANGE, (int)Stats.StatName.LockingTime, LOCK_TIME, (int)Stats.StatName.MaxLockedTarget, 2,
+			(int)Stats.StatName.FireRate, 1f, (int)Stats.StatName.Ammo, 5, (int)Stats.StatName.Damage, WEAPON_DAMAGE);
+
+		GameObject missile = Host.NewPrefab("_Projectiles/Missile");
+		missile.AddComponent<PhotonView>();
+		missile.AddComponent<Rigidbody>().useGravity = false;
+		Missiles missileScript = missile.AddComponent<Missiles>();
+		missileScript.Name = "Missile";
+		missileScript.MAX_LIFESPAN = 5f;
+		Add<SphereCollider>(missile, "NormalGraphics/Projectile/Collider").isTrigger = true;
+		Add<ProjectileCollision>(missile, "NormalGraphics/Projectile/Collider");
+		missile.SetLayerRecursively(LayerMask.NameToLayer("Projectiles"));
+		Node(weapon.gameObject, "Mark1").GetComponent<PartMarkInfo>().YinMode.MainFX = missile.transform;
 	}
 
 	// Both carriers: the hull with its dock, its nine parts (the cannon battery among them), no turret
@@ -202,6 +212,10 @@ public class CombatTests : GameTest
 		Node(carrier, "HangarCameraHolder");
 		Node(carrier, "Parts");
 		Add<IndicatorDisplay>(carrier, "DockIndicator");
+		Add<BoxCollider>(carrier, "Docking").isTrigger = true;
+		Add<DockingCollision>(carrier, "Docking");
+		Add<BoxCollider>(carrier, "LeavingDock").isTrigger = true;
+		Add<LeavingDockCollision>(carrier, "LeavingDock");
 		carrierScript.HangarAccessShield = Node(carrier, "HangarAccessShield");
 		carrierScript.CoreAccessShieldsHolder = Node(carrier, "CoreAccessShields");
 		carrierScript.CoreAccessDoorsHolder = Node(carrier, "CoreAccessDoors");
@@ -213,7 +227,7 @@ public class CombatTests : GameTest
 			part.AddComponent<PhotonView>();
 			CarrierPartTargetableObject target = part.AddComponent<CarrierPartTargetableObject>();
 			target.HitColliderContainers = new Transform[0];
-			Node(part, "LockingColliders");
+			Add<BoxCollider>(part, "LockingColliders/Collider1");
 			CarrierPart partScript = i == (int)Carrier.CarrierPartID.CANNON_BATTERY ? part.AddComponent<CannonBattery>() : part.AddComponent<CarrierPart>();
 			partScript.TargetObj = target;
 			partScript.Name = ((Carrier.CarrierPartID)i).ToString();
@@ -237,9 +251,9 @@ public class CombatTests : GameTest
 	{
 		List<GameObject> scene = new List<GameObject>();
 
-		Root("Spawn", scene).AddComponent<SpawnScript>();
+		Root("Spawn", scene, true).AddComponent<SpawnScript>();
+		Root("RPCManager", scene, true).AddComponent<RPCManager>();
 		Root("ConnectedShipList", scene).AddComponent<ConnectedShipList>();
-		Root("RPCManager", scene).AddComponent<RPCManager>();
 		Root("FXWorld", scene);
 		m_loading = Root("LoadingScreen", scene).AddComponent<LoadingScreen>();
 
@@ -253,6 +267,12 @@ public class CombatTests : GameTest
 		HUDCamera hudCameraScript = hudCamera.AddComponent<HUDCamera>();
 		hudCameraScript.RadarHolder = Root("Radar", scene).transform;
 		hudCameraScript.CrosshairsHolder = Root("Crosshairs", scene).transform;
+		GameObject warnings = Root("WeaponWarnings", scene);
+		foreach (string warning in new[] { "MainWeapon", "WingWeapon" })
+		{
+			Add<UILabel>(warnings, warning + "/Message");
+			Add<UIPanel>(warnings, warning);
+		}
 		GameObject hud = Root("HUD", scene);
 		foreach (string bar in new[] { "MiddlePanel/ShieldBar", "MiddlePanel/EnergyBar", "LeftPanel/ShieldBar" })
 		{
@@ -271,25 +291,27 @@ public class CombatTests : GameTest
 		Add<UILabel>(hud, "LeftPanel/Distance");
 		Add<UILabel>(hud, "LeftPanel/TargetName/Label");
 		Add<FocusTargetDisplay>(hud, "LeftPanel");
+		Add<Camera>(hud, "FocusCamera");
 		Add<FocusCamera>(hud, "FocusCamera");
-		foreach (string point in new[] { "BottomLeftPoint", "BottomRightPoint", "TopLeftPoint", "TopRightPoint" })
-			Node(hud, "LockingArea/AimingArea/" + point);
-		GameObject warnings = Root("WeaponWarnings", scene);
-		foreach (string warning in new[] { "MainWeapon", "WingWeapon" })
-		{
-			Add<UILabel>(warnings, warning + "/Message");
-			Add<UIPanel>(warnings, warning);
-		}
+		// The aiming area's corners, 10 m in front of the HUD camera
+		string[] corners = { "BottomLeftPoint", "BottomRightPoint", "TopLeftPoint", "TopRightPoint" };
+		for (int i = 0; i < corners.Length; i++)
+			Node(hud, "LockingArea/AimingArea/" + corners[i]).transform.localPosition = new Vector3(i % 2 == 0 ? -2f : 2f, i < 2 ? -2f : 2f, 10f);
 		Add<AimingArea>(hud, "LockingArea");
 		hudCameraScript.Hud = hud.AddComponent<HUD3D>();
 		GameObject alerts = Root("Alerts", scene);
 		Add<UILabel>(alerts, "Alert0/Label");
 		Add<Alert>(alerts, "Alert0");
 		alerts.AddComponent<AlertManager>();
-		Root("GameChat", scene).AddComponent<GameChat>();
+		GameObject chat = Root("GameChat", scene, true);
+		chat.AddComponent<GameChat>().AlertSound = chat.AddComponent<AudioSource>();
 		Root("MSIndicator", scene).AddComponent<MeshRenderer>();
 
 		// The dock menu: four player slots of three ship slots, the launch button, the ship and carrier overviews
+		GameObject sharing = Root("SharingManager", scene, true);
+		Add<UILabel>(sharing, "SharingDisplay/PlayerName");
+		Add<UIPanel>(sharing, "SharingDisplay");
+		sharing.AddComponent<ShareShipManager>();
 		GameObject dockMenu = Root("DockMenu", scene);
 		for (int i = 1; i <= 4; i++)
 		{
@@ -315,12 +337,11 @@ public class CombatTests : GameTest
 		Add<UITexture>(carrierOverview, "Overview/EnemyCarrier");
 		Node(carrierOverview, "PartsOverview");
 		carrierOverview.AddComponent<CarrierOverview>();
-		GameObject sharing = Root("SharingManager", scene);
-		Add<UILabel>(sharing, "SharingDisplay/PlayerName");
-		Add<UIPanel>(sharing, "SharingDisplay");
-		sharing.AddComponent<ShareShipManager>();
 		hudCameraScript.DockMenuObj = dockMenu.AddComponent<DockMenu>();
-		Root("DockTeam", scene).AddComponent<Dock>();
+		Root("DockTeam", scene, true).AddComponent<Dock>();
+
+		TerrainRandomator terrain = Root("Terrain", scene).AddComponent<TerrainRandomator>();
+		terrain.CubeAmounts = new[] { 1, 1, 1 };
 
 		GameObject map = Root("Map", scene);
 		Node(map, "Carriers/CarrierFriendly");
@@ -336,22 +357,30 @@ public class CombatTests : GameTest
 			root.SetActive(true);
 	}
 
-	// The match: after login (the hangar player), in a room with an enemy player, both in the lobby; the master launches it
+	// The match: after login (the hangar player), in a room with a team-mate and an enemy, all in the lobby; the master launches it
 	void StartMatch()
 	{
 		PhotonNetwork.offlineMode = true;
 		PhotonNetwork.player.name = "Pilot";
 		PhotonNetwork.CreateRoom("Match", true, true, 8);
-		m_remote = PhotonNetwork.AddRemotePlayer("Enemy");
+		m_mateOwner = PhotonNetwork.AddRemotePlayer("Mate");
+		m_enemyOwner = PhotonNetwork.AddRemotePlayer("Enemy");
 		RegisterShip();
 		RegisterCarrier();
+		for (int i = 1; i <= TerrainRandomator.AREA_AMOUNT; i++)
+			Host.NewPrefab("_Terrain/A" + i + "_Cube_1");
 		Host.Scenes["GamePlay"] = BuildGamePlay;
+		Global.GameStarted = false;
 		ConnectedShipList.LoadLevelEventReceivers.Clear();
+		ConnectedShipList.OutFriendlyShips.Clear();
+		ConnectedShipList.OutEnemyShips.Clear();
 
 		GameObject master = new GameObject("ConnectMaster");
 		master.AddComponent<NetworkLoadLevel>();
 		ConnectPhotonMaster connectMaster = master.AddComponent<ConnectPhotonMaster>();
 
+		// A new session: ControlsInput forgets the input managers of the previous one (the game keeps them for its whole run)
+		typeof(ControlsInput).GetField("m_customInputManagers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GameObject global = new GameObject("Global");
 		global.AddComponent<PhotonView>();
 		global.AddComponent<Global>();
@@ -368,49 +397,88 @@ public class CombatTests : GameTest
 		hangarPlayer.PlayerShipsHangar = new List<ShipInfo>(hangarPlayer.StringToShipInfoArray(SHIP));
 		hangarPlayer.ChosenShipsIndex = new[] { 0, 0 };
 		hangarPlayer.TeamID = 1;
-		Global.LocalPlayerSystem = hangarPlayer;
 		new GameObject("StatsManager").AddComponent<StatsManager>();
-		StatsManager.LoadDroneShips(SHIP);
+		StatsManager.LoadDroneShips(DRONE);
 
 		GameObject lobby = new GameObject("Lobby");
 		lobby.AddComponent<PhotonView>();
 		Node(lobby, "Players");
 		LobbySystem lobbySystem = lobby.AddComponent<LobbySystem>();
+		// The lobby menu's slots (its widgets are the lobby's part: hidden here)
 		List<LobbySlot> slots = new List<LobbySlot>();
 		for (int i = 0; i < 2 * Global.MAX_PLAYER_TEAM; i++)
 		{
 			GameObject slot = new GameObject("Slot" + i);
-			foreach (string label in new[] { "Label", "SlotName" })
-				Add<UILabel>(slot, label);
-			Add<UIPopupList>(slot, "Ship1");
-			Add<UIPopupList>(slot, "Ship2");
-			slot.AddComponent<UIButton>();
+			slot.SetActive(false);
 			LobbySlot lobbySlot = slot.AddComponent<LobbySlot>();
 			lobbySlot.SlotID = i;
 			slots.Add(lobbySlot);
 		}
 		lobbySystem.InitLobbySlots(slots.ToArray());
 
-		m_local = LobbyPlayer(PhotonNetwork.player, 0, 1);
-		m_enemy = LobbyPlayer(m_remote, Global.MAX_PLAYER_TEAM, 2);
-		m_enemy.PlayerShipsHangar = hangarPlayer.PlayerShipsHangar;
-		m_enemy.ChosenShipsIndex = new[] { 0, 0 };
+		m_local = LobbyPlayer(PhotonNetwork.player, 0, 1, hangarPlayer);
+		m_mate = LobbyPlayer(m_mateOwner, 1, 1, hangarPlayer);
+		m_enemy = LobbyPlayer(m_enemyOwner, Global.MAX_PLAYER_TEAM, 2, hangarPlayer);
 		Host.Frame();
 
 		connectMaster.LaunchGame();
-		for (int i = 0; i < 200 && !Global.GameStarted; i++)
+		for (int i = 0; i < 200 && !(Global.Spawn && Global.Spawn.InitStepsComplete); i++)
 			Host.Frame();
+		// The other clients are ready too: their messages reach the master
+		for (int i = 0; i < 2; i++)
+			Global.use.photonView.RPC("SendPlayerReady", PhotonTargets.MasterClient);
+		Host.Frame();
 	}
 
-	static PlayerSystem LobbyPlayer(PhotonPlayer _owner, int _slot, int _team)
+	// A player of the room as the lobby leaves it: slot, team and the two ships chosen in its hangar
+	static PlayerSystem LobbyPlayer(PhotonPlayer _owner, int _slot, int _team, PlayerSystem _hangar)
 	{
 		GameObject go = new GameObject("Player" + _owner.ID);
+		go.SetActive(false);
 		go.AddComponent<PhotonView>();
 		PlayerSystem player = go.AddComponent<PlayerSystem>();
 		player.SetPlayerSystem(_owner, _owner.ID - 1);
+		go.SetActive(true);
 		player.LobbySlot = _slot;
 		player.TeamID = _team;
+		player.PlayerName = _owner.name;
+		player.PlayerShipsHangar = _hangar.PlayerShipsHangar;
+		player.ChosenShipsIndex = new[] { 0, 0 };
 		return player;
+	}
+
+	// The player picks a ship slot of the dock menu (DockShipSlotSel: its click does nothing in the project) and presses launch
+	static void Launch(int _dockingSlot, int _shipSlot)
+	{
+		Global.HudCamera.DockMenuObj.SelectShipSlot(_dockingSlot, _shipSlot);
+		Host.Frame();
+		Press(KeyCode.Space);
+	}
+
+	// The player's ship out of the dock's exit; an enemy ship launched by its client, 100 m ahead of it
+	Ship Engage(out Ship _enemy)
+	{
+		StartMatch();
+		Launch(0, 0);
+		Ship ship = m_local.PlayerShips[0];
+		Child(ConnectedShipList.Carrier1, "LeavingDock").SendMessage("OnTriggerEnter", Child(ship, "Colliders/BCollider").collider);
+		_enemy = m_enemy.PlayerShips[0];
+		_enemy.photonView.RPC("SendDockedState", PhotonTargets.All, false, m_enemyOwner);
+		_enemy.transform.position = ship.transform.position + ship.transform.forward * 100f;
+		return ship;
+	}
+
+	static void Press(KeyCode _key)
+	{
+		Input.PressKey(_key);
+		Host.Frame();
+		Input.ReleaseKey(_key);
+		Host.Frame();
+	}
+
+	static Transform Child(Component _root, string _path)
+	{
+		return _root.transform.Find(_path);
 	}
 	#endregion
 
@@ -428,12 +496,229 @@ public class CombatTests : GameTest
 			Ship ship = m_local.PlayerShips[j];
 			Assert.Equal(SpawnScript.PlayerStartingPos[0] + new Vector3(-700, 0, 0) + new Vector3(0, j * 5, 0), ship.transform.position);
 			Assert.Equal(10 + j, ship.TargetObj.TargetID);
+			Assert.Equal(13 + j, m_mate.PlayerShips[j].TargetObj.TargetID);
 			Assert.Equal(20 + j, m_enemy.PlayerShips[j].TargetObj.TargetID);
 			Assert.True(ship.Docked);
 		}
 		Assert.Same(m_local.PlayerShips[0], m_local.PlayerCurrentShip);
-		Assert.Equal(3, ConnectedShipList.GetAllyTargetableShips(10).Count);
+		Assert.Equal(6, ConnectedShipList.GetAllyTargetableShips(10).Count);
 		Assert.Equal(3, ConnectedShipList.GetEnemyTargetableShips(10).Count);
 		Assert.Equal(SHIELD, m_local.PlayerShips[0].TargetObj.TargetHealth);
+		Assert.Equal(TerrainRandomator.AREA_AMOUNT, GameObject.Find("TerrainContainer").transform.GetChildCount());
+	}
+
+	[Fact]
+	public void DockLaunchesThePickedShipAndRefillsItsAmmoWhenItDocksAgain()
+	{
+		StartMatch();
+		Ship ship = m_local.PlayerShips[0];
+		DockMenu menu = Global.HudCamera.DockMenuObj;
+		DockShipSlot slot = menu.PlayerSlots[0].ShipSlots[0];
+		Assert.True(slot.IsShipAvailable);
+
+		Launch(0, 0);
+		Assert.False(ship.Docked);
+		Assert.Equal(DockShipSlot.ShipStates.SORTIED, slot.CurrentShipStates);
+		Assert.False(menu.gameObject.activeSelf);
+		Assert.True(Global.HudCamera.Hud.gameObject.activeSelf);
+		Assert.Same(ship.MultiplayerDisable.transform, Global.MainCamera.transform.parent);
+		Assert.Same(ship.TargetObj, Child(Global.Map, "Cursors/Player").GetComponent<MapCursor>().Target);
+
+		// Out of the dock's exit, the ship spends its ammo, then flies back into the dock
+		ship.PrimaryWeapon.AmmoCount = 0;
+		Collider body = Child(ship, "Colliders/BCollider").collider;
+		Carrier carrier = ConnectedShipList.Carrier1;
+		Child(carrier, "LeavingDock").SendMessage("OnTriggerEnter", body);
+		Child(carrier, "Docking").SendMessage("OnTriggerEnter", body);
+		Host.Frame();
+		Assert.True(ship.Docked);
+		Assert.True(menu.gameObject.activeSelf);
+		Assert.Equal(DockShipSlot.ShipStates.AVAILABLE, slot.CurrentShipStates);
+
+		Launch(0, 0);
+		Assert.False(ship.Docked);
+		Assert.Equal(ship.PrimaryWeapon.MaxAmmo, ship.PrimaryWeapon.AmmoCount);
+	}
+
+	[Fact]
+	public void TeamMatesShareTheirShipsThroughRequestAcceptAndDeny()
+	{
+		StartMatch();
+		DockMenu menu = Global.HudCamera.DockMenuObj;
+		ShareShipManager sharing = GameObject.Find("SharingManager").GetComponent<ShareShipManager>();
+		DockPlayerSlot mateSlot = menu.PlayerSlots[1];
+		Assert.Equal(DockPlayerSlot.SharingState.ACCEPTED, menu.PlayerSlots[0].CurrentSharingState);
+		Assert.Equal(DockPlayerSlot.SharingState.ASK, mateSlot.CurrentSharingState);
+
+		// The dock's preview of the player's first ship (its loader is not in the project) selects that slot
+		menu.SetShipVisualToOverview(0, 0, new GameObject("Preview").transform);
+
+		// The mate asks to share: the request shows with its name; the player denies it
+		sharing.photonView.RPC("SendSharingRequestRPC", PhotonNetwork.player, m_mateOwner);
+		Host.Frame();
+		Assert.Equal(DockPlayerSlot.SharingState.PENDING_ACCEPT, mateSlot.CurrentSharingState);
+		Assert.Equal("Mate", Child(sharing, "SharingDisplay/PlayerName").GetComponent<UILabel>().text);
+		Press(KeyCode.RightControl);
+		Assert.Equal(DockPlayerSlot.SharingState.ASK, mateSlot.CurrentSharingState);
+
+		// The player asks for the mate's ship, the mate accepts: the player launches it and flies it
+		Launch(1, 0);
+		Assert.Equal(DockPlayerSlot.SharingState.PENDING_SENT, mateSlot.CurrentSharingState);
+		sharing.photonView.RPC("SendRequestAcceptedRPC", PhotonNetwork.player, m_mateOwner);
+		Host.Frame();
+		Assert.Equal(DockPlayerSlot.SharingState.ACCEPTED, mateSlot.CurrentSharingState);
+		Press(KeyCode.Space);
+		Ship shared = m_mate.PlayerShips[0];
+		Assert.False(shared.Docked);
+		Assert.Same(PhotonNetwork.player, shared.TheOwner);
+		Assert.Same(shared, m_local.PlayerCurrentShip);
+	}
+
+	[Fact]
+	public void ShipControlsDriveTheSpeedStatesBoostAndManoeuvresOfTheLaunchedShip()
+	{
+		StartMatch();
+		Launch(0, 0);
+		Ship ship = m_local.PlayerShips[0];
+		Thrusters thrusters = ship.ShipThrusters;
+
+		// The parts took their places on the hull and the camera follows the ship
+		GunShipHull hull = ship.ShipHull;
+		Assert.Equal(1, hull.BodyCockpit.GetChildCount());
+		Assert.Same(ship.ShipWings.Wing1Shield.parent.parent, hull.BodyWing1);
+		Assert.Same(hull.BodyWeapon1, ship.PrimaryWeapon.MountedFS.WeaponAimers[0].transform.parent);
+		Assert.Equal(6, thrusters.NbThrustersFX);
+		Assert.Same(ship, Global.MainCamera.TargetShip);
+		Assert.Equal(Thrusters.SpeedState.VERY_SLOW, ship.GetSpeedState());
+
+		// W: one speed up at once, the next after holding it, then the boost charges and spends energy
+		Input.PressKey(KeyCode.W);
+		Host.Frame();
+		Assert.Equal(Thrusters.SpeedState.SLOW, ship.GetSpeedState());
+		Host.Frames(30);
+		Assert.Equal(Thrusters.SpeedState.FAST, ship.GetSpeedState());
+		float fastVelocity = ship.rigidbody.velocity.magnitude;
+		Host.Frames(120);
+		Assert.Equal(Thrusters.SpeedState.BOOST, ship.GetSpeedState());
+		Assert.True(thrusters.EnergyAmount < ENERGY);
+		Assert.True(Vector3.Dot(ship.rigidbody.velocity, ship.transform.forward) > fastVelocity);
+		Input.ReleaseKey(KeyCode.W);
+		Host.Frame();
+		Assert.Equal(Thrusters.SpeedState.FAST, ship.GetSpeedState());
+		Press(KeyCode.S);
+		Assert.Equal(Thrusters.SpeedState.SLOW, ship.GetSpeedState());
+		Host.Frames(20);
+
+		// Manoeuvre key then A: the ship spends energy and turns a quarter to the left
+		float energy = thrusters.EnergyAmount;
+		Vector3 forward = ship.transform.forward;
+		Input.PressKey(KeyCode.Space);
+		Host.Frame();
+		Press(KeyCode.A);
+		Assert.Equal(Thrusters.ManeuverStatus.MANOEUVERING, thrusters.CurrentManeuverStatus);
+		Assert.True(thrusters.EnergyAmount < energy - 40f);
+		Host.Frames(60);
+		Input.ReleaseKey(KeyCode.Space);
+		Assert.InRange(Vector3.Angle(forward, ship.transform.forward), 70f, 90f);
+		Assert.True(ship.transform.forward.x < 0f);
+	}
+
+	[Fact]
+	public void WeaponsLockAnEnemyInRangeAndConeOverTheLockTimeAndDropItOutside()
+	{
+		Ship ship = Engage(out Ship enemy);
+		WeaponLockingSystem front = ship.PrimaryWeapon.WLS, area = ship.CurrentWingWeapon.WLS;
+		Host.Frames(3);
+		Assert.Same(enemy.TargetObj, front.LockedTargets[0].Target);
+		Assert.False(front.LockedTargets[0].IsReady);
+		Host.Frames((int)(LOCK_TIME / Time.fixedDeltaTime) + 1);
+		Assert.True(front.LockedTargets[0].IsReady);
+		Assert.True(area.LockedTargets[0].IsReady);
+
+		// The special lock: the weapon control unit focuses the enemy in the aiming area
+		Press(KeyCode.Tab);
+		Assert.True(enemy.TargetObj.IsFocused);
+		Assert.Equal("Enemy", Global.HudCamera.Hud.FocusTargetDisplay.FocusName);
+
+		// Behind the ship: out of the front weapon's cone, still in the area weapon's range
+		enemy.transform.position = ship.transform.position - ship.transform.forward * 100f;
+		Host.Frame();
+		Assert.Null(front.LockedTargets[0].Target);
+		Assert.Same(enemy.TargetObj, area.LockedTargets[0].Target);
+
+		enemy.transform.position = ship.transform.position - ship.transform.forward * (AREA_RANGE + 50f);
+		Host.Frame();
+		Assert.Null(area.LockedTargets[0].Target);
+	}
+
+	[Fact]
+	public void MainWeaponFiresAtTheLockedEnemyUntilItsAmmoRunsOut()
+	{
+		Ship ship = Engage(out Ship enemy);
+		ShipMount weapon = ship.PrimaryWeapon;
+		Host.Frames(10);
+		Input.PressKey(KeyCode.Mouse0);
+		Host.Frames(60);
+		Input.ReleaseKey(KeyCode.Mouse0);
+
+		Missiles[] missiles = GameObject.Find("Ship10's projectiles").GetComponentsInChildren<Missiles>();
+		Assert.Equal(3, System.Array.FindAll(missiles, m => m.IsShot).Length);
+		Assert.All(System.Array.FindAll(missiles, m => m.IsShot), m => Assert.Same(enemy.TargetObj, m.LookAtTarget));
+		Assert.Equal(0, weapon.AmmoCount);
+		Assert.True(weapon.MountedFS.IsEmptyAmmo);
+	}
+
+	[Fact]
+	public void AbilitiesAndAreaWeaponsActAtOnceThenWaitForTheirCooldownAndFireRate()
+	{
+		Ship ship = Engage(out Ship enemy);
+		Host.Frames(10);
+
+		// Wing weapon: one hit on the locked enemy per second of fire
+		Input.PressKey(KeyCode.Mouse1);
+		Host.Frames(5);
+		Assert.Equal(SHIELD - WEAPON_DAMAGE, enemy.TargetObj.TargetHealth);
+		Assert.Equal(4, ship.CurrentWingWeapon.AmmoCount);
+		Host.Frames(50);
+		Input.ReleaseKey(KeyCode.Mouse1);
+		Assert.Equal(SHIELD - 2 * WEAPON_DAMAGE, enemy.TargetObj.TargetHealth);
+
+		// Species ability: restores the ship's shield, then cools down
+		ship.TargetObj.TargetHealth = 100f;
+		Press(KeyCode.Q);
+		Assert.Equal(SHIELD, ship.TargetObj.TargetHealth);
+		ship.TargetObj.TargetHealth = 100f;
+		Host.Frames(30);
+		Press(KeyCode.Q);
+		Assert.Equal(100f, ship.TargetObj.TargetHealth);
+		Host.Frames(250);
+		Press(KeyCode.Q);
+		Assert.Equal(SHIELD, ship.TargetObj.TargetHealth);
+	}
+
+	[Fact]
+	public void MissileHomesOnItsTargetAndItsHitDamagesItButNotItsOwnShip()
+	{
+		Ship ship = Engage(out Ship enemy);
+		Host.Frames(10);
+		Press(KeyCode.Mouse0);
+		Missiles missile = System.Array.Find(GameObject.Find("Ship10's projectiles").GetComponentsInChildren<Missiles>(), m => m.IsShot);
+		ProjectileCollision collision = missile.GetComponentInChildren<ProjectileCollision>();
+
+		// The enemy dodges aside: the missile turns towards it
+		enemy.transform.position += new Vector3(60f, 0f, 0f);
+		Host.Frames(5);
+		Assert.True(Vector3.Angle(missile.transform.forward, enemy.transform.position - missile.transform.position) < 1f);
+
+		collision.SendMessage("OnTriggerEnter", Child(ship, "Colliders/BCollider").collider);
+		Assert.True(missile.IsShot);
+		Assert.Equal(SHIELD, ship.TargetObj.TargetHealth);
+
+		collision.SendMessage("OnTriggerEnter", Child(enemy, "Colliders/BCollider").collider);
+		Host.Frame();
+		Assert.Equal(SHIELD - WEAPON_DAMAGE, enemy.TargetObj.TargetHealth);
+		Assert.True(missile.IsExploding);
+		Host.Frames(60);
+		Assert.False(missile.IsShot || missile.IsExploding);
 	}
 }

@@ -39,18 +39,19 @@ public class ControlsTests : GameTest
 		return widget;
 	}
 
-	static string m_prefsPath;
+	static readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "ControlsTests.prefs");
 
-	// The game's hub (Global with one custom_inputs per controller type, the local PlayerSystem and its ShipControls,
-	// DatabaseManager), the message box and loading screen; prefs in a temp file. A new session: ControlsInput forgets
+	// The game's hub (NetworkLoadLevel, Global with one custom_inputs per controller type, the local PlayerSystem and its
+	// ShipControls, DatabaseManager), the message box and loading screen; prefs in a temp file. A new session: ControlsInput forgets
 	// the input managers of the previous hub (the game keeps them for its whole run)
 	static void BuildHub()
 	{
-		Host.PlayerPrefsPath = m_prefsPath;
+		Host.PlayerPrefsPath = PrefsPath;
 		Host.ThrowExceptions = true;
 		typeof(ControlsInput).GetField("m_customInputManagers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
 		GameObject hub = new GameObject("NetworkEntity");
+		hub.AddComponent<NetworkLoadLevel>();
 		for (int i = 0; i < (int)ControlsInput.ControllerType.LAST; ++i)
 			Add<custom_inputs>(hub.transform, "Inputs" + i);
 		hub.AddComponent<Global>();
@@ -74,6 +75,14 @@ public class ControlsTests : GameTest
 	{
 		string message = string.Empty;
 		Assert.True(DatabaseManager.LogUser("Tutorial", string.Empty, ref message));
+	}
+
+	// The pilot logs in again in a new session: the bindings come from the prefs saved by the last one
+	static void NextSession()
+	{
+		Host.Reset();
+		BuildHub();
+		Login();
 	}
 
 	// One row of the key binding list: action name, main and alternate key buttons (click selects, double-click
@@ -161,11 +170,99 @@ public class ControlsTests : GameTest
 
 	public ControlsTests()
 	{
-		m_prefsPath = Path.Combine(Path.GetTempPath(), "ControlsTests.prefs");
-		File.Delete(m_prefsPath);
+		File.Delete(PrefsPath);
 	}
 
 	#endregion
+
+	[Fact]
+	public void OptionsChangeControlsAndVolumesAndAreSavedForTheNextLogin()
+	{
+		BuildHub();
+		Login();
+		ShipControls controls = Global.LocalPlayerSystem.PlayerShipControls;
+		AudioSource music = new GameObject("Music").AddComponent<AudioSource>();
+		music.gameObject.AddComponent<AudioSourceController>().IsMusic = true;
+		music.gameObject.GetComponent<AudioSourceController>().Play();
+		OptionsMenu options = BuildOptions();
+		Host.Frame();
+		Assert.Equal("10.0", Find<UILabel>(options, "OptionElements/Controls/MouseAdvance/lblMouseSensXValue").text);
+
+		Find<UICheckbox>(options, "OptionElements/Controls/chkInvertY").isChecked = true;
+		Find<UISlider>(options, "OptionElements/Controls/MouseAdvance/sldMouseSensX").sliderValue = 0.5f;
+		Find<UISlider>(options, "OptionElements/Controls/Audio/sldMasterVolume").sliderValue = 0.5f;
+		Find<UISlider>(options, "OptionElements/Controls/Audio/sldMusicVolume").sliderValue = 0.25f;
+		Host.Frame();
+		Assert.Equal("20.0", Find<UILabel>(options, "OptionElements/Controls/MouseAdvance/lblMouseSensXValue").text);
+		Assert.Equal("25", Find<UILabel>(options, "OptionElements/Controls/Audio/lblMusicVolumeValue").text);
+		Assert.Equal(0.125f, music.volume, 4);
+		Assert.False(controls.ReverseMouseY);
+
+		options.SendMessage("ApplyPressed");
+		Host.Frames(2);
+		Assert.Equal(20f, controls.RotSens.x);
+		Assert.True(controls.ReverseMouseY);
+		Assert.Equal("Preferences were registered", Find<UILabel>(Global.MessageBox, "Message").text);
+
+		// The next login reads the controls from the DB and the volumes from the prefs
+		AudioSourceController.MasterVolume = AudioSourceController.MusicVolume = 1f;
+		NextSession();
+		controls = Global.LocalPlayerSystem.PlayerShipControls;
+		Assert.Equal(20f, controls.RotSens.x);
+		Assert.True(controls.ReverseMouseY);
+		Assert.Equal(0.5f, AudioSourceController.MasterVolume);
+		Assert.Equal(0.25f, AudioSourceController.MusicVolume);
+
+		controls.RotSens.x = 10f;
+		Global.LocalPlayerSystem.InvertedAxis = false;
+		DatabaseManager.ApplyPreferences();
+	}
+
+	[Fact]
+	public void PauseMenuOpensTheOptionsInGameAndTheCameraFollowsTheQualityLevel()
+	{
+		BuildHub();
+		Login();
+		new GameObject("Radar");
+		GameObject dockPanel = new GameObject("DockMenu");
+		dockPanel.SetActive(false);
+		new GameObject("HUDCamera").AddComponent<HUDCamera>().DockMenuObj = dockPanel.AddComponent<DockMenu>();
+		new GameObject("Dock").AddComponent<Dock>();
+		GameObject camera = new GameObject("MainCamera", typeof(Camera), typeof(Bloom), typeof(AntialiasingAsPostEffect));
+		camera.AddComponent<CameraQualitySettings>();
+		Assert.True(camera.GetComponent<Bloom>().enabled);
+		Assert.Equal(3, camera.GetComponent<AntialiasingAsPostEffect>().edgeSharpness);
+
+		GameObject pausePanel = new GameObject("PauseMenu");
+		pausePanel.SetActive(false);
+		OptionsMenu options = BuildOptions();
+		options.InGameOptions = true;
+		options.gameObject.SetActive(false);
+		PauseMenuManager pause = new GameObject("PauseMenuManager").AddComponent<PauseMenuManager>();
+		pause.PauseMenu = pausePanel.transform;
+		pause.OptionsMenu = options.transform;
+		Host.Frames(30); // the keyboard lock of an earlier key capture runs out
+
+		Input.PressKey(KeyCode.Escape);
+		Host.Frame();
+		Input.ReleaseKey(KeyCode.Escape);
+		Assert.True(pausePanel.activeSelf);
+		pause.SendMessage("ShowOptionMenu");
+		Host.Frame();
+		Assert.True(options.gameObject.activeSelf);
+		Assert.Equal("10.0", Find<UILabel>(options, "OptionElements/Controls/MouseAdvance/lblMouseSensXValue").text);
+
+		Input.PressKey(KeyCode.Escape);
+		Host.Frame();
+		Assert.False(pausePanel.activeSelf);
+		Assert.False(options.gameObject.activeSelf);
+
+		QualitySettings.SetQualityLevel(1);
+		Host.Frames(50);
+		Assert.False(camera.GetComponent<Bloom>().enabled);
+		Assert.False(camera.GetComponent<AntialiasingAsPostEffect>().enabled);
+		Assert.Equal(600f, camera.GetComponent<Camera>().layerCullDistances[23]);
+	}
 
 	[Fact]
 	public void KeyBindingCapturesKeysReportsDuplicatesLoadsPresetsAndSaves()
@@ -200,11 +297,81 @@ public class ControlsTests : GameTest
 		Assert.Equal("None", KeyShown(options, ControlsInput.Action.FIRE_MAIN, true));
 
 		// The next session loads the saved bindings
-		Host.Reset();
-		BuildHub();
-		Login();
+		NextSession();
 		Assert.Equal("F", ControlsInput.CustomInputsManager.GetAltInputString((int)ControlsInput.Action.FIRE_MAIN));
 		Assert.Equal("Tab", ControlsInput.CustomInputsManager.GetMainInputString((int)ControlsInput.Action.DOWN_SPEED));
 		Assert.Equal("None", ControlsInput.CustomInputsManager.GetMainInputString((int)ControlsInput.Action.SPECIAL_LOCK));
+	}
+
+	[Fact]
+	public void ShipControlsTurnTheLoadedBindingsIntoTheShipsActions()
+	{
+		BuildHub();
+		Login();
+		NextSession();
+		ShipControls controls = Global.LocalPlayerSystem.PlayerShipControls;
+		controls.NormalHandlingCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+
+		// A launched ship with its thrusters; its own scripts sleep (Ship.Init mounts the parts from their prefabs: CombatTests)
+		GameObject shipObject = new GameObject("Ship");
+		shipObject.SetActive(false);
+		Ship ship = shipObject.AddComponent<Ship>();
+		ship.TargetObj = shipObject.AddComponent<ShipTargetableObject>();
+		Part[] parts = (Part[])typeof(Ship).GetField("m_shipParts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ship);
+		parts[(int)Part.PartTypeIDs.THRUSTERS] = Add<Thrusters>(shipObject.transform, "Thrusters");
+		Global.LocalPlayerSystem.PlayerCurrentShip = ship;
+		NetworkLoadLevel.SetFocusOnGame(true);
+
+		Input.PressKey(KeyCode.W);
+		Host.Frame();
+		Assert.True(ship.UpSpeed && ship.HoldUpSpeed && ship.BoostPress);
+		Assert.False(ship.DownSpeed);
+		Host.Frames(5);
+		Assert.False(ship.UpSpeed);
+		Assert.True(ship.HoldUpSpeed);
+		Assert.True(ControlsInput.ActiveManoeuverForward()); // sticky for custom_inputs.StickTime
+		Host.Frames(6);
+		Assert.False(ControlsInput.ActiveManoeuverForward());
+
+		// Yaw left is the inverted input of A; mouse up pitches down unless the Y axis is inverted
+		Input.ReleaseKey(KeyCode.W);
+		Input.PressKey(KeyCode.A);
+		Input.SetAxis("MouseUp", 0.4f);
+		Host.Frame();
+		Assert.True(ControlsInput.UpSpeedRelease());
+		Assert.False(ship.HoldUpSpeed || ship.BoostPress);
+		Assert.Equal(-0.2f, ship.RotationInput.x, 4);
+		Assert.Equal(-1f, ship.RotationInput.y);
+		Global.LocalPlayerSystem.InvertedAxis = true;
+		Host.Frame();
+		Assert.Equal(0.2f, ship.RotationInput.x, 4);
+	}
+
+	[Fact]
+	public void LoadedAxesKeepTheirThresholdAndKeyCombinationsTakePrecedence()
+	{
+		BuildHub();
+		Login();
+		NextSession();
+
+		// Gamepad: the right trigger fires past custom_inputs.AxisPress only
+		ControlsInput.CurrentProfileIndex = (int)ControlsInput.ControllerType.GAMEPAD;
+		Input.SetAxis("RightTrigger", 0.3f);
+		Host.Frame();
+		Assert.False(ControlsInput.FireMainWeapon());
+		Input.SetAxis("RightTrigger", 0.8f);
+		Host.Frame();
+		Assert.True(ControlsInput.FireMainWeapon());
+
+		// Joystick: button 7 boosts, buttons 7 and 2 together purge and neither boost nor focus
+		ControlsInput.CurrentProfileIndex = (int)ControlsInput.ControllerType.JOYSTICK;
+		Input.PressKey(KeyCode.JoystickButton7);
+		Host.Frame();
+		Assert.True(ControlsInput.Boost());
+		Input.PressKey(KeyCode.JoystickButton2);
+		Host.Frame();
+		Assert.True(ControlsInput.Purge());
+		Assert.False(ControlsInput.Boost());
+		Assert.False(ControlsInput.SpecialLock());
 	}
 }

@@ -19,7 +19,8 @@ public class DamageCarrierTests : GameTest
 	public void EnemyShipDiesAndItsDealersAreCredited()
 	{
 		Match();
-		ShipTargetableObject bob = NewShip(m_bob, 2, 1000, (Stats.StatName.PerforationResistance, 20));
+		ShipTargetableObject bob = NewShip(m_bob, 2, 1000);
+		bob.OwnerShip.ShipStats.YinStats[(int)Stats.StatName.PerforationResistance] = 20;
 		DamageType gun = new GameObject("Gun").AddComponent<DamageType>();
 		gun.DTypes = new[] { DamageTypes.Perforation };
 		gun.Times = new[] { 3f };
@@ -40,12 +41,219 @@ public class DamageCarrierTests : GameTest
 		Assert.Contains("Player Bob has been destroyed", Alerts());
 	}
 
+	// J22: base types of two dealers make their combo (its damage, then its status effect); one dealer's types do not.
+	// The EXPOSED status makes the ship take 25% more damage until it runs out over the frames.
+	[Fact]
+	public void TwoDealersTypesMakeAComboWhoseStatusRunsOut()
+	{
+		Match();
+		ShipTargetableObject bob = NewShip(m_bob, 2, 1000);
+		Host.Frame();
+
+		bob.ReceiveDamageAndTypes(150, new[] { DamageTypes.Perforation }, new[] { 3f }, m_ann.ID, 13);
+		bob.ReceiveDamageAndTypes(150, new[] { DamageTypes.Detonation }, new[] { 3f }, m_ann.ID, 13);
+		Assert.Equal(new[] { (int)DamageTypes.Perforation, (int)DamageTypes.Detonation }, bob.DTypeOrder);
+		bob.ReceiveDamageAndTypes(150, new[] { DamageTypes.Perforation }, new[] { 3f }, m_cid.ID, 14);
+		Assert.Equal(new[] { (int)DamageTypes.Breach }, bob.DTypeOrder);
+		Assert.Equal(1000 - 3 * 150 - 50, bob.TargetHealth);
+		Assert.Equal(25, bob.Statuses[(int)StatusEffects.EXPOSED].TotalIntensity);
+
+		bob.ReceiveDamage(100, m_cid.ID, 14);
+		Assert.Equal(500 - 125, bob.TargetHealth);
+		Host.Frames(251);
+		Assert.Empty(bob.DTypeOrder);
+		Assert.Equal(0, bob.Statuses[(int)StatusEffects.EXPOSED].TotalTime);
+		bob.ReceiveDamage(100, m_cid.ID, 14);
+		Assert.Equal(375 - 100, bob.TargetHealth);
+	}
+
+	// J25: each part of the enemy carrier destroyed takes its integrity points and changes the carrier: without its hull
+	// the other parts take 33% more damage, without its warehouse docked ships refill to 60% of their ammo, without its
+	// shield generator the core access shields fall and the parts lose 10%, without its support power source its ships
+	// recharge their shields slower; the core takes the last two points and the match ends.
+	[Fact]
+	public void DestroyedPartsChangeTheCarrierUntilItsIntegrityEndsTheMatch()
+	{
+		Match(true);
+		ShipTargetableObject bob = NewShip(m_bob, 2, 1000);
+		Carrier enemy = ConnectedShipList.Carrier2;
+		Assert.Equal(6, enemy.NbPartsAlive);
+
+		DestroyPart(enemy, "Hull");
+		Assert.Equal(5, enemy.NbPartsAlive);
+		Assert.Contains("Allies have destroyed the Hull", Alerts());
+		CarrierPart warehouse = PartOf(enemy, "Ammo Warehouse");
+		warehouse.TargetObj.ReceiveDamage(100, m_pilot.TheOwner.ID, 10);
+		Assert.Equal(1000 - 133, warehouse.TargetObj.TargetHealth, 2);
+		DestroyPart(enemy, "Ammo Warehouse");
+		Assert.Equal(0.6f, enemy.MaxAmmoRefilRatio);
+		DestroyPart(enemy, "Shield Generator");
+		Assert.False(enemy.CoreAccessShieldsHolder.activeSelf);
+		CarrierPart core = PartOf(enemy, "Core");
+		Assert.Equal(1000 - 133, core.TargetObj.TargetHealth, 2);
+		DestroyPart(enemy, "Support Power Source");
+		Assert.Equal(0.75f, bob.OwnerShip.ShipStats.ShieldRechargeRateModifier);
+		Assert.Equal(2, enemy.NbPartsAlive);
+
+		core.TargetObj.ReceiveDamage(1000, m_pilot.TheOwner.ID, 10);
+		for (int i = 0; i < 30 && m_status.GameState != GameStatusManager.GameStates.ENDED; i++)
+			Host.Frame();
+		Assert.False(core.gameObject.activeSelf);
+		Assert.Equal(0, enemy.NbPartsAlive);
+		Assert.Equal(GameStatusManager.GameStates.ENDED, m_status.GameState);
+	}
+
+	// J25: without its com tower the pilot's own carrier no longer alerts of its damaged parts; without its radar the
+	// pilot's ships see 100 far; its cannon battery fires at the enemy carrier every three minutes, one point a shot.
+	[Fact]
+	public void OwnCarrierLosesItsAlertsAndRadarAndItsCannonHitsTheEnemyCarrier()
+	{
+		Match(true);
+		Carrier own = ConnectedShipList.Carrier1, enemy = ConnectedShipList.Carrier2;
+		DestroyPart(own, "Com Tower");
+		Assert.Contains("Enemies have destroyed your Com Tower", Alerts());
+		Assert.False(PartOf(own, "Com Tower").transform.Find("CommTowerHarp").gameObject.activeSelf);
+		Assert.False(PartOf(own, "Main Deck").TargetObj.DisplayAlert);
+		DestroyPart(own, "Radar");
+		Assert.All(m_pilot.PlayerShips, ship => Assert.Equal(100, ship.MaxRadarRange));
+
+		// The game started at 1.26 s
+		while (Time.time < 181)
+			Host.Frame();
+		Assert.Equal(6, enemy.NbPartsAlive);
+		Host.Frames(20);
+		Assert.Equal(5, enemy.NbPartsAlive);
+		Assert.InRange(own.CannonBatteryFiringTimer, 179, 180);
+	}
+
+	// J23 and J25: Ann's ability, fired on her client, commands her carrier's core purge: the master applies it, the
+	// core charges five seconds, then its shock wave grows and blasts the enemy ships it reaches, once each.
+	[Fact]
+	public void AbilityCommandsTheCorePurgeThatBlastsEnemyShips()
+	{
+		Match(true);
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		ShipMount ability = Ability<CarrierCommand>(ann);
+		ability.GetComponentInChildren<CarrierCommand>().CurrentCommandType = CarrierCommand.CommandType.CORE_PURGE;
+		ShipTargetableObject bob = NewShip(m_bob, 2, 1000);
+		Host.Frame();
+
+		Fire(ability);
+		Host.Frames(2);
+		Assert.Contains("Warning! Imminent Core Purge!", Alerts());
+		ProgressiveExplosion shell = PartOf(ConnectedShipList.Carrier1, "Core").GetComponentInChildren<ProgressiveExplosion>();
+		Collider shellCollider = shell.transform.Find("Collider").collider;
+		Host.Frames(250);
+		Assert.False(shell.Explode);
+		Host.Frames(30);
+		Assert.True(shell.Explode && shellCollider.enabled);
+
+		// The physics engine's part: the growing shell's trigger meets Bob's ship collider, twice
+		Collider bobCollider = bob.transform.Find("Colliders/BCollider").collider;
+		shellCollider.SendMessage("OnTriggerEnter", bobCollider);
+		shellCollider.SendMessage("OnTriggerEnter", bobCollider);
+		Assert.Equal(700, bob.TargetHealth);
+		Host.Frames(50);
+		Assert.Equal(new Vector3(200, 200, 200), shell.transform.localScale);
+		Assert.False(shellCollider.enabled);
+	}
+
+	// J23: an absorbing ability soaks its share of each weapon hit on its ship (not collisions) up to its maximum.
+	[Fact]
+	public void AbsorbAbilitySoaksHitsUntilFull()
+	{
+		Match();
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		ShipMount ability = Ability<AbsorbDamage>(ann, 0, absorb =>
+		{
+			absorb.AbsorbDamageRatio = 0.5f;
+			absorb.MaxAbsorbedDamage = 200;
+		});
+		Host.Frame();
+		Fire(ability);
+		Host.Frame();
+
+		ann.ReceiveDamage(100, m_bob.ID, 20);
+		Assert.Equal(950, ann.TargetHealth);
+		ann.ReceiveCollisionDamage(100);
+		Assert.Equal(850, ann.TargetHealth);
+		ann.ReceiveDamage(400, m_bob.ID, 20);
+		Assert.Equal(850 - 250, ann.TargetHealth);
+		ann.ReceiveDamage(100, m_bob.ID, 20);
+		Assert.Equal(500, ann.TargetHealth);
+	}
+
+	// J23: a burst ability blasts its area: the enemy ships in its radius take its damage, not its allies nor the far ships.
+	[Fact]
+	public void BurstAbilityBlastsOnlyTheEnemiesInItsRadius()
+	{
+		Match();
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		ShipMount ability = Ability<Burst>(ann, 150, burst =>
+		{
+			Blast blast = Add<Blast>(burst.transform, "Blast");
+			blast.Radius = 50;
+			blast.Enemies = blast.Ships = true;
+			Add<PunctualDamage>(burst.transform, "Blast/Damage");
+		});
+		ShipTargetableObject cid = NewShip(m_cid, 1, 1000, new Vector3(0, 0, 20));
+		ShipTargetableObject bob = NewShip(m_bob, 2, 1000, new Vector3(20, 0, 0));
+		ShipTargetableObject bobFar = NewShip(m_bob, 2, 1000, new Vector3(200, 0, 0));
+		Host.Frame();
+		Fire(ability);
+		Host.Frame();
+
+		Assert.Equal(850, bob.TargetHealth);
+		Assert.Equal(1000, bobFar.TargetHealth);
+		Assert.Equal(1000, cid.TargetHealth);
+		Assert.Equal(1000, ann.TargetHealth);
+	}
+
+	// J24: the traits of a fitted part come with it; while their condition holds (Critical: shield under 33%) the ship
+	// has their properties: a stat bonus (shield recharge +5), amplified damage (+50%), its shield restored (50 a
+	// second); once healed over the threshold it loses them.
+	[Fact]
+	public void PartTraitsGiveTheirPropertiesWhileTheirConditionHolds()
+	{
+		Match();
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		FitTraitPart(ann, 10, Trait.Condition.Type.CRITICAL,
+			new Trait.Property { PropertyType = Trait.Property.Type.AUGMENTATION, Value1 = (int)Stats.StatName.ShieldRechargeRate, Value2 = 5 },
+			new Trait.Property { PropertyType = Trait.Property.Type.AMPLIFY, Value2 = 0.5f },
+			new Trait.Property { PropertyType = Trait.Property.Type.RESTORE, Value3 = 50 });
+		StatsModifier stats = ann.OwnerShip.ShipStats;
+		DamageType gun = new GameObject("Gun").AddComponent<DamageType>();
+		gun.DTypes = new[] { DamageTypes.Ignition };
+		Host.Frames(2);
+		Assert.Equal(10, stats.ShieldRechargeRate);
+		Assert.Equal(1, stats.GetAmplifyDamageModifier(gun));
+
+		ann.ReceiveDamage(800, m_bob.ID, 20);
+		Host.Frames(2);
+		Assert.Equal(15, stats.ShieldRechargeRate);
+		Assert.Equal(1.5f, stats.GetAmplifyDamageModifier(gun));
+		float shield = ann.TargetHealth;
+		Host.Frames(50);
+		Assert.Equal(shield + 50, ann.TargetHealth, 1);
+
+		// A healing effect brings the shield over a third
+		ann.ReceiveDamage(-300, m_cid.ID, 12);
+		Host.Frames(2);
+		Assert.Equal(10, stats.ShieldRechargeRate);
+		Assert.Equal(1, stats.GetAmplifyDamageModifier(gun));
+		shield = ann.TargetHealth;
+		Host.Frames(50);
+		Assert.Equal(shield, ann.TargetHealth);
+	}
+
 	#region Match
 
-	// The GamePlay scene on the master client: the local pilot (team 1) and three remote players (Bob team 2), the
-	// scene's hub objects (RPCManager, stats, spawn, map, HUD with its alerts, loading screen) and the started game.
-	void Match()
+	// The GamePlay scene on the master client: the local pilot (team 1, its ships in the dock) and three remote players
+	// (Bob team 2), the scene's hub objects (RPCManager, stats, spawn, map, cameras, HUD alerts, loading screen) and
+	// the started game
+	void Match(bool _carriers = false)
 	{
+		Global.GameStarted = Global.TutorialMode = false;
 		PhotonNetwork.offlineMode = true;
 		PhotonNetwork.player.name = "Pilot";
 		PhotonNetwork.CreateRoom("Pilot's game", true, true, 8);
@@ -58,6 +266,7 @@ public class DamageCarrierTests : GameTest
 		Host.Frame();
 
 		GameObject hub = new GameObject("Hub");
+		hub.AddComponent<PhotonView>();
 		hub.AddComponent<ConnectedShipList>();
 		m_pilot = hub.AddComponent<PlayerSystem>();
 		m_pilot.TheOwner = PhotonNetwork.player;
@@ -70,29 +279,37 @@ public class DamageCarrierTests : GameTest
 		new GameObject("GameStats").AddComponent<PhotonView>().gameObject.AddComponent<GameStatsManager>();
 		new GameObject("RPCManager").AddComponent<PhotonView>().gameObject.AddComponent<RPCManager>();
 		new GameObject("Spawn").AddComponent<SpawnScript>();
+		new GameObject("StatsManager").AddComponent<StatsManager>();
 		new GameObject("Loading").AddComponent<LoadingScreen>();
+		new GameObject("FXWorld");
+		GameObject mainCamera = new GameObject("MainCamera");
+		mainCamera.SetActive(false);
+		mainCamera.AddComponent<Camera>();
+		mainCamera.AddComponent<CameraShaker>();
+		mainCamera.AddComponent<ShipCamera>().IsTeleportCamera = false;
+		mainCamera.SetActive(true);
 		new GameObject("GameChat");
 		Add<UILabel>(Add<Alert>(Add<AlertManager>(null, "Alerts").transform, "Alert").transform, "Label");
 		GameObject map = new GameObject("Map");
 		foreach (string path in new[] { "Carriers/CarrierFriendly", "Carriers/CarrierEnemy" })
 			Child(map.transform, path);
 		foreach (string cursor in new[] { "Player", "Friendly", "FriendlyDecoy", "Enemy" })
-			Add<MapCursor>(map.transform, "Cursors/" + cursor);
+			Add<MapCursor>(map.transform, "Cursors/" + cursor).gameObject.AddComponent<UISprite>();
 		map.AddComponent<Map>();
 
 		GameObject camera = new GameObject("HUDCamera");
 		camera.SetActive(false);
 		HUDCamera hudCamera = camera.AddComponent<HUDCamera>();
 		hudCamera.RadarHolder = Child(camera.transform, "Radar").transform;
-		hudCamera.Hud = Add<HUD3D>(camera.transform, "HUD");
-		Add<UISprite>(hudCamera.Hud.transform, "MiddlePanel/PurgeZone/Icon");
+		HUD3D hud = hudCamera.Hud = Add<HUD3D>(camera.transform, "HUD");
+		Add<UISprite>(hud.transform, "MiddlePanel/PurgeZone/Icon");
 		for (int i = 1; i <= 10; i++)
-			Child(hudCamera.Hud.transform, "RightPanel/StatusEffects/Icon" + i);
+			Child(hud.transform, "RightPanel/StatusEffects/Icon" + i);
 		for (int i = 1; i <= 4; i++)
-			Child(hudCamera.Hud.transform, "MiddlePanel/DamageTypes/Icon" + i);
+			Child(hud.transform, "MiddlePanel/DamageTypes/Icon" + i);
 		foreach (string path in new[] { "MiddlePanel/ShieldBar", "MiddlePanel/EnergyBar", "RightPanel/WingWeapon1", "RightPanel/WingWeapon2",
 			"TopPanel/LeftSide", "TopPanel/RightSide", "LeftPanel", "LockingArea/DamageCursor" })
-			Child(hudCamera.Hud.transform, path);
+			Child(hud.transform, path);
 		camera.SetActive(true);
 
 		// What every TargetableObject instantiates: one status effect a child, the supply FX
@@ -109,45 +326,208 @@ public class DamageCarrierTests : GameTest
 		foreach (string supply in new[] { "Shield", "Ammo", "Energy" })
 			Add<GraphicFX>(supplies.transform, supply);
 
+		// The ship: its stats, traits, negative effects and target object with the HUD's indicators; its flight script
+		// (J18) stays off, the parts it flies with are not built here
+		GameObject ship = Host.NewPrefab("_Ships/Ship");
+		ship.AddComponent<Rigidbody>();
+		ship.AddComponent<PhotonView>();
+		ship.AddComponent<StatsModifier>();
+		ship.AddComponent<TraitsManager>();
+		ship.AddComponent<NegativeEffectManager>();
+		ShipTargetableObject targetObj = ship.AddComponent<ShipTargetableObject>();
+		targetObj.ScreenAllyIndicatorPrefab = targetObj.ScreenEnemyIndicatorPrefab = Indicator<TargetIndicator>("_HUD/ScreenIndicator");
+		targetObj.OffScreenAllyIndicatorPrefab = targetObj.OffScreenEnemyIndicatorPrefab = targetObj.BlipIndicatorPrefab = Indicator<RadarIndicator>("_HUD/RadarIndicator");
+		Ship shipScript = ship.AddComponent<Ship>();
+		shipScript.TargetObj = targetObj;
+		shipScript.enabled = false;
+		shipScript.MultiplayerDisable = Child(ship.transform, "MultiplayerDisable");
+		Add<SphereCollider>(ship.transform, "Colliders/BCollider").tag = "Ship";
+		foreach (string nature in Part.PART_NATURE_NAME)
+			Child(ship.transform, "Parts/" + nature);
+
+		Host.Frame();
+
+		// The HUD's bars and panels follow a fully fitted ship (J26): only its alerts are read here
+		hud.enabled = false;
+		for (int i = 0; i < m_pilot.PlayerShips.Length; i++)
+			m_pilot.PlayerShips[i] = NewShip(PhotonNetwork.player, 1, 1000).OwnerShip;
+		m_pilot.PlayerCurrentShip = m_pilot.PlayerShips[0];
+		if (_carriers)
+			SpawnCarriers();
 		Global.GameStarted = true;
 		Host.Frame();
 	}
 
-	// A player's ship as the master holds it once launched out of the dock (what Ship.Init and Shield.LateInit set);
-	// its flight script (J18) stays off: the parts it flies with are not built here.
-	ShipTargetableObject NewShip(PhotonPlayer _owner, int _team, float _shield, params (Stats.StatName stat, float value)[] _stats)
+	static Transform Indicator<T>(string _path) where T : RadarIndicator
 	{
-		GameObject prefab = Host.NewPrefab("_Ships/Ship" + ++m_prefabs);
-		prefab.AddComponent<Rigidbody>();
-		prefab.AddComponent<PhotonView>();
-		StatsModifier stats = prefab.AddComponent<StatsModifier>();
-		stats.YinStats[(int)Stats.StatName.Shield] = _shield;
-		foreach ((Stats.StatName stat, float value) in _stats)
-			stats.YinStats[(int)stat] = value;
-		prefab.AddComponent<TraitsManager>();
-		prefab.AddComponent<NegativeEffectManager>();
-		ShipTargetableObject targetObj = prefab.AddComponent<ShipTargetableObject>();
-		GameObject blip = Host.NewPrefab("_Hud/Blip" + m_prefabs);
-		blip.AddComponent<UIPanel>();
-		blip.AddComponent<RadarIndicator>();
-		Child(blip.transform, "Indicators/NormalIndicator");
-		targetObj.BlipIndicatorPrefab = blip.transform;
-		Ship ship = prefab.AddComponent<Ship>();
-		ship.TargetObj = targetObj;
-		ship.Docked = false;
-		ship.enabled = false;
-		Child(prefab.transform, "MultiplayerDisable");
+		GameObject prefab = Host.NewPrefab(_path);
+		prefab.AddComponent<UIPanel>();
+		Add<UISprite>(prefab.transform, "Indicators/NormalIndicator/MainIndicator");
+		Add<UILabel>(prefab.transform, "Indicators/NormalIndicator/Name");
+		Add<UILabel>(prefab.transform, "Indicators/NormalIndicator/Distance");
+		prefab.AddComponent<T>();
+		return prefab.transform;
+	}
 
-		ship = ((GameObject)Object.Instantiate(prefab)).GetComponent<Ship>();
+	// A player's ship as the master holds it, in the dock (the pilot's) or launched (what Ship.Init, its hull and
+	// Shield.LateInit set)
+	ShipTargetableObject NewShip(PhotonPlayer _owner, int _team, float _shield, Vector3 _position = default(Vector3))
+	{
+		Ship ship = ((Transform)Object.Instantiate(Resources.Load("_Ships/Ship", typeof(Transform)), _position, Quaternion.identity)).GetComponent<Ship>();
 		ship.name = "Ship " + _owner.ID + " FIRST_SHIP";
+		ship.transform.Find("Colliders").gameObject.SetLayerRecursively(LayerMask.NameToLayer("ShipShieldTeam" + _team));
 		ship.TheOwner = _owner;
-		targetObj = ship.TargetObj;
+		ship.Docked = ship.LeavingDock = _owner == PhotonNetwork.player;
+		ship.ShipStats.YinStats[(int)Stats.StatName.Shield] = _shield;
+		ShipTargetableObject targetObj = ship.TargetObj;
 		targetObj.OwnerShip = ship;
 		targetObj.Name = _owner.name;
 		targetObj.ServerTeam = _team;
 		targetObj.TargetID = ConnectedShipList.AddShip(targetObj);
 		targetObj.MaxTargetHealth = targetObj.TargetHealth = ship.ShipStats.Shield;
 		return targetObj;
+	}
+
+	// A power core whose Yin mode holds a trait a property, all on one condition, fitted to the ship as
+	// Ship.InitShipParts fits it (its stats merged into the ship's, its traits given to the ship's traits manager)
+	void FitTraitPart(ShipTargetableObject _ship, float _shieldRecharge, Trait.Condition.Type _condition, params Trait.Property[] _properties)
+	{
+		GameObject prefab = Host.NewPrefab(StatsManager.PATH_POWER_CORES + ++m_prefabs);
+		prefab.AddComponent<PhotonView>();
+		prefab.AddComponent<Stats>().YinStats[(int)Stats.StatName.ShieldRechargeRate] = _shieldRecharge;
+		PowerCore part = prefab.AddComponent<PowerCore>();
+		PartMarkInfo mark = Add<PartMarkInfo>(prefab.transform, "Mark1");
+		mark.YinMode = Add<PartModeInfo>(prefab.transform, "Mark1/Yin");
+		mark.YanMode = Add<PartModeInfo>(prefab.transform, "Mark1/Yan");
+		mark.YanMode.Traits = new Trait[0];
+		mark.YinMode.Traits = System.Array.ConvertAll(_properties, property =>
+		{
+			Trait trait = Add<Trait>(prefab.transform, "Mark1/Yin/" + property.PropertyType);
+			trait.Conditions = new List<Trait.Condition.Type> { _condition };
+			trait.Properties = new[] { property };
+			return trait;
+		});
+
+		part = ((GameObject)Object.Instantiate(prefab)).GetComponent<PowerCore>();
+		part.InitPart(_ship.transform, _ship.OwnerShip.ShipStats, 1, (int)Part.PartTypeIDs.POWER_CORE, _ship.OwnerShip.TheOwner.ID);
+	}
+
+	// A species ability as its prefab holds it (mount, self locking, instant firing, the Yin mode's effect and
+	// cooldown), fitted to the ship as Ship.InitShipParts fits it and activated out of the dock
+	ShipMount Ability<T>(ShipTargetableObject _ship, float _damage = 0, System.Action<T> _setup = null) where T : WeaponEffect
+	{
+		GameObject prefab = Host.NewPrefab(StatsManager.PATH_SPECIES_ABILITIES + ++m_prefabs);
+		prefab.AddComponent<PhotonView>();
+		Stats stats = prefab.AddComponent<Stats>();
+		stats.YinStats[(int)Stats.StatName.MaxLockedTarget] = stats.YanStats[(int)Stats.StatName.MaxLockedTarget] = 1;
+		stats.YinStats[(int)Stats.StatName.Damage] = _damage;
+		ShipMount mount = prefab.AddComponent<ShipMount>();
+		mount.DeviceType = ShipMount.DeviceKind.SPECIES_ABILITY;
+		mount.ShootOnce = true;
+		mount.WLS = prefab.AddComponent<SelfWLS>();
+		mount.WLS.WeaponMount = mount;
+		mount.MountedFS = prefab.AddComponent<InstantWeapon>();
+		mount.MountedFS.WeaponMount = mount;
+		PartMarkInfo mark = Add<PartMarkInfo>(prefab.transform, "Mark1");
+		mark.YinMode = Add<PartModeInfo>(prefab.transform, "Mark1/Yin");
+		mark.YanMode = Add<PartModeInfo>(prefab.transform, "Mark1/Yan");
+		mark.YinMode.Traits = mark.YanMode.Traits = new Trait[0];
+		T effect = Add<T>(prefab.transform, "Mark1/Yin/WeaponEffect");
+		if (_setup != null)
+			_setup(effect);
+		Add<CoolDownManager>(prefab.transform, "Mark1/Yin/ResourceManager").MAX_USE_TIME = 1;
+
+		mount = ((GameObject)Object.Instantiate(prefab)).GetComponent<ShipMount>();
+		mount.InitPart(_ship.transform, _ship.OwnerShip.ShipStats, 1, (int)Part.PartTypeIDs.DEVICE, _ship.OwnerShip.TheOwner.ID, 3);
+		_ship.BroadcastMessage("LateInit");
+		mount.ActivateWeapon(true);
+		return mount;
+	}
+
+	// What the owner's client sends the master when it fires a one-shot weapon at its ready targets
+	static void Fire(ShipMount _mount)
+	{
+		_mount.photonView.RPC("SendShootingInput", PhotonTargets.All, false, 1, Vector3.zero, _mount.WLS.ReadyTargetsString);
+	}
+
+	// Both carriers as SpawnScript spawns them before the game starts, from the carrier prefab and its nine part
+	// prefabs (no turret), once they have instantiated their parts
+	void SpawnCarriers()
+	{
+		GameObject prefab = Host.NewPrefab("_Carriers/Carrier");
+		prefab.AddComponent<PhotonView>();
+		Carrier carrier = prefab.AddComponent<Carrier>();
+		carrier.m_cannonBatteryTargetPoints = new[] { Vector3.zero, Vector3.up, Vector3.down, Vector3.left, Vector3.right };
+		foreach (string path in new[] { "TurretPositions", "HangarCameraHolder", "Parts" })
+			Child(prefab.transform, path);
+		Add<IndicatorDisplay>(prefab.transform, "DockIndicator");
+		carrier.HangarAccessShield = Child(prefab.transform, "HangarAccessShield");
+		carrier.CoreAccessShieldsHolder = Child(prefab.transform, "CoreAccessShields");
+		carrier.CoreAccessDoorsHolder = Child(prefab.transform, "CoreAccessDoors");
+		foreach (string door in new[] { "Left/OpenDoorDetector", "Left/CloseDoorDetector", "Right/OpenDoorDetector", "Right/CloseDoorDetector" })
+			Child(carrier.CoreAccessDoorsHolder.transform, door);
+		PartPrefab<Hull>(carrier, Carrier.CarrierPartID.HULL, "Hull");
+		PartPrefab<Radar>(carrier, Carrier.CarrierPartID.RADAR, "Radar");
+		PartPrefab<AmmoWarehouse>(carrier, Carrier.CarrierPartID.AMMO_WAREHOUSE, "Ammo Warehouse");
+		PartPrefab<ShieldGenerator>(carrier, Carrier.CarrierPartID.SHIELD_GENERATOR, "Shield Generator");
+		PartPrefab<MainDeck>(carrier, Carrier.CarrierPartID.MAIN_DECK, "Main Deck");
+		PartPrefab<SupportPowerSource>(carrier, Carrier.CarrierPartID.SUPPORT_POWERSOURCE, "Support Power Source");
+		Child(PartPrefab<ComTower>(carrier, Carrier.CarrierPartID.COM_TOWER, "Com Tower").transform, "CommTowerHarp");
+
+		CannonBattery cannon = PartPrefab<CannonBattery>(carrier, Carrier.CarrierPartID.CANNON_BATTERY, "Cannon Battery");
+		Add<GraphicFX>(cannon.transform, "Visuals/Top/GraphicFX");
+		Child(cannon.transform, "Visuals/Top/GraphicFX/ParticleSystems/ChargeEnergy/Shot/Collision");
+		Add<Animator>(cannon.transform, "Visuals/Top");
+		cannon.ShootAnimTrans = cannon.transform.Find("Visuals/Top");
+		cannon.RotationTransforms = new[] { cannon.ShootAnimTrans };
+
+		// The core and its purge: a shock wave shell growing after a delay, its trigger hitting the ships it reaches
+		Core core = PartPrefab<Core>(carrier, Carrier.CarrierPartID.CORE, "Core");
+		core.NBPoints = 2;
+		Add<ProgressiveExplosionManager>(core.transform, "CorePurge").Damage = 300;
+		ProgressiveExplosion shell = Add<ProgressiveExplosion>(core.transform, "CorePurge/Shell");
+		shell.MaxSize = new Vector3(200, 200, 200);
+		shell.DeploymentTime = 1;
+		shell.ActivationDelayTime = 0.5f;
+		Add<SphereCollider>(shell.transform, "Collider").isTrigger = true;
+		Add<ProgressiveExplosionCollider>(shell.transform, "Collider");
+
+		for (int team = 1; team <= 2; team++)
+		{
+			GameObject spawned = PhotonNetwork.InstantiateSceneObject("_Carriers/Carrier", new Vector3(team == 1 ? -700 : 700, 0, 0), Quaternion.identity, 0, null);
+			spawned.GetComponent<PhotonView>().RPC("SetCarrier", PhotonTargets.All, team);
+		}
+		Host.Frames(60);
+	}
+
+	static T PartPrefab<T>(Carrier _carrier, Carrier.CarrierPartID _id, string _name) where T : CarrierPart
+	{
+		GameObject prefab = Host.NewPrefab("_Carriers/" + typeof(T).Name);
+		prefab.AddComponent<PhotonView>();
+		CarrierPartTargetableObject targetObj = prefab.AddComponent<CarrierPartTargetableObject>();
+		targetObj.HitColliderContainers = new Transform[0];
+		Child(prefab.transform, "LockingColliders");
+		T part = prefab.AddComponent<T>();
+		part.TargetObj = targetObj;
+		part.Name = _name;
+		part.Max_Health = 1000;
+		part.NBPoints = 1;
+		_carrier.CarrierPartsPrefab[(int)_id] = prefab.transform;
+		return part;
+	}
+
+	static CarrierPart PartOf(Carrier _carrier, string _name)
+	{
+		return _carrier.transform.Find("Parts/" + _name).GetComponent<CarrierPart>();
+	}
+
+	// The pilot's weapons take the part's health; the master's next health send destroys it
+	void DestroyPart(Carrier _carrier, string _name)
+	{
+		CarrierPart part = PartOf(_carrier, _name);
+		part.TargetObj.ReceiveDamage(part.TargetObj.TargetHealth / part.TargetObj.DamageMultiplier, m_pilot.TheOwner.ID, 10);
+		Host.Frames(26);
+		Assert.True(part.TargetObj.IsTargetDestroyed);
 	}
 
 	static List<string> Alerts()

@@ -63,7 +63,7 @@ public class FxToolsTests : GameTest
 		root.SetActive(false);
 		GameObject line = Child(Child(root, "NormalGraphics"), "Line");
 		LineRenderer lineRenderer = line.AddComponent<LineRenderer>();
-		LineRendererUV lineUV = line.AddComponent<LineRendererUV>();
+		line.AddComponent<LineRendererUV>();
 		ParticleSystem ray = Child(Child(root, "RayParent"), "RayStart").AddComponent<ParticleSystem>();
 		GameObject systems = Child(root, "ParticleSystems");
 		Child(systems, "RayShot").AddComponent<ParticleSystem>();
@@ -134,7 +134,8 @@ public class FxToolsTests : GameTest
 		Assert.Equal(new Vector3(300, 0, 0), panel.transform.localPosition);
 	}
 
-	// J31: the weapon generator switches to the launcher tool, adds a chosen effect under the mark, and writes its settings into the weapon.
+	// J31: the weapon generator switches to the launcher tool, adds a chosen effect under the mark, writes its settings into
+	// the weapon and reads them back, and removes the effect holder when no effect is left.
 	[Fact]
 	public void WeaponGeneratorBuildsALauncherWithItsEffects()
 	{
@@ -171,6 +172,15 @@ public class FxToolsTests : GameTest
 		holder.WLS.Enemies = true;
 		holder.WLS.CopyToWLS(ref wls);
 		Assert.True(wls.Enemies);
+
+		// A new generator reads the weapon back: its class, settings and the effects found under the marks.
+		launcher.WeaponMount = weapon.AddComponent<ShipMount>();
+		UnityEngine.Object.DestroyImmediate(holder);
+		holder = generator.AddComponent<WeaponGenHolder>();
+		holder.ConvertFiringSystemClassToFSTool(launcher);
+		tool = Assert.IsType<ProjectileLauncherGenTool>(holder.FiringSystem);
+		Assert.Equal(3, tool.MaxLaunchedProjectiles);
+		Assert.Equal(new[] { FiringSystemGenTool.WeaponEffectsEnum.PunctualDamage }, tool.YinWeaponEffectsEnum[0]);
 
 		tool.NB_YinEffectsCount[0] = 0;
 		tool.UpdateWeaponEffectsArraySize(0, 0);

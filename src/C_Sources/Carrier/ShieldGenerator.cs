@@ -20,7 +20,7 @@ public class ShieldGenerator : CarrierPart
         base.InitCarrierPart();
         
         if (TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
-            m_carrierOwner.SetPart(this, (int)Part.PartTypeIDs.SHIELD_GENERATOR);
+            m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.SHIELD_GENERATOR);
     }
     
     

@@ -29,7 +29,7 @@ public class SupportPowerSource : CarrierPart
         base.InitCarrierPart();
         
         if (TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
-            m_carrierOwner.SetPart(this, (int)Part.PartTypeIDs.POWER_CORE);
+            m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.SUPPORT_POWERSOURCE);
     }
     
     

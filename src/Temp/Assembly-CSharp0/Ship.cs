@@ -321,7 +321,7 @@ public class Ship : MovableObject {
 
     protected void Update() {
 
-        if (!m_fixInitDone && Global.Spawn.InitDone[(int)SpawnScript.InitSteps.SHIPS]) {
+        if (!m_fixInitDone && Global.Spawn.InitDone[(int)SpawnScript.InitSteps.DOCK]) {
             FixInit();
         }
 

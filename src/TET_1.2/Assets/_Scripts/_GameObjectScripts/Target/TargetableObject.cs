@@ -165,7 +165,7 @@ public class TargetableObject : Photon.MonoBehaviour
         {
             m_offScreenRectangle = Global.OffScreenRectangle;
 
-            if (ConnectedShipList.LocalPlayer)
+            if (ConnectedShipList.LocalPlayer && ConnectedShipList.LocalPlayer.PlayerCurrentShip)
             {
                 Transform radarHolder = Global.HudCamera.RadarHolder;
                 Transform screenIndicatorPrefab = null;
