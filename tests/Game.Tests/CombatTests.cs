@@ -18,29 +18,6 @@ public class CombatTests : GameTest
 	LoadingScreen m_loading;
 
 	#region Hierarchy helpers
-	// The object at _path under _root, made (with its parents) if missing
-	static GameObject Node(GameObject _root, string _path)
-	{
-		Transform current = _root.transform;
-		if (_path.Length > 0)
-			foreach (string name in _path.Split('/'))
-			{
-				Transform child = current.Find(name);
-				if (child == null)
-				{
-					child = new GameObject(name).transform;
-					child.parent = current;
-				}
-				current = child;
-			}
-		return current.gameObject;
-	}
-
-	static T Add<T>(GameObject _root, string _path = "") where T : Component
-	{
-		return Node(_root, _path).AddComponent<T>();
-	}
-
 	// A scene root: its objects are made inactive and wake up together once their fields are set, as a scene loads
 	static GameObject Root(string _name, List<GameObject> _scene, bool _networked = false)
 	{
@@ -379,8 +356,6 @@ public class CombatTests : GameTest
 		master.AddComponent<NetworkLoadLevel>();
 		ConnectPhotonMaster connectMaster = master.AddComponent<ConnectPhotonMaster>();
 
-		// A new session: ControlsInput forgets the input managers of the previous one (the game keeps them for its whole run)
-		typeof(ControlsInput).GetField("m_customInputManagers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GameObject global = new GameObject("Global");
 		global.AddComponent<PhotonView>();
 		global.AddComponent<Global>();

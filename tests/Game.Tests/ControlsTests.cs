@@ -8,27 +8,6 @@ public class ControlsTests : GameTest
 {
 	#region scene building
 
-	static GameObject Node(Transform _parent, string _path)
-	{
-		Transform t = _parent;
-		foreach (string name in _path.Split('/'))
-		{
-			Transform child = t ? t.Find(name) : null;
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.parent = t;
-			}
-			t = child;
-		}
-		return t.gameObject;
-	}
-
-	static T Add<T>(Transform _parent, string _path) where T : Component
-	{
-		return Node(_parent, _path).AddComponent<T>();
-	}
-
 	// A slider or checkbox that sends its changes to the receiver's handler, as the editor wires them
 	static T Widget<T>(Transform _parent, string _path, GameObject _receiver, string _function) where T : Component
 	{

@@ -289,10 +289,10 @@ public class DamageCarrierTests : GameTest
 		mainCamera.AddComponent<ShipCamera>().IsTeleportCamera = false;
 		mainCamera.SetActive(true);
 		new GameObject("GameChat");
-		Add<UILabel>(Add<Alert>(Add<AlertManager>(null, "Alerts").transform, "Alert").transform, "Label");
+		Add<UILabel>(Add<Alert>(Add<AlertManager>((Transform)null, "Alerts").transform, "Alert").transform, "Label");
 		GameObject map = new GameObject("Map");
 		foreach (string path in new[] { "Carriers/CarrierFriendly", "Carriers/CarrierEnemy" })
-			Child(map.transform, path);
+			Node(map.transform, path);
 		foreach (string cursor in new[] { "Player", "Friendly", "FriendlyDecoy", "Enemy" })
 			Add<MapCursor>(map.transform, "Cursors/" + cursor).gameObject.AddComponent<UISprite>();
 		map.AddComponent<Map>();
@@ -300,23 +300,23 @@ public class DamageCarrierTests : GameTest
 		GameObject camera = new GameObject("HUDCamera");
 		camera.SetActive(false);
 		HUDCamera hudCamera = camera.AddComponent<HUDCamera>();
-		hudCamera.RadarHolder = Child(camera.transform, "Radar").transform;
+		hudCamera.RadarHolder = Node(camera.transform, "Radar").transform;
 		HUD3D hud = hudCamera.Hud = Add<HUD3D>(camera.transform, "HUD");
 		Add<UISprite>(hud.transform, "MiddlePanel/PurgeZone/Icon");
 		for (int i = 1; i <= 10; i++)
-			Child(hud.transform, "RightPanel/StatusEffects/Icon" + i);
+			Node(hud.transform, "RightPanel/StatusEffects/Icon" + i);
 		for (int i = 1; i <= 4; i++)
-			Child(hud.transform, "MiddlePanel/DamageTypes/Icon" + i);
+			Node(hud.transform, "MiddlePanel/DamageTypes/Icon" + i);
 		foreach (string path in new[] { "MiddlePanel/ShieldBar", "MiddlePanel/EnergyBar", "RightPanel/WingWeapon1", "RightPanel/WingWeapon2",
 			"TopPanel/LeftSide", "TopPanel/RightSide", "LeftPanel", "LockingArea/DamageCursor" })
-			Child(hud.transform, path);
+			Node(hud.transform, path);
 		camera.SetActive(true);
 
 		// What every TargetableObject instantiates: one status effect a child, the supply FX
 		GameObject statuses = Host.NewPrefab("_Others/StatusEffects");
 		for (int i = 0; i < System.Enum.GetValues(typeof(StatusEffects)).Length; i++)
 		{
-			GameObject status = Child(statuses.transform, ((StatusEffects)i).ToString());
+			GameObject status = Node(statuses.transform, ((StatusEffects)i).ToString());
 			if ((StatusEffects)i == StatusEffects.SHIELD_BURST)
 				status.AddComponent<ShieldBurst>();
 			else
@@ -340,10 +340,10 @@ public class DamageCarrierTests : GameTest
 		Ship shipScript = ship.AddComponent<Ship>();
 		shipScript.TargetObj = targetObj;
 		shipScript.enabled = false;
-		shipScript.MultiplayerDisable = Child(ship.transform, "MultiplayerDisable");
+		shipScript.MultiplayerDisable = Node(ship.transform, "MultiplayerDisable");
 		Add<SphereCollider>(ship.transform, "Colliders/BCollider").tag = "Ship";
 		foreach (string nature in Part.PART_NATURE_NAME)
-			Child(ship.transform, "Parts/" + nature);
+			Node(ship.transform, "Parts/" + nature);
 
 		Host.Frame();
 
@@ -459,24 +459,24 @@ public class DamageCarrierTests : GameTest
 		Carrier carrier = prefab.AddComponent<Carrier>();
 		carrier.m_cannonBatteryTargetPoints = new[] { Vector3.zero, Vector3.up, Vector3.down, Vector3.left, Vector3.right };
 		foreach (string path in new[] { "TurretPositions", "HangarCameraHolder", "Parts" })
-			Child(prefab.transform, path);
+			Node(prefab.transform, path);
 		Add<IndicatorDisplay>(prefab.transform, "DockIndicator");
-		carrier.HangarAccessShield = Child(prefab.transform, "HangarAccessShield");
-		carrier.CoreAccessShieldsHolder = Child(prefab.transform, "CoreAccessShields");
-		carrier.CoreAccessDoorsHolder = Child(prefab.transform, "CoreAccessDoors");
+		carrier.HangarAccessShield = Node(prefab.transform, "HangarAccessShield");
+		carrier.CoreAccessShieldsHolder = Node(prefab.transform, "CoreAccessShields");
+		carrier.CoreAccessDoorsHolder = Node(prefab.transform, "CoreAccessDoors");
 		foreach (string door in new[] { "Left/OpenDoorDetector", "Left/CloseDoorDetector", "Right/OpenDoorDetector", "Right/CloseDoorDetector" })
-			Child(carrier.CoreAccessDoorsHolder.transform, door);
+			Node(carrier.CoreAccessDoorsHolder.transform, door);
 		PartPrefab<Hull>(carrier, Carrier.CarrierPartID.HULL, "Hull");
 		PartPrefab<Radar>(carrier, Carrier.CarrierPartID.RADAR, "Radar");
 		PartPrefab<AmmoWarehouse>(carrier, Carrier.CarrierPartID.AMMO_WAREHOUSE, "Ammo Warehouse");
 		PartPrefab<ShieldGenerator>(carrier, Carrier.CarrierPartID.SHIELD_GENERATOR, "Shield Generator");
 		PartPrefab<MainDeck>(carrier, Carrier.CarrierPartID.MAIN_DECK, "Main Deck");
 		PartPrefab<SupportPowerSource>(carrier, Carrier.CarrierPartID.SUPPORT_POWERSOURCE, "Support Power Source");
-		Child(PartPrefab<ComTower>(carrier, Carrier.CarrierPartID.COM_TOWER, "Com Tower").transform, "CommTowerHarp");
+		Node(PartPrefab<ComTower>(carrier, Carrier.CarrierPartID.COM_TOWER, "Com Tower").transform, "CommTowerHarp");
 
 		CannonBattery cannon = PartPrefab<CannonBattery>(carrier, Carrier.CarrierPartID.CANNON_BATTERY, "Cannon Battery");
 		Add<GraphicFX>(cannon.transform, "Visuals/Top/GraphicFX");
-		Child(cannon.transform, "Visuals/Top/GraphicFX/ParticleSystems/ChargeEnergy/Shot/Collision");
+		Node(cannon.transform, "Visuals/Top/GraphicFX/ParticleSystems/ChargeEnergy/Shot/Collision");
 		Add<Animator>(cannon.transform, "Visuals/Top");
 		cannon.ShootAnimTrans = cannon.transform.Find("Visuals/Top");
 		cannon.RotationTransforms = new[] { cannon.ShootAnimTrans };
@@ -506,7 +506,7 @@ public class DamageCarrierTests : GameTest
 		prefab.AddComponent<PhotonView>();
 		CarrierPartTargetableObject targetObj = prefab.AddComponent<CarrierPartTargetableObject>();
 		targetObj.HitColliderContainers = new Transform[0];
-		Child(prefab.transform, "LockingColliders");
+		Node(prefab.transform, "LockingColliders");
 		T part = prefab.AddComponent<T>();
 		part.TargetObj = targetObj;
 		part.Name = _name;
@@ -536,27 +536,6 @@ public class DamageCarrierTests : GameTest
 		foreach (UILabel label in GameObject.Find("Alerts").GetComponentsInChildren<UILabel>())
 			texts.Add(label.text);
 		return texts;
-	}
-
-	static GameObject Child(Transform _parent, string _path)
-	{
-		Transform current = _parent;
-		foreach (string part in _path.Split('/'))
-		{
-			Transform next = current != null ? current.Find(part) : null;
-			if (next == null)
-			{
-				next = new GameObject(part).transform;
-				next.parent = current;
-			}
-			current = next;
-		}
-		return current.gameObject;
-	}
-
-	static T Add<T>(Transform _parent, string _path) where T : Component
-	{
-		return Child(_parent, _path).AddComponent<T>();
 	}
 
 	#endregion

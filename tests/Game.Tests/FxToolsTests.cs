@@ -6,13 +6,6 @@ using Xunit;
 
 public class FxToolsTests : GameTest
 {
-	static GameObject Child(GameObject _parent, string _name)
-	{
-		var go = new GameObject(_name);
-		go.transform.parent = _parent.transform;
-		return go;
-	}
-
 	// J29: a GraphicFX prefab turns on its graphics, particles and FXSystems, which then run their course and switch off.
 	[Fact]
 	public void GraphicFxPlaysItsParticlesAndFxSystemThenSwitchesThemOff()
@@ -20,11 +13,11 @@ public class FxToolsTests : GameTest
 		new GameObject("FXWorld");
 		var root = new GameObject("PurgeFX");
 		root.SetActive(false);
-		GameObject normal = Child(root, "NormalGraphics");
-		ParticleSystem sparks = Child(Child(root, "ParticleSystems"), "Sparks").AddComponent<ParticleSystem>();
+		GameObject normal = Node(root, "NormalGraphics");
+		ParticleSystem sparks = Node(Node(root, "ParticleSystems"), "Sparks").AddComponent<ParticleSystem>();
 		sparks.emissionRate = 100;
 		sparks.startLifetime = 0.2f;
-		GameObject glowObject = Child(Child(root, "FXSystems"), "Glow");
+		GameObject glowObject = Node(Node(root, "FXSystems"), "Glow");
 		Renderer glowRenderer = glowObject.AddComponent<MeshRenderer>();
 		FXSystem glow = glowObject.AddComponent<FXSystem>();
 		glow.PlayOnEnable = false;
@@ -61,14 +54,14 @@ public class FxToolsTests : GameTest
 		new GameObject("FXWorld");
 		var root = new GameObject("BeamFX");
 		root.SetActive(false);
-		GameObject line = Child(Child(root, "NormalGraphics"), "Line");
+		GameObject line = Node(Node(root, "NormalGraphics"), "Line");
 		LineRenderer lineRenderer = line.AddComponent<LineRenderer>();
 		line.AddComponent<LineRendererUV>();
-		ParticleSystem ray = Child(Child(root, "RayParent"), "RayStart").AddComponent<ParticleSystem>();
-		GameObject systems = Child(root, "ParticleSystems");
-		Child(systems, "RayShot").AddComponent<ParticleSystem>();
-		Child(systems, "Explosion").AddComponent<ParticleSystem>();
-		ParticleSystem hit = Child(root, "ExplosionHit").AddComponent<ParticleSystem>();
+		ParticleSystem ray = Node(Node(root, "RayParent"), "RayStart").AddComponent<ParticleSystem>();
+		GameObject systems = Node(root, "ParticleSystems");
+		Node(systems, "RayShot").AddComponent<ParticleSystem>();
+		Node(systems, "Explosion").AddComponent<ParticleSystem>();
+		ParticleSystem hit = Node(root, "ExplosionHit").AddComponent<ParticleSystem>();
 		BeamFX beam = root.AddComponent<BeamFX>();
 		root.SetActive(true);
 		Host.Frame();
@@ -96,11 +89,11 @@ public class FxToolsTests : GameTest
 		hudCameraObject.SetActive(false);
 		Camera hudCamera = hudCameraObject.AddComponent<Camera>();
 		HUDCamera hudCam = hudCameraObject.AddComponent<HUDCamera>();
-		hudCam.RadarHolder = Child(hudCameraObject, "Radar").transform;
-		GameObject hudObject = Child(hudCameraObject, "HUD");
+		hudCam.RadarHolder = Node(hudCameraObject, "Radar").transform;
+		GameObject hudObject = Node(hudCameraObject, "HUD");
 		hudCam.Hud = hudObject.AddComponent<HUD3D>();
 		hudCam.Hud.enabled = false;
-		GameObject panel = Child(hudObject, "RightPanel");
+		GameObject panel = Node(hudObject, "RightPanel");
 		panel.transform.localPosition = new Vector3(300, 0, 0);
 		OculusPositioner positioner = panel.AddComponent<OculusPositioner>();
 		positioner.OculusPos = new Vector3(120, 10, 50);
@@ -142,9 +135,9 @@ public class FxToolsTests : GameTest
 		var generator = new GameObject("WeaponGen");
 		for (int i = 1; i <= 4; i++)
 		{
-			GameObject mark = Child(generator, "Mark" + i);
-			Child(mark, "Yin");
-			Child(mark, "Yan");
+			GameObject mark = Node(generator, "Mark" + i);
+			Node(mark, "Yin");
+			Node(mark, "Yan");
 		}
 		WeaponGenHolder holder = generator.AddComponent<WeaponGenHolder>();
 		holder.FiringSystem.Aiming = false;
@@ -245,7 +238,7 @@ public class FxToolsTests : GameTest
 	{
 		var global = new GameObject("Global");
 		for (int i = 0; i < ControlsInput.MAX_PROFILE; i++)
-			Child(global, "Inputs" + i).AddComponent<custom_inputs>();
+			Node(global, "Inputs" + i).AddComponent<custom_inputs>();
 		global.AddComponent<Global>();
 		var entity = new GameObject("NetworkEntity");
 		entity.SetActive(false);
@@ -280,7 +273,7 @@ public class FxToolsTests : GameTest
 		dummy.SetActive(false);
 		dummy.AddComponent<Rigidbody>();
 		TargetableObject target = dummy.AddComponent<TargetableObject>();
-		GameObject visuals = Child(dummy, "Visuals");
+		GameObject visuals = Node(dummy, "Visuals");
 		DummyShip ship = dummy.AddComponent<DummyShip>();
 		dummy.SetActive(true);
 		Assert.Equal(2, target.ServerTeam);

@@ -1,16 +1,19 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from an empty engine: no objects, no prefabs, no input, time at zero.
+// Each test starts from an empty engine: no objects, no prefabs, no input, time at zero, Photon offline,
+// and a game that has not yet looked up its input managers (as at the program's start).
 public abstract class GameTest : IDisposable
 {
 	protected GameTest()
 	{
 		Host.Reset();
 		PhotonNetwork.ResetOffline();
+		typeof(ControlsInput).GetField("m_customInputManagers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Host.ThrowExceptions = true;
 	}
 
@@ -18,5 +21,37 @@ public abstract class GameTest : IDisposable
 	{
 		Host.Reset();
 		PhotonNetwork.ResetOffline();
+	}
+
+	// The object at _path ("a/b/c") under _parent, made with its parents if missing, as a scene or prefab holds it
+	protected static GameObject Node(Transform _parent, string _path)
+	{
+		Transform current = _parent;
+		foreach (string name in _path.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			Transform child = current != null ? current.Find(name) : null;
+			if (child == null)
+			{
+				child = new GameObject(name).transform;
+				child.parent = current;
+			}
+			current = child;
+		}
+		return current.gameObject;
+	}
+
+	protected static GameObject Node(GameObject _parent, string _path)
+	{
+		return Node(_parent.transform, _path);
+	}
+
+	protected static T Add<T>(Transform _parent, string _path) where T : Component
+	{
+		return Node(_parent, _path).AddComponent<T>();
+	}
+
+	protected static T Add<T>(GameObject _parent, string _path = "") where T : Component
+	{
+		return Node(_parent.transform, _path).AddComponent<T>();
 	}
 }

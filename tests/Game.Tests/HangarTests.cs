@@ -8,28 +8,6 @@ public class HangarTests : GameTest
 {
 	#region scene building
 
-	// The object at that path under the root, made if missing
-	static GameObject Node(Transform _root, string _path)
-	{
-		Transform t = _root;
-		foreach (string name in _path.Split('/'))
-		{
-			Transform child = t.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.parent = t;
-			}
-			t = child;
-		}
-		return t.gameObject;
-	}
-
-	static T Add<T>(Transform _root, string _path) where T : Component
-	{
-		return Node(_root, _path).AddComponent<T>();
-	}
-
 	// An NGUI button of the game: its UIButton, its "Label" and its click script
 	static T NguiButton<T>(Transform _root, string _path) where T : UIButtonClickEvent
 	{

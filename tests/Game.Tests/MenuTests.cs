@@ -19,28 +19,6 @@ public class MenuTests : GameTest
 		void Named(string _name) { Calls.Add(_name); }
 	}
 
-	// A child made at that path under the parent (the parent's activity applies)
-	static GameObject Node(Transform _parent, string _path)
-	{
-		Transform t = _parent;
-		foreach (string name in _path.Split('/'))
-		{
-			Transform child = t.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.parent = t;
-			}
-			t = child;
-		}
-		return t.gameObject;
-	}
-
-	static T Add<T>(Transform _parent, string _path) where T : Component
-	{
-		return Node(_parent, _path).AddComponent<T>();
-	}
-
 	// The menu scene's hub: Global with one custom_inputs per controller profile, the local PlayerSystem and its
 	// ShipControls, ConnectPhotonMaster, DatabaseManager and StatsManager; the general message box and loading screen
 	static void BuildHub(ConnectPhotonMaster.PhotonType _photon)

@@ -102,10 +102,10 @@ public class NetworkTests : GameTest
 	{
 		Master();
 		GameObject panel = Root("NetworkDebuggingPanel");
-		Child(panel.transform, "Background").transform.localScale = new Vector3(1f, 300f, 1f);
+		Node(panel.transform, "Background").transform.localScale = new Vector3(1f, 300f, 1f);
 		UIPopupList photonType = Popup(panel, "Options/Photon/ddPhotonType", "OnPhotonTypeChange", "Cloud", "Network", "Offline");
 		TextField(panel, "Options/Photon/txtPhotonAddress/Textfield", "OnPhotonNetworkAddressChange");
-		Child(panel.transform, "Options/Photon/SetCurrentIPButton");
+		Node(panel.transform, "Options/Photon/SetCurrentIPButton");
 		TextField(panel, "Options/ServerManager/txtServerManagerAddress/Textfield", "OnRoomMamangerAddressChange");
 		UIPopupList dbType = Popup(panel, "Options/Database/ddDatabaseType", "OnDatabaseTypeChange", "Online", "Local");
 		UIPopupList db = Popup(panel, "Options/Database/ddDatabase", "OnDatabaseChange", "Release", "PROD", "DEV", "DB_DEV", "GEN");
@@ -284,11 +284,11 @@ public class NetworkTests : GameTest
 		rpc.AddComponent<RPCManager>();
 		GameObject camera = Root("HUDCamera");
 		HUDCamera hudCamera = camera.AddComponent<HUDCamera>();
-		hudCamera.RadarHolder = Child(camera.transform, "Radar").transform;
+		hudCamera.RadarHolder = Node(camera.transform, "Radar").transform;
 		hudCamera.Hud = Hud(camera.transform);
 		GameObject voice = Root("VoiceCommands");
 		foreach (string pane in new[] { "1-Action", "2-Part", "3-Misc" })
-			Child(voice.transform, "Commands/" + pane);
+			Node(voice.transform, "Commands/" + pane);
 		Add<UILabel>(Add<Alert>(Add<AlertManager>(voice.transform, "MessageDisplay").transform, "Alert").transform, "Label");
 		voice.AddComponent<VoiceCommandManager>();
 		voice.SetActive(true);
@@ -353,7 +353,7 @@ public class NetworkTests : GameTest
 	{
 		GameObject lobby = new GameObject("Lobby");
 		lobby.AddComponent<PhotonView>();
-		Child(lobby.transform, "Players");
+		Node(lobby.transform, "Players");
 		m_lobby = lobby.AddComponent<LobbySystem>();
 	}
 
@@ -385,12 +385,12 @@ public class NetworkTests : GameTest
 		HUD3D hud = Add<HUD3D>(_camera, "HUD");
 		foreach (string path in new[] { "MiddlePanel/ShieldBar", "MiddlePanel/EnergyBar", "RightPanel/WingWeapon1", "RightPanel/WingWeapon2",
 			"TopPanel/LeftSide", "TopPanel/RightSide", "LeftPanel", "LockingArea/DamageCursor", "Alerts" })
-			Child(hud.transform, path);
+			Node(hud.transform, path);
 		for (int i = 1; i <= 10; i++)
 		{
-			Child(hud.transform, "RightPanel/StatusEffects/Icon" + i);
+			Node(hud.transform, "RightPanel/StatusEffects/Icon" + i);
 			if (i <= 4)
-				Child(hud.transform, "MiddlePanel/DamageTypes/Icon" + i);
+				Node(hud.transform, "MiddlePanel/DamageTypes/Icon" + i);
 		}
 		Add<UISprite>(hud.transform, "MiddlePanel/PurgeZone/Icon");
 		return hud;
@@ -423,7 +423,7 @@ public class NetworkTests : GameTest
 		Global.HangarMenu = hangar;
 
 		GameObject menu = Root("LobbyMenu");
-		GameObject elements = Child(menu.transform, "LobbyElements");
+		GameObject elements = Node(menu.transform, "LobbyElements");
 		m_lobbyMenu = menu.AddComponent<LobbyMenu>();
 		m_lobbyMenu.LobbyElements = elements;
 		m_lobbyMenu.MessageOutput = Add<UILabel>(elements.transform, "Message");
@@ -433,7 +433,7 @@ public class NetworkTests : GameTest
 		m_lobbyMenu.ReadyButton.FunctionName = "OnToggleReady";
 		for (int i = 0; i < 8; i++)
 			Slot(elements.transform, i);
-		GameObject chat = Child(elements.transform, "LobbyChat");
+		GameObject chat = Node(elements.transform, "LobbyChat");
 		chat.AddComponent<PhotonView>();
 		chat.AddComponent<LobbyChat>();
 		menu.SetActive(true);
@@ -444,7 +444,7 @@ public class NetworkTests : GameTest
 		list.ColumnsWidth = new[] { 50, 200, 80, 150, 60, 60, 50 };
 		listPrefab.AddComponent<ScreenChange>().ToggledScreens = new Transform[0];
 		GameObject browser = Root("ServerBrowser");
-		m_browserElements = Child(browser.transform, "ServerBrowserElement");
+		m_browserElements = Node(browser.transform, "ServerBrowserElement");
 		m_browser = browser.AddComponent<ServerBrowser>();
 		m_browser.ServerListViewPrefab = listPrefab.transform;
 		m_browser.ServerBrowserElements = m_browserElements.transform;
@@ -455,8 +455,8 @@ public class NetworkTests : GameTest
 		// the top bar shows the create button out of a game and the lobby buttons in one
 		GameObject topBar = Root("TopBar");
 		ChangingButtons playButtons = Add<ChangingButtons>(topBar.transform, "PlayButtons");
-		m_mainButtons = Child(playButtons.transform, "MainMenu");
-		m_lobbyButtons = Child(playButtons.transform, "Lobby");
+		m_mainButtons = Node(playButtons.transform, "MainMenu");
+		m_lobbyButtons = Node(playButtons.transform, "Lobby");
 		playButtons.Buttons = new[] { m_mainButtons.transform, m_lobbyButtons.transform };
 		m_createButton = Add<CreateGame>(m_mainButtons.transform, "CreateGame");
 		m_createButton.DisplayedScreens = new Transform[1];
@@ -515,7 +515,7 @@ public class NetworkTests : GameTest
 
 	static T TextFreeButton<T>(Transform _parent, string _name) where T : UIButtonClickEvent
 	{
-		GameObject go = Child(_parent, _name);
+		GameObject go = Node(_parent, _name);
 		go.AddComponent<UIButton>();
 		T button = go.AddComponent<T>();
 		button.IsTextFreeButton = true;
@@ -555,27 +555,6 @@ public class NetworkTests : GameTest
 		GameObject go = new GameObject(_name);
 		go.SetActive(false);
 		return go;
-	}
-
-	static GameObject Child(Transform _parent, string _path)
-	{
-		Transform current = _parent;
-		foreach (string part in _path.Split('/'))
-		{
-			Transform next = current.Find(part);
-			if (next == null)
-			{
-				next = new GameObject(part).transform;
-				next.parent = current;
-			}
-			current = next;
-		}
-		return current.gameObject;
-	}
-
-	static T Add<T>(Transform _parent, string _path) where T : Component
-	{
-		return Child(_parent, _path).AddComponent<T>();
 	}
 
 	static void Press(KeyCode _key)
