@@ -111,6 +111,7 @@ namespace UnityEngine
 		{
 			ThrowExceptions = false;
 			s_inFrame = false;
+			Random.seed = 0;
 			foreach (GameObject go in s_objects.ToArray())
 				if (go.transform.m_parent == null) DestroyNow(go);
 			s_objects.Clear();

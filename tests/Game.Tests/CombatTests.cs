@@ -347,7 +347,6 @@ public class CombatTests : GameTest
 		for (int i = 1; i <= TerrainRandomator.AREA_AMOUNT; i++)
 			Host.NewPrefab("_Terrain/A" + i + "_Cube_1");
 		Host.Scenes["GamePlay"] = BuildGamePlay;
-		Global.GameStarted = false;
 		ConnectedShipList.LoadLevelEventReceivers.Clear();
 		ConnectedShipList.OutFriendlyShips.Clear();
 		ConnectedShipList.OutEnemyShips.Clear();

@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test starts from an empty engine: no objects, no prefabs, no input, time at zero, Photon offline,
-// and a game that has not yet looked up its input managers (as at the program's start).
+// and a game outside any match that has not yet looked up its input managers (as at the program's start).
 public abstract class GameTest : IDisposable
 {
 	protected GameTest()
@@ -14,6 +14,7 @@ public abstract class GameTest : IDisposable
 		Host.Reset();
 		PhotonNetwork.ResetOffline();
 		typeof(ControlsInput).GetField("m_customInputManagers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Global.GameStarted = Global.TutorialMode = Global.InitTutorialMode = false;
 		Host.ThrowExceptions = true;
 	}
 
