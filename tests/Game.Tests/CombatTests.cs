@@ -489,6 +489,12 @@ public class CombatTests : GameTest
 		DockMenu menu = Global.HudCamera.DockMenuObj;
 		DockShipSlot slot = menu.PlayerSlots[0].ShipSlots[0];
 		Assert.True(slot.IsShipAvailable);
+		// J30: the scene's VR camera
+		GameObject vr = new GameObject("OVRCameraController");
+		vr.SetActive(false);
+		OVRCameraController controller = vr.AddComponent<OVRCameraController>();
+		vr.AddComponent<OculusCamera>().IsMainCamera = true;
+		vr.SetActive(true);
 
 		Launch(0, 0);
 		Assert.False(ship.Docked);
@@ -496,6 +502,8 @@ public class CombatTests : GameTest
 		Assert.False(menu.gameObject.activeSelf);
 		Assert.True(Global.HudCamera.Hud.gameObject.activeSelf);
 		Assert.Same(ship.MultiplayerDisable.transform, Global.MainCamera.transform.parent);
+		Assert.Same(ship.MultiplayerDisable.transform, vr.transform.parent);
+		Assert.Same(ship.MultiplayerDisable.transform, controller.FollowOrientation);
 		Assert.Same(ship.TargetObj, Child(Global.Map, "Cursors/Player").GetComponent<MapCursor>().Target);
 
 		// Out of the dock's exit, the ship spends its ammo, then flies back into the dock
