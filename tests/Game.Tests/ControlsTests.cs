@@ -39,13 +39,7 @@ public class ControlsTests : GameTest
 		hub.AddComponent<DatabaseManager>();
 		DatabaseManager.IsOnline = false;
 
-		GameObject ui = new GameObject("UI");
-		ui.SetActive(false);
-		Add<UILabel>(ui.transform, "MessageBox/Message");
-		Node(ui.transform, "MessageBox").AddComponent<MessageBoxWindow>().IsGeneralMessageBox = true;
-		Add<UILabel>(ui.transform, "Loading/LoadingMessage");
-		Add<LoadingScreen>(ui.transform, "Loading");
-		ui.SetActive(true);
+		GameObject ui = MessageBoxAndLoading();
 		Host.Frame();
 	}
 

@@ -335,8 +335,8 @@ public class DamageCarrierTests : GameTest
 		ship.AddComponent<TraitsManager>();
 		ship.AddComponent<NegativeEffectManager>();
 		ShipTargetableObject targetObj = ship.AddComponent<ShipTargetableObject>();
-		targetObj.ScreenAllyIndicatorPrefab = targetObj.ScreenEnemyIndicatorPrefab = Indicator<TargetIndicator>("_HUD/ScreenIndicator");
-		targetObj.OffScreenAllyIndicatorPrefab = targetObj.OffScreenEnemyIndicatorPrefab = targetObj.BlipIndicatorPrefab = Indicator<RadarIndicator>("_HUD/RadarIndicator");
+		targetObj.ScreenAllyIndicatorPrefab = targetObj.ScreenEnemyIndicatorPrefab = IndicatorPrefab<TargetIndicator>("_HUD/ScreenIndicator");
+		targetObj.OffScreenAllyIndicatorPrefab = targetObj.OffScreenEnemyIndicatorPrefab = targetObj.BlipIndicatorPrefab = IndicatorPrefab<RadarIndicator>("_HUD/RadarIndicator");
 		Ship shipScript = ship.AddComponent<Ship>();
 		shipScript.TargetObj = targetObj;
 		shipScript.enabled = false;
@@ -358,16 +358,6 @@ public class DamageCarrierTests : GameTest
 		Host.Frame();
 	}
 
-	static Transform Indicator<T>(string _path) where T : RadarIndicator
-	{
-		GameObject prefab = Host.NewPrefab(_path);
-		prefab.AddComponent<UIPanel>();
-		Add<UISprite>(prefab.transform, "Indicators/NormalIndicator/MainIndicator");
-		Add<UILabel>(prefab.transform, "Indicators/NormalIndicator/Name");
-		Add<UILabel>(prefab.transform, "Indicators/NormalIndicator/Distance");
-		prefab.AddComponent<T>();
-		return prefab.transform;
-	}
 
 	// A player's ship as the master holds it, in the dock (the pilot's) or launched (what Ship.Init, its hull and
 	// Shield.LateInit set)

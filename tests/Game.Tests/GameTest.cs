@@ -55,4 +55,29 @@ public abstract class GameTest : IDisposable
 	{
 		return Node(_parent.transform, _path).AddComponent<T>();
 	}
+
+	// The menus' general message box and loading screen, as the menu scene holds them
+	protected static GameObject MessageBoxAndLoading()
+	{
+		GameObject ui = new GameObject("UI");
+		ui.SetActive(false);
+		Add<UILabel>(ui.transform, "MessageBox/Message");
+		Node(ui.transform, "MessageBox").AddComponent<MessageBoxWindow>().IsGeneralMessageBox = true;
+		Add<UILabel>(ui.transform, "Loading/LoadingMessage");
+		Add<LoadingScreen>(ui.transform, "Loading");
+		ui.SetActive(true);
+		return ui;
+	}
+
+	// An indicator the HUD shows for a target: its panel and main sprite (the on-screen one also its name and distance)
+	protected static Transform IndicatorPrefab<T>(string _path) where T : RadarIndicator
+	{
+		GameObject prefab = Host.NewPrefab(_path);
+		prefab.AddComponent<UIPanel>();
+		Add<UISprite>(prefab.transform, "Indicators/NormalIndicator/MainIndicator");
+		Add<UILabel>(prefab.transform, "Indicators/NormalIndicator/Name");
+		Add<UILabel>(prefab.transform, "Indicators/NormalIndicator/Distance");
+		prefab.AddComponent<T>();
+		return prefab.transform;
+	}
 }

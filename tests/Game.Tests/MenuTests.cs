@@ -35,13 +35,7 @@ public class MenuTests : GameTest
 		StatsManager.StatsLoadedOnLogin = StatsManager.PlayerShipsLoaded = false;
 		Global.TutorialMode = Global.InitTutorialMode = false;
 
-		GameObject ui = new GameObject("UI");
-		ui.SetActive(false);
-		Add<UILabel>(ui.transform, "MessageBox/Message");
-		Node(ui.transform, "MessageBox").AddComponent<MessageBoxWindow>().IsGeneralMessageBox = true;
-		Add<UILabel>(ui.transform, "Loading/LoadingMessage");
-		Add<LoadingScreen>(ui.transform, "Loading");
-		ui.SetActive(true);
+		GameObject ui = MessageBoxAndLoading();
 	}
 
 	static string MessageShown()
