@@ -165,7 +165,7 @@ public class TargetableObject : Photon.MonoBehaviour
         {
             m_offScreenRectangle = Global.OffScreenRectangle;
 
-            if (ConnectedShipList.LocalPlayer && ConnectedShipList.LocalPlayer.PlayerCurrentShip)
+            if (ConnectedShipList.LocalPlayer)
             {
                 Transform radarHolder = Global.HudCamera.RadarHolder;
                 Transform screenIndicatorPrefab = null;
@@ -313,7 +313,7 @@ public class TargetableObject : Photon.MonoBehaviour
                 }
             }
         }
-        else
+        else if (ConnectedShipList.LocalPlayer && ConnectedShipList.LocalPlayer.PlayerCurrentShip) // indicators follow the local player's ship
         {
             InitPositioningSystem();
         }
