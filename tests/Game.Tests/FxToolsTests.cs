@@ -286,4 +286,363 @@ public class FxToolsTests : GameTest
 		Assert.True(visuals.activeSelf);
 		Assert.Equal(new Vector3(0, 0, 100), dummy.transform.position);
 	}
+
+	// A mesh renderer named _name at _position
+	static Renderer Shown(string _name, Vector3 _position)
+	{
+		var shown = new GameObject(_name);
+		shown.transform.position = _position;
+		return shown.AddComponent<MeshRenderer>();
+	}
+
+	static Gradient BlackToWhite()
+	{
+		var gradient = new Gradient();
+		gradient.SetKeys(new[] { new GradientColorKey(Color.black, 0), new GradientColorKey(Color.white, 1) }, new[] { new GradientAlphaKey(1, 0) });
+		return gradient;
+	}
+
+	// J29: material drivers: instance colour and texture at start, a pulse fading back, a ping-pong colour cycle, a colour by
+	// camera distance, the planet's camera and light vectors and its atmosphere direction.
+	[Fact]
+	public void MaterialDriversSetTheirShaderValues()
+	{
+		new GameObject("Camera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -5);
+		var texture = new Texture2D(2, 2);
+		Renderer instanced = Shown("Instanced", new Vector3(0, 0, 10));
+		instanced.gameObject.AddComponent<MaterialInstanceColor>();
+		instanced.gameObject.AddComponent<MaterialInstanceTexture>().Textures = new Texture[] { texture };
+		Pulsator pulsator = Shown("Pulsator", new Vector3(0, 0, 10)).gameObject.AddComponent<Pulsator>();
+		Rainbowator rainbow = Shown("Rainbow", new Vector3(0, 0, 10)).gameObject.AddComponent<Rainbowator>();
+		rainbow.PingPong = true;
+		rainbow.Colors = new[] { Color.black, Color.white };
+		rainbow.TotalTime = 1;
+		Rainbowator hidden = Shown("Hidden", new Vector3(0, 0, -20)).gameObject.AddComponent<Rainbowator>();
+		hidden.Colors = new[] { Color.black, Color.white };
+		hidden.TotalTime = 1;
+		CamDistanceColorator colorator = Shown("Colorator", new Vector3(0, 0, 10)).gameObject.AddComponent<CamDistanceColorator>();
+		colorator.TargetCamera = GameObject.Find("Camera").transform;
+		colorator.DistColors = new[] { new CamDistColor { Distance = new Vector2(0, 30), DistColor = BlackToWhite() } };
+		Renderer planet = Shown("Planet", new Vector3(0, 0, 10));
+		PlanetAtmosphereControl control = planet.gameObject.AddComponent<PlanetAtmosphereControl>();
+		control.CameraTrans = colorator.TargetCamera;
+		control.LightTrans = new GameObject("Sun").transform;
+		control.LightTrans.position = new Vector3(0, 100, 10);
+		var atmosphere = new GameObject("Atmosphere");
+		atmosphere.transform.position = new Vector3(0, 0, 40);
+		atmosphere.AddComponent<PlanetAtmosphereRef>().PlanetRenderer = planet;
+		Host.Frame();
+		pulsator.Pulse();
+		Host.Frames(9);
+
+		Assert.Equal(Color.gray, instanced.material.GetColor("_TintColor"));
+		Assert.Same(texture, instanced.material.GetTexture("_MainTex"));
+		Assert.Equal(0.91f, pulsator.renderer.material.GetColor("_Color").r, 2);
+		Assert.InRange(rainbow.renderer.material.GetColor("_TintColor").r, 0.15f, 0.2f);
+		Assert.Equal(Color.white, hidden.renderer.material.GetColor("_TintColor"));
+		Assert.Equal(0.5f, colorator.renderer.material.GetColor("_MainColor").r, 3);
+		Assert.Equal(new Vector4(0, 0, -5, 0), planet.material.GetVector("_CameraPosition"));
+		Assert.Equal(new Vector4(0, 1, 0, 0), planet.material.GetVector("_LightDir"));
+		Assert.Equal(new Vector4(0, 0, 1, 0), planet.material.GetVector("_AtmoDir"));
+
+		// The pulse is back to its start colour; the cycle has turned at white and comes back down.
+		Host.Frames(50);
+		Assert.Equal(Color.gray, pulsator.renderer.material.GetColor("_Color"));
+		Assert.InRange(rainbow.renderer.material.GetColor("_TintColor").r, 0.78f, 0.86f);
+	}
+
+	// J29: particle drivers: a permanent system left in the world follows its holder and plays with it, a local trail bends
+	// with a turn, a world-local system moves with its parent, an emptied system switches off, a system scales with the
+	// camera's distance, an effect's life-time and speed multipliers replace each other, and a text effect types its text.
+	[Fact]
+	public void ParticleDriversMoveAndScaleTheirParticles()
+	{
+		GameObject fxWorld = new GameObject("FXWorld");
+		var engine = new GameObject("Engine");
+		ParticleSystem exhaust = Add<ParticleSystem>(engine, "Exhaust");
+		engine.AddComponent<PermanentParticleSystem>();
+		ParticleSystem local = new GameObject("LocalTrail").AddComponent<ParticleSystem>();
+		local.gameObject.AddComponent<ParticleLocalTrail>();
+		var parent = new GameObject("Parent");
+		ParticleSystem worldLocal = new GameObject("WorldLocal").AddComponent<ParticleSystem>();
+		worldLocal.gameObject.AddComponent<ParticleWorldLocal>().Parent = parent.transform;
+		ParticleSystem spark = new GameObject("Spark").AddComponent<ParticleSystem>();
+		spark.startLifetime = 0.1f;
+		spark.gameObject.AddComponent<ParticleSystemAutoDisable>();
+		ParticleSystem dust = new GameObject("Dust").AddComponent<ParticleSystem>();
+		dust.transform.position = new Vector3(0, 0, 20);
+		dust.emissionRate = 1000;
+		ParticleSystemDistanceScaler scaler = dust.gameObject.AddComponent<ParticleSystemDistanceScaler>();
+		scaler.Distance = new Vector2(0, 40);
+		scaler.Scale = new Vector2(1, 5);
+		scaler.ParticleSize = new Vector2(2, 10);
+		var inactive = new GameObject("ShipAndCamera");
+		inactive.SetActive(false);
+		ConnectedShipList.LocalPlayer = new GameObject("NetworkEntity").AddComponent<PlayerSystem>();
+		ConnectedShipList.LocalPlayer.PlayerCurrentShip = inactive.AddComponent<Ship>();
+		Global.MainCamera = inactive.AddComponent<ShipCamera>();
+		var text = new GameObject("Text");
+		text.SetActive(false);
+		FXSystemText typer = text.AddComponent<FXSystemText>();
+		typer.Text = text.AddComponent<TextMesh>();
+		typer.Text.text = "HELLO";
+		text.SetActive(true);
+		foreach (ParticleSystem system in new[] { local, worldLocal, spark })
+			system.enableEmission = false;
+		spark.Emit(1);
+		Host.Frame();
+		local.Emit(1);
+		worldLocal.Emit(1);
+		engine.transform.position = new Vector3(5, 0, 0);
+		engine.transform.forward = Vector3.up;
+		local.transform.forward = Vector3.right;
+		parent.transform.position = new Vector3(3, 0, 0);
+		Host.Frames(2);
+
+		Assert.Same(fxWorld.transform, exhaust.transform.parent);
+		Assert.Equal(new Vector3(5, 0, 0), exhaust.transform.position);
+		Assert.InRange(Vector3.Distance(Vector3.up, exhaust.transform.forward), 0f, 1e-5f);
+		var particles = new ParticleSystem.Particle[1];
+		local.GetParticles(particles);
+		Assert.Equal(-20f * 0.02f, particles[0].position.x, 3);
+		worldLocal.GetParticles(particles);
+		Assert.Equal(3f, particles[0].position.x, 3);
+		Assert.True(spark.gameObject.activeSelf);
+		Assert.Equal(3f, dust.transform.localScale.x, 3);
+		Assert.Equal(6f, dust.startSize, 3);
+
+		engine.SetActive(false);
+		Assert.False(exhaust.isPlaying);
+		engine.SetActive(true);
+		Assert.True(exhaust.isPlaying);
+		Host.Frames(10);
+		Assert.False(spark.gameObject.activeSelf);
+		Assert.Equal("HEL", typer.Text.text);
+		Host.Frames(20);
+		Assert.Equal("HELLO", typer.Text.text);
+
+		var fxObject = new GameObject("Effect");
+		fxObject.SetActive(false);
+		ParticleSystem flame = Add<ParticleSystem>(fxObject, "ParticleSystems/Flame");
+		GraphicFX fx = fxObject.AddComponent<GraphicFX>();
+		fxObject.SetActive(true);
+		fx.SetParticleSystemsLifeTimeMultiplier(2);
+		fx.SetParticleSystemsLifeTimeMultiplier(3);
+		fx.SetParticleSystemsSpeedMultiplier(2);
+		fx.SetParticleSystemsSpeedMultiplier(3);
+		Assert.Equal(15f, flame.startLifetime, 3);
+		Assert.Equal(15f, flame.startSpeed, 3);
+		Global.MainCamera = null;
+	}
+
+	// J29: line drivers: a line's texture stretches with its distance; a lightning left in the world follows its holder,
+	// jitters its head, fades out when still and comes back with the holder; a permanent trail follows its missile, fades
+	// once the missile is gone and restarts cleared with it.
+	[Fact]
+	public void LineDriversFollowFadeAndRestart()
+	{
+		GameObject fxWorld = new GameObject("FXWorld");
+		LineRenderer uvLine = new GameObject("Line").AddComponent<LineRenderer>();
+		uvLine.gameObject.AddComponent<LineRendererUV>().Distance = 30;
+		var ship = new GameObject("Ship");
+		ship.SetActive(false);
+		ship.AddComponent<PermanentLightning>();
+		LineRenderer bolt = Add<LineRenderer>(ship, "Lightning");
+		LightningAnim lightning = bolt.gameObject.AddComponent<LightningAnim>();
+		lightning.PositionCount = 4;
+		lightning.MaxTime = 0.1f;
+		var missile = new GameObject("Missile");
+		TrailRenderer trailRenderer = Add<TrailRenderer>(missile, "Trail");
+		trailRenderer.time = 0.5f;
+		PermanentTrail trail = trailRenderer.gameObject.AddComponent<PermanentTrail>();
+		missile.AddComponent<PermanentTrailRenderer>();
+		ship.SetActive(true);
+		Host.Frame();
+		ship.transform.position = missile.transform.position = new Vector3(0, 0, 10);
+		Host.Frames(2);
+
+		Assert.Equal(3f, uvLine.material.mainTextureScale.x, 3);
+		Assert.Same(fxWorld.transform, lightning.transform.parent);
+		Assert.Equal(new Vector3(0, 0, 10), lightning.transform.position);
+		Assert.InRange(Vector3.Distance(bolt.GetPosition(3), new Vector3(0, 0, 10)), 0f, 1f);
+		Assert.Same(fxWorld.transform, trail.transform.parent);
+		Assert.Equal(new Vector3(0, 0, 10), trail.transform.position);
+
+		missile.SetActive(false);
+		Host.Frames(30);
+		Assert.False(bolt.enabled || bolt.gameObject.activeSelf);
+		Assert.False(trailRenderer.enabled || trail.Started);
+
+		ship.SetActive(false);
+		ship.SetActive(true);
+		missile.SetActive(true);
+		Assert.True(bolt.enabled && bolt.gameObject.activeSelf);
+		Assert.Equal(new Vector3(0, 0, 10), bolt.GetPosition(0));
+		Assert.True(trailRenderer.enabled && trail.Started);
+		Assert.Equal(0f, trailRenderer.time);
+		Host.Frame();
+		Assert.Equal(0.5f, trailRenderer.time);
+	}
+
+	// J29: transform drivers: a camera shake moves around its real place by its amplitude and settles back there after its
+	// count; a cross-fade renders the second camera into its texture, fades it in and hands over to it.
+	[Fact]
+	public void CameraShakeAndCrossFadeMoveTheView()
+	{
+		CameraShaker shaker = new GameObject("ShipCamera").AddComponent<CameraShaker>();
+		shaker.RealPosition = new Vector3(0, 0, 5);
+		shaker.RealRotation = Quaternion.identity;
+		Host.Frame();
+		shaker.MultipleShake(0.5f, 50f, 3);
+		Host.Frame();
+		Assert.Equal(0.5f, Vector3.Distance(shaker.transform.localPosition, shaker.RealPosition), 3);
+		Host.Frames(3);
+		Assert.Equal(new Vector3(0, 0, 5), shaker.transform.localPosition);
+		Host.Frames(5);
+		Assert.InRange(Vector3.Distance(shaker.transform.localPosition, shaker.RealPosition), 0f, 0.0005f);
+
+		var fadeObject = new GameObject("CrossFade");
+		fadeObject.SetActive(false);
+		GUITexture fadeTexture = Add<GUITexture>(fadeObject, "FadeTexture");
+		fadeObject.AddComponent<CrossFade>().TargetTex = fadeTexture;
+		fadeObject.SetActive(true);
+		Camera first = new GameObject("First").AddComponent<Camera>();
+		Camera second = new GameObject("Second").AddComponent<Camera>();
+		second.gameObject.SetActive(false);
+		CrossFade.Fade.StartFade(first, second, 0.2f);
+		Host.Frames(3);
+		Assert.Same(fadeTexture.texture, second.targetTexture);
+		Assert.True(second.gameObject.activeSelf);
+		Assert.InRange(fadeTexture.color.a, 0.2f, 0.45f);
+		Host.Frames(15);
+		Assert.False(first.gameObject.activeSelf);
+		Assert.Null(second.targetTexture);
+		Assert.False(fadeTexture.gameObject.activeSelf);
+	}
+
+	// J29 weapon FX: bullets fly to the hit and explode there; a missile shows its projectile while fired; a line-cast shot
+	// aims its line and ray and goes out after its time; the boost shows the local or the other player's effect; a satellite
+	// beam sits in the world with wide lines.
+	[Fact]
+	public void WeaponFxShowTheirShots()
+	{
+		GameObject fxWorld = new GameObject("FXWorld");
+		var gun = new GameObject("BulletFX");
+		gun.SetActive(false);
+		Node(gun, "NormalGraphics/Bullet");
+		ParticleSystem muzzle = Add<ParticleSystem>(gun, "ParticleSystems/StartExplosion");
+		ParticleSystem impact = Add<ParticleSystem>(gun, "ParticleSystems/EndExplosion");
+		BulletFX bullets = gun.AddComponent<BulletFX>();
+		bullets.BulletCount = 2;
+		bullets.Speed = 1000;
+		var missileObject = new GameObject("MissileFX");
+		missileObject.SetActive(false);
+		GameObject projectile = Node(missileObject, "NormalGraphics/Projectile");
+		MissileFX missile = missileObject.AddComponent<MissileFX>();
+		var laser = new GameObject("LineCastFX");
+		laser.SetActive(false);
+		LineRenderer laserLine = Add<LineRenderer>(laser, "NormalGraphics/Line");
+		ParticleSystem ray = Add<ParticleSystem>(laser, "ParticleSystems/Ray");
+		Add<ParticleSystem>(laser, "ParticleSystems/Explosion");
+		ParticleSystem hit = Add<ParticleSystem>(laser, "ParticleSystems/ExplosionHit");
+		LineCastFX lineCast = laser.AddComponent<LineCastFX>();
+		var boostObject = new GameObject("Boost");
+		boostObject.SetActive(false);
+		var boosts = new System.Collections.Generic.Dictionary<string, GameObject>();
+		foreach (string name in new[] { "BoostChargeFX", "BoostChargeOtherFX", "BoostFX", "BoostOtherFX" })
+		{
+			boosts[name] = Node(boostObject, name + "/NormalGraphics");
+			boosts[name].SetActive(false);
+			boosts[name].transform.parent.gameObject.AddComponent<GraphicFX>();
+		}
+		BoostFX boost = boostObject.AddComponent<BoostFX>();
+		var satellite = new GameObject("SatelliteBeam");
+		satellite.SetActive(false);
+		LineRenderer satelliteLine = Add<LineRenderer>(satellite, "NormalGraphics/Line");
+		Add<ParticleSystem>(satellite, "RayParent/RayStart");
+		Add<ParticleSystem>(satellite, "ParticleSystems/RayShot");
+		Add<ParticleSystem>(satellite, "ParticleSystems/Explosion");
+		Add<ParticleSystem>(satellite, "ExplosionHit");
+		satellite.AddComponent<SatelliteBeamFX>();
+		foreach (GameObject fx in new[] { gun, missileObject, laser, boostObject, satellite })
+			fx.SetActive(true);
+		Host.Frame();
+
+		bullets.SetLine(new Vector3(0, 0, 100), true);
+		bullets.SetActive(true);
+		missile.SetActive(true);
+		lineCast.SetLine(new Vector3(0, 0, 50), true);
+		lineCast.SetActive(true);
+		boost.StartCharge(true);
+		boost.StartBoost(false);
+		boost.StartBoost(true);
+		Transform bullet = fxWorld.transform.GetChild(0);
+		Assert.True(bullet.gameObject.activeSelf);
+		Assert.Equal(new Vector3(0, 0, 0.3f), muzzle.transform.position);
+		Assert.True(projectile.activeInHierarchy && missile.IsFired);
+		Assert.Equal(new Vector3(0, 0, 50), laserLine.GetPosition(1));
+		Assert.True(hit.isPlaying);
+		Assert.Equal(Mathf.Sqrt(2495) / 5f, ray.startLifetime, 3);
+		Assert.Equal(new[] { true, false, false, true }, new[] { boosts["BoostChargeFX"].activeSelf, boosts["BoostChargeOtherFX"].activeSelf, boosts["BoostFX"].activeSelf, boosts["BoostOtherFX"].activeSelf });
+		Assert.Same(fxWorld.transform, satellite.transform.parent);
+		Assert.Equal(new Vector2(10, 2), new Vector2(satelliteLine.startWidth, satelliteLine.endWidth));
+
+		Host.Frame();
+		Assert.InRange(bullet.position.z, 20f, 80f);
+		Assert.Equal(5f, ray.startLifetime);
+		Host.Frames(6);
+		Assert.False(bullet.gameObject.activeSelf);
+		Assert.Equal(new Vector3(0, 0, 100), impact.transform.position);
+		Assert.False(laserLine.gameObject.activeInHierarchy);
+		missile.SetActive(false);
+		boost.StopCharge(true);
+		boost.StopBoost(false);
+		Assert.False(projectile.activeInHierarchy || missile.IsFired);
+		Assert.False(boosts["BoostChargeFX"].activeSelf || boosts["BoostOtherFX"].activeSelf);
+	}
+
+	// J29: a mine's explosion waits its delay, then grows to its size with its collider on and particles playing, and
+	// switches the collider off when grown; a loaded hangar visual sits on its holder, hidden, with the parent its type says.
+	[Fact]
+	public void ProgressiveExplosionGrowsAndLoadedVisualsWaitOnTheirHolder()
+	{
+		var mine = new GameObject("Mine");
+		mine.SetActive(false);
+		ProgressiveExplosion explosion = mine.AddComponent<ProgressiveExplosion>();
+		explosion.MaxSize = new Vector3(10, 20, 10);
+		explosion.DeploymentTime = 1;
+		explosion.ActivationDelayTime = 0.1f;
+		Collider blast = Add<SphereCollider>(mine, "Collider");
+		blast.gameObject.AddComponent<ProgressiveExplosionCollider>();
+		ParticleSystem particles = Add<ParticleSystem>(mine, "ExplosionParticles");
+		mine.SetActive(true);
+		Host.Frame();
+		particles.Stop();
+		explosion.TriggerExplosion();
+		Host.Frames(3);
+		Assert.False(blast.enabled || particles.isPlaying);
+		Host.Frames(27);
+		Assert.True(blast.enabled && particles.isPlaying);
+		Assert.Equal(10f, mine.transform.localScale.x);
+		Assert.InRange(mine.transform.localScale.y, 10f, 11f);
+		Host.Frames(30);
+		Assert.False(blast.enabled);
+		Assert.Equal(new Vector3(10, 20, 10), mine.transform.localScale);
+
+		var holder = new GameObject("Holder").transform;
+		var hull = new GameObject("Hull");
+		GameObject hullCollider = Node(hull, "BCollider");
+		LoadedVisual hullVisual = hull.AddComponent<LoadedVisual>();
+		hullVisual.Init(0, 10002, holder);
+		LoadedVisual engineVisual = new GameObject("Engine").AddComponent<LoadedVisual>();
+		engineVisual.Init(2, 10005, holder);
+		Host.Frames(5);
+		Assert.Equal(10, hullCollider.layer);
+		Assert.False(hull.activeSelf || hullCollider.activeSelf);
+		Assert.Same(holder, hull.transform.parent);
+		Assert.Same(holder, hullVisual.Parent);
+		Assert.Same(engineVisual.transform, engineVisual.Parent);
+		Assert.Same(hull.transform, hullVisual.Load());
+		Assert.Equal(Time.time, hullVisual.LastLoadedTime);
+	}
 }

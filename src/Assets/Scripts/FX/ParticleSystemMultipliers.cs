@@ -3,5 +3,5 @@ using UnityEngine;
 public class ParticleSystemMultipliers
 {
     public float LifeTime = 1;
-    public float Speed;
+    public float Speed = 1;
 }
