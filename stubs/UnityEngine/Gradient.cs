@@ -14,6 +14,7 @@ namespace UnityEngine
 		public GradientAlphaKey(float _alpha, float _time) { alpha = _alpha; time = _time; }
 	}
 
+	[System.Serializable] // serialized in a script's fields, as Unity does
 	public class Gradient
 	{
 		public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };

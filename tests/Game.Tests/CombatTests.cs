@@ -122,8 +122,8 @@ public class CombatTests : GameTest
 			(int)Stats.StatName.TargetingWidth, 100, (int)Stats.StatName.TargetingDistance, 100);
 		GameObject hull = Host.NewPrefab("_Parts/_Visuals/_Hulls/1_v");
 		foreach (string holder in new[] { "BodyThruster1", "BodyThruster2", "BodyWeapon1", "BodyWeapon2", "Wing1", "Wing2", "Cockpit" })
-			Node(hull, "Body/" + holder);
-		Add<MeshRenderer>(hull, "Body/shieldBody");
+			Node(hull, holder);
+		Add<MeshRenderer>(hull, "shieldBody");
 		Add<SphereCollider>(hull, "BCollider").radius = 2f;
 		PartPrefab<Cockpit>(StatsManager.PATH_COCKPITS + 1);
 		Host.NewPrefab("_Parts/_Visuals/_Cockpits/1_v");
@@ -166,16 +166,25 @@ public class CombatTests : GameTest
 			(int)Stats.StatName.MaximumRange, AREA_RANGE, (int)Stats.StatName.LockingTime, LOCK_TIME, (int)Stats.StatName.MaxLockedTarget, 2,
 			(int)Stats.StatName.FireRate, 1f, (int)Stats.StatName.Ammo, 5, (int)Stats.StatName.Damage, WEAPON_DAMAGE);
 
-		GameObject missile = Host.NewPrefab("_Projectiles/Missile");
-		missile.AddComponent<PhotonView>();
-		missile.AddComponent<Rigidbody>().useGravity = false;
-		Missiles missileScript = missile.AddComponent<Missiles>();
-		missileScript.Name = "Missile";
-		missileScript.MAX_LIFESPAN = 5f;
-		Add<SphereCollider>(missile, "NormalGraphics/Projectile/Collider").isTrigger = true;
-		Add<ProjectileCollision>(missile, "NormalGraphics/Projectile/Collider");
-		missile.SetLayerRecursively(LayerMask.NameToLayer("Projectiles"));
-		Node(weapon.gameObject, "Mark1").GetComponent<PartMarkInfo>().YinMode.MainFX = missile.transform;
+		Node(weapon.gameObject, "Mark1").GetComponent<PartMarkInfo>().YinMode.MainFX = ProjectilePrefab<Missiles>("Missile").transform;
+	}
+
+	// A projectile the launchers instantiate through Photon, its trigger colliders under NormalGraphics/Projectile
+	static T ProjectilePrefab<T>(string _name, params string[] _colliders) where T : Projectile
+	{
+		GameObject prefab = Host.NewPrefab("_Projectiles/" + _name);
+		prefab.AddComponent<PhotonView>();
+		prefab.AddComponent<Rigidbody>().useGravity = false;
+		T projectile = prefab.AddComponent<T>();
+		projectile.Name = _name;
+		projectile.MAX_LIFESPAN = 5f;
+		foreach (string collider in _colliders.Length > 0 ? _colliders : new[] { "Collider" })
+		{
+			Add<SphereCollider>(prefab, "NormalGraphics/Projectile/" + collider).isTrigger = true;
+			Add<ProjectileCollision>(prefab, "NormalGraphics/Projectile/" + collider);
+		}
+		prefab.SetLayerRecursively(LayerMask.NameToLayer("Projectiles"));
+		return projectile;
 	}
 
 	// Both carriers: the hull with its dock, its nine parts (the cannon battery among them), no turret
@@ -189,10 +198,10 @@ public class CombatTests : GameTest
 		Node(carrier, "HangarCameraHolder");
 		Node(carrier, "Parts");
 		Add<IndicatorDisplay>(carrier, "DockIndicator");
-		Add<BoxCollider>(carrier, "Docking").isTrigger = true;
-		Add<DockingCollision>(carrier, "Docking");
-		Add<BoxCollider>(carrier, "LeavingDock").isTrigger = true;
-		Add<LeavingDockCollision>(carrier, "LeavingDock");
+		Add<BoxCollider>(carrier, "DockingCollider").isTrigger = true;
+		Add<DockingCollision>(carrier, "DockingCollider");
+		Add<BoxCollider>(carrier, "LeavingDockCollider").isTrigger = true;
+		Add<LeavingDockCollision>(carrier, "LeavingDockCollider");
 		carrierScript.HangarAccessShield = Node(carrier, "HangarAccessShield");
 		carrierScript.CoreAccessShieldsHolder = Node(carrier, "CoreAccessShields");
 		carrierScript.CoreAccessDoorsHolder = Node(carrier, "CoreAccessDoors");
@@ -219,6 +228,29 @@ public class CombatTests : GameTest
 				cannon.RotationTransforms = new[] { cannon.ShootAnimTrans };
 			}
 		}
+	}
+
+	// The main weapon as another kind of the same stats: ammo 3, one target locked in its front cone, a shot each quarter second
+	static ShipMount MainWeapon<TFs>(Transform _mainFX) where TFs : FiringSystem
+	{
+		ShipMount weapon = MountPrefab<FrontWLS, TFs, PunctualDamage, AmmoManager>(StatsManager.PATH_WEAPONS + 1, ShipMount.DeviceKind.MAIN_WEAPON,
+			(int)Stats.StatName.MaximumRange, WEAPON_RANGE, (int)Stats.StatName.ProjectileRange, WEAPON_RANGE, (int)Stats.StatName.LockingTime, LOCK_TIME,
+			(int)Stats.StatName.MaxLockedTarget, 1, (int)Stats.StatName.FireRate, 0.25f, (int)Stats.StatName.Ammo, 3,
+			(int)Stats.StatName.Damage, WEAPON_DAMAGE, (int)Stats.StatName.NumberOfProjectiles, 1);
+		PartMarkInfo mark = Node(weapon.gameObject, "Mark1").GetComponent<PartMarkInfo>();
+		mark.YinMode.MainFX = mark.YanMode.MainFX = _mainFX;
+		weapon.MountedFS.YinTargetRequired = true;
+		return weapon;
+	}
+
+	// A ray's FX: its lines, the ray's start, shot and explosion particles
+	static Transform BeamFXPrefab()
+	{
+		GameObject fx = Host.NewPrefab("_FX/Beam");
+		Add<LineRenderer>(fx, "NormalGraphics/Line");
+		foreach (string system in new[] { "RayParent/RayStart", "ParticleSystems/RayShot", "ParticleSystems/Explosion", "ExplosionHit" })
+			Add<ParticleSystem>(fx, system);
+		return fx.AddComponent<BeamFX>().transform;
 	}
 	#endregion
 
@@ -270,10 +302,11 @@ public class CombatTests : GameTest
 		Add<FocusTargetDisplay>(hud, "LeftPanel");
 		Add<Camera>(hud, "FocusCamera");
 		Add<FocusCamera>(hud, "FocusCamera");
-		// The aiming area's corners, 10 m in front of the HUD camera
+		// The aiming area 10 m in front of the HUD camera, its corners on its plane (the ship's aiming zone size keeps them there)
+		Node(hud, "LockingArea/AimingArea").transform.localPosition = new Vector3(0f, 0f, 10f);
 		string[] corners = { "BottomLeftPoint", "BottomRightPoint", "TopLeftPoint", "TopRightPoint" };
 		for (int i = 0; i < corners.Length; i++)
-			Node(hud, "LockingArea/AimingArea/" + corners[i]).transform.localPosition = new Vector3(i % 2 == 0 ? -2f : 2f, i < 2 ? -2f : 2f, 10f);
+			Node(hud, "LockingArea/AimingArea/" + corners[i]).transform.localPosition = new Vector3(i % 2 == 0 ? -2f : 2f, i < 2 ? -2f : 2f, 0f);
 		Add<AimingArea>(hud, "LockingArea");
 		hudCameraScript.Hud = hud.AddComponent<HUD3D>();
 		GameObject alerts = Root("Alerts", scene);
@@ -335,7 +368,8 @@ public class CombatTests : GameTest
 	}
 
 	// The match: after login (the hangar player), in a room with a team-mate and an enemy, all in the lobby; the master launches it
-	void StartMatch()
+	// (_prefabs changes the registered prefabs first)
+	void StartMatch(System.Action _prefabs = null)
 	{
 		PhotonNetwork.offlineMode = true;
 		PhotonNetwork.player.name = "Pilot";
@@ -344,6 +378,7 @@ public class CombatTests : GameTest
 		m_enemyOwner = PhotonNetwork.AddRemotePlayer("Enemy");
 		RegisterShip();
 		RegisterCarrier();
+		_prefabs?.Invoke();
 		for (int i = 1; i <= TerrainRandomator.AREA_AMOUNT; i++)
 			Host.NewPrefab("_Terrain/A" + i + "_Cube_1");
 		Host.Scenes["GamePlay"] = BuildGamePlay;
@@ -430,12 +465,12 @@ public class CombatTests : GameTest
 	}
 
 	// The player's ship out of the dock's exit; an enemy ship launched by its client, 100 m ahead of it
-	Ship Engage(out Ship _enemy)
+	Ship Engage(out Ship _enemy, System.Action _prefabs = null)
 	{
-		StartMatch();
+		StartMatch(_prefabs);
 		Launch(0, 0);
 		Ship ship = m_local.PlayerShips[0];
-		Child(ConnectedShipList.Carrier1, "LeavingDock").SendMessage("OnTriggerEnter", Child(ship, "Colliders/BCollider").collider);
+		Child(ConnectedShipList.Carrier1, "LeavingDockCollider").SendMessage("OnTriggerEnter", Child(ship, "Colliders/BCollider").collider);
 		_enemy = m_enemy.PlayerShips[0];
 		_enemy.photonView.RPC("SendDockedState", PhotonTargets.All, false, m_enemyOwner);
 		_enemy.transform.position = ship.transform.position + ship.transform.forward * 100f;
@@ -510,8 +545,8 @@ public class CombatTests : GameTest
 		ship.PrimaryWeapon.AmmoCount = 0;
 		Collider body = Child(ship, "Colliders/BCollider").collider;
 		Carrier carrier = ConnectedShipList.Carrier1;
-		Child(carrier, "LeavingDock").SendMessage("OnTriggerEnter", body);
-		Child(carrier, "Docking").SendMessage("OnTriggerEnter", body);
+		Child(carrier, "LeavingDockCollider").SendMessage("OnTriggerEnter", body);
+		Child(carrier, "DockingCollider").SendMessage("OnTriggerEnter", body);
 		Host.Frame();
 		Assert.True(ship.Docked);
 		Assert.True(menu.gameObject.activeSelf);
@@ -702,5 +737,241 @@ public class CombatTests : GameTest
 		Assert.True(missile.IsExploding);
 		Host.Frames(60);
 		Assert.False(missile.IsShot || missile.IsExploding);
+	}
+
+	[Theory, InlineData("Beam"), InlineData("ShortTimeBeam"), InlineData("LinecastWeapon")]
+	public void BeamsHitTheLockedEnemyOnEachShotUntilTheirAmmoRunsOut(string _kind)
+	{
+		Ship ship = Engage(out Ship enemy, () =>
+		{
+			if (_kind == "Beam")
+				MainWeapon<Beam>(BeamFXPrefab());
+			else if (_kind == "ShortTimeBeam")
+				MainWeapon<ShortTimeBeam>(BeamFXPrefab()).GetComponent<ShortTimeBeam>().ActiveTime = 0.5f;
+			else
+				MainWeapon<LinecastWeapon>(Host.NewPrefab("_FX/Bullet").AddComponent<GraphicFX>().transform);
+		});
+		// The short beam recharges for 2 s first, then each ammo holds its ray for its active time (one hit in half a second);
+		// the linecast fires both barrels
+		Host.Frames(_kind == "ShortTimeBeam" ? 110 : 10);
+		int hitsPerAmmo = _kind == "LinecastWeapon" ? 2 : 1;
+		Input.PressKey(KeyCode.Mouse0);
+		Host.Frames(3);
+		Assert.True(ship.PrimaryWeapon.IsFiring);
+		Assert.Equal(2, ship.PrimaryWeapon.AmmoCount);
+		Host.Frames(250);
+		Input.ReleaseKey(KeyCode.Mouse0);
+		Host.Frame();
+		Assert.Equal(0, ship.PrimaryWeapon.AmmoCount);
+		Assert.Equal(SHIELD - 3 * hitsPerAmmo * WEAPON_DAMAGE, enemy.TargetObj.TargetHealth);
+		Assert.False(ship.PrimaryWeapon.IsFiring);
+	}
+
+	[Fact]
+	public void MultiPhaseAbilityRunsItsPhasesInTurnThenCoolsDown()
+	{
+		const float HEAL = 100f, JUMP = 50f;
+		Ship ship = Engage(out Ship enemy, () =>
+		{
+			// The species ability: a first phase on the key, a second one on the first's end, each healing its ship; the second also
+			// teleports it ahead
+			ShipMount device = MountPrefab<SelfWLS, MultiPhaseTeleport, PunctualHealing, CoolDownPhaseManager>(StatsManager.PATH_SPECIES_ABILITIES + 1,
+				ShipMount.DeviceKind.SPECIES_ABILITY, (int)Stats.StatName.MaxLockedTarget, 1, (int)Stats.StatName.MaximumRange, 10,
+				(int)Stats.StatName.FireRate, 0.1f);
+			Node(device.gameObject, "Mark1/Yin/ResourceManager").GetComponent<CoolDownPhaseManager>().COOLDOWN_TIME = 5f;
+			MultiPhaseWeapon weapon = (MultiPhaseWeapon)device.MountedFS;
+			weapon.EffectDoneByLocalPlayer = weapon.UseOwnerToAffect = true;
+			for (int i = 0; i < 2; i++)
+			{
+				Phase phase = Add<Phase>(device.gameObject, "Mark1/Yin/Phases/Phase" + i);
+				phase.Index = i;
+				phase.StartWithButton = i == 0;
+				phase.StartWithTimer = i == 1;
+				phase.PhaseDuration = 1f;
+				phase.PhaseState = CoolDownManager.CooldownState.InUse;
+				Add<PunctualHealing>(phase.transform, "PhaseEffects").Heal = HEAL;
+			}
+			Teleport jump = Add<Teleport>(device.transform, "Mark1/Yin/Phases/Phase1/PhaseEffects");
+			jump.TeleportTrajectory = Teleport.TELEPORT_TRAJECTORY.AGGRESSIVE;
+			jump.TeleportRange = JUMP;
+		});
+		MultiPhaseWeapon ability = (MultiPhaseWeapon)ship.SpeciesAbility.MountedFS;
+		CoolDownManager cooldown = ability.WeaponCooldownManager;
+		ship.TargetObj.TargetHealth = 100f;
+		Host.Frames(10);
+
+		Press(KeyCode.Q);
+		Assert.Equal(0, ability.CurrentPhaseIndex);
+		Assert.Equal(100f + HEAL, ship.TargetObj.TargetHealth);
+		Assert.True(cooldown.InUse);
+		Vector3 place = ship.transform.position + ship.transform.forward * JUMP;
+		Host.Frames(50);
+		Assert.Equal(1, ability.CurrentPhaseIndex);
+		Assert.Equal(100f + 2 * HEAL, ship.TargetObj.TargetHealth);
+		Assert.True(Vector3.Distance(place, ship.transform.position) < 1f);
+		Host.Frames(52);
+		Assert.Equal(-1, ability.CurrentPhaseIndex);
+		Assert.True(cooldown.InCooldown);
+
+		// Cooling down: the key does nothing until the cooldown ends
+		Press(KeyCode.Q);
+		Assert.Equal(-1, ability.CurrentPhaseIndex);
+		Host.Frames(250);
+		Press(KeyCode.Q);
+		Assert.Equal(0, ability.CurrentPhaseIndex);
+		Assert.Equal(100f + 3 * HEAL, ship.TargetObj.TargetHealth);
+	}
+
+	[Fact]
+	public void RocketsFlyStraightAndMinesArmThenStalkAndBlowUpTheEnemy()
+	{
+		Ship ship = Engage(out Ship enemy, () =>
+		{
+			Transform rocket = ProjectilePrefab<Rocket>("Rocket").transform;
+			ShipMount rockets = MainWeapon<ProjectileLauncher>(rocket);
+			((ProjectileLauncher)rockets.MountedFS).NB_YinProjectilesInstantiate = 2;
+			// Wing weapon: mines dropped without a target, a detection sphere (its renderer shows it) and a detonation one
+			ShipMount mines = MountPrefab<AOEWLS, ProjectileLauncher, PunctualDamage, AmmoManager>(StatsManager.PATH_WEAPONS + 2,
+				ShipMount.DeviceKind.SECONDARY_WEAPON, (int)Stats.StatName.MaximumRange, AREA_RANGE, (int)Stats.StatName.MaxLockedTarget, 1,
+				(int)Stats.StatName.FireRate, 1f, (int)Stats.StatName.Ammo, 2, (int)Stats.StatName.Damage, WEAPON_DAMAGE,
+				(int)Stats.StatName.NumberOfProjectiles, 1);
+			((ProjectileLauncher)mines.MountedFS).NB_YinProjectilesInstantiate = 2;
+			Mine mine = ProjectilePrefab<Mine>("Mine", "DetectionCollider", "DetonationCollider");
+			mine.Name = "Mine";
+			Add<MeshRenderer>(mine.transform, "NormalGraphics/Projectile/DetectionCollider");
+			Node(mine.gameObject, "ParticleSystems");
+			Node(mines.gameObject, "Mark1").GetComponent<PartMarkInfo>().YinMode.MainFX = mine.transform;
+			// Species ability: a cluster carrying two rockets, fired ahead, then cooling down
+			ShipMount cluster = MountPrefab<FrontWLS, ProjectileLauncher, PunctualDamage, CoolDownManager>(StatsManager.PATH_SPECIES_ABILITIES + 1,
+				ShipMount.DeviceKind.SPECIES_ABILITY, (int)Stats.StatName.MaximumRange, WEAPON_RANGE, (int)Stats.StatName.MaxLockedTarget, 1,
+				(int)Stats.StatName.FireRate, 1f, (int)Stats.StatName.Damage, WEAPON_DAMAGE, (int)Stats.StatName.NumberOfProjectiles, 1);
+			Node(cluster.gameObject, "Mark1/Yin/ResourceManager").GetComponent<CoolDownManager>().COOLDOWN_TIME = 5f;
+			((ProjectileLauncher)cluster.MountedFS).NB_YinProjectilesInstantiate = 1;
+			ClusterProjectile clusterProjectile = ProjectilePrefab<ClusterProjectile>("Cluster");
+			clusterProjectile.ProjectilePrefab = rocket;
+			clusterProjectile.NB_ProjectilesInstantiated = 2;
+			Node(cluster.gameObject, "Mark1").GetComponent<PartMarkInfo>().YinMode.MainFX = clusterProjectile.transform;
+		});
+		Collider enemyBody = Child(enemy, "Colliders/BCollider").collider;
+		Host.Frames(10);
+
+		// The rocket speeds up along the heading it was fired on and keeps it when the enemy dodges; its hit damages the enemy
+		Press(KeyCode.Mouse0);
+		Rocket rocket = System.Array.Find(GameObject.Find("Ship10's projectiles").GetComponentsInChildren<Rocket>(), r => r.IsShot);
+		Vector3 heading = rocket.transform.forward;
+		enemy.transform.position += new Vector3(60f, 0f, 0f);
+		Host.Frames(5);
+		Assert.Equal(heading, rocket.transform.forward);
+		Assert.True(Vector3.Dot(rocket.rigidbody.velocity, heading) > 0f);
+		rocket.GetComponentInChildren<ProjectileCollision>().SendMessage("OnTriggerEnter", enemyBody);
+		Host.Frame();
+		Assert.Equal(SHIELD - WEAPON_DAMAGE, enemy.TargetObj.TargetHealth);
+		Assert.Equal(2, ship.PrimaryWeapon.AmmoCount);
+
+		// The mine deploys where it is dropped, an enemy in its detection sphere makes it stalk, its detonation hits
+		Press(KeyCode.Mouse1);
+		Mine mine = System.Array.Find(GameObject.Find("Ship10's projectiles").GetComponentsInChildren<Mine>(), m => m.IsShot);
+		Assert.Equal(1, ship.CurrentWingWeapon.AmmoCount);
+		Host.Frames(10);
+		Child(mine, "NormalGraphics/Projectile/DetectionCollider").SendMessage("OnTriggerEnter", enemyBody);
+		Host.Frame();
+		Assert.Same(enemy.TargetObj, mine.LookAtTarget);
+		Assert.True(mine.transform.forward == (enemy.transform.position - mine.transform.position).normalized);
+		Child(mine, "NormalGraphics/Projectile/DetonationCollider").SendMessage("OnTriggerEnter", enemyBody);
+		Host.Frame();
+		Assert.Equal(SHIELD - 2 * WEAPON_DAMAGE, enemy.TargetObj.TargetHealth);
+		Assert.True(mine.IsExploding);
+
+		// The cluster leaves with its rockets set on the ability, hits the enemy, and the ability cools down
+		Press(KeyCode.Q);
+		ClusterProjectile cluster = GameObject.Find("Ship10's projectiles").GetComponentInChildren<ClusterProjectile>();
+		Assert.True(cluster.IsShot);
+		Assert.All(cluster.GetComponentsInChildren<Rocket>(true), r => Assert.Same(ship.SpeciesAbility.MountedFS, r.OwnerWeapon));
+		Assert.Equal(2, cluster.GetComponentsInChildren<Rocket>(true).Length);
+		cluster.GetComponentInChildren<ProjectileCollision>().SendMessage("OnTriggerEnter", enemyBody);
+		Host.Frame();
+		Assert.Equal(SHIELD - 3 * WEAPON_DAMAGE, enemy.TargetObj.TargetHealth);
+		Assert.True(ship.SpeciesAbility.MountedFS.WeaponCooldownManager.InCooldown);
+	}
+
+	[Fact]
+	public void HudTurretAndSelfLocksPickTheirTargets()
+	{
+		Ship ship = Engage(out Ship enemy, () =>
+		{
+			// Main weapon locking what the HUD's aiming area shows, wing weapon locking the closest target all around
+			MountPrefab<HUDWLS, InstantWeapon, PunctualDamage, AmmoManager>(StatsManager.PATH_WEAPONS + 1, ShipMount.DeviceKind.MAIN_WEAPON,
+				(int)Stats.StatName.MaximumRange, WEAPON_RANGE, (int)Stats.StatName.LockingTime, LOCK_TIME, (int)Stats.StatName.MaxLockedTarget, 1,
+				(int)Stats.StatName.FireRate, 1f, (int)Stats.StatName.Ammo, 3, (int)Stats.StatName.Damage, WEAPON_DAMAGE);
+			MountPrefab<TurretWLS, InstantWeapon, PunctualDamage, AmmoManager>(StatsManager.PATH_WEAPONS + 2, ShipMount.DeviceKind.SECONDARY_WEAPON,
+				(int)Stats.StatName.MaximumRange, AREA_RANGE, (int)Stats.StatName.LockingTime, LOCK_TIME, (int)Stats.StatName.MaxLockedTarget, 1,
+				(int)Stats.StatName.FireRate, 1f, (int)Stats.StatName.Ammo, 5, (int)Stats.StatName.Damage, WEAPON_DAMAGE);
+		});
+		WeaponLockingSystem hud = ship.PrimaryWeapon.WLS, turret = ship.CurrentWingWeapon.WLS;
+		Host.Frames(20);
+		Assert.Same(ship.TargetObj, ship.SpeciesAbility.WLS.LockedTargets[0].Target);
+		Assert.True(ship.SpeciesAbility.WLS.LockedTargets[0].IsReady);
+		Assert.Same(enemy.TargetObj, hud.LockedTargets[0].Target);
+		Assert.True(hud.LockedTargets[0].IsReady);
+		Assert.Same(enemy.TargetObj, turret.LockedTargets[0].Target);
+		Assert.True(turret.LockedTargets[0].IsReady);
+
+		// Beside the ship: out of the aiming area, still the turret's closest target
+		enemy.transform.position = ship.transform.position + ship.transform.right * 100f + ship.transform.forward * 20f;
+		Host.Frames(2);
+		Assert.Null(hud.LockedTargets[0].Target);
+		Assert.Same(enemy.TargetObj, turret.LockedTargets[0].Target);
+		enemy.transform.position = ship.transform.position + ship.transform.right * (AREA_RANGE + 50f);
+		Host.Frames(2);
+		Assert.Null(turret.LockedTargets[0].Target);
+	}
+
+	[Fact]
+	public void DecoyLauncherSendsAShipLikeDecoyWhoseTurretFiresAtTheEnemy()
+	{
+		Ship ship = Engage(out Ship enemy, () =>
+		{
+			// Species ability: a decoy of the ship, carrying a copy of its main weapon on a turret mount
+			ShipMount launcher = MountPrefab<FrontWLS, DecoyLauncher, PunctualDamage, CoolDownManager>(StatsManager.PATH_SPECIES_ABILITIES + 1,
+				ShipMount.DeviceKind.SPECIES_ABILITY, (int)Stats.StatName.MaximumRange, WEAPON_RANGE, (int)Stats.StatName.MaxLockedTarget, 1,
+				(int)Stats.StatName.FireRate, 1f, (int)Stats.StatName.NumberOfProjectiles, 1);
+			((DecoyLauncher)launcher.MountedFS).NB_YinProjectilesInstantiate = 1;
+			DecoyLauncherSettings settings = Add<DecoyLauncherSettings>(launcher.gameObject, "Mark1/Yin/SpecificPartSettings");
+			settings.RealDamage = true;
+			settings.LifeTime = 10f;
+			settings.Life = 100f;
+			Decoy decoy = ProjectilePrefab<Decoy>("Decoy");
+			decoy.gameObject.AddComponent<StatsModifier>();
+			DecoyTargetableObject target = decoy.gameObject.AddComponent<DecoyTargetableObject>();
+			target.ScreenAllyIndicatorPrefab = target.ScreenEnemyIndicatorPrefab = Resources.Load("_HUD/ScreenIndicator", typeof(Transform)) as Transform;
+			target.OffScreenAllyIndicatorPrefab = target.OffScreenEnemyIndicatorPrefab = Resources.Load("_HUD/OffScreenIndicator", typeof(Transform)) as Transform;
+			target.BlipIndicatorPrefab = Resources.Load("_HUD/BlipIndicator", typeof(Transform)) as Transform;
+			Node(decoy.gameObject, "NormalGraphics/Colliders");
+			Node(launcher.gameObject, "Mark1").GetComponent<PartMarkInfo>().YinMode.MainFX = decoy.transform;
+		});
+		Host.Frames(10);
+		WeaponLockingSystem front = ship.PrimaryWeapon.WLS;
+		Assert.True(front.LockedTargets[0].IsReady);
+
+		// The enemy's client sends its decoy out: the player's locks on the enemy drop and have to build again
+		Decoy enemyDecoy = GameObject.Find("Ship20's projectiles").GetComponentInChildren<Decoy>();
+		enemyDecoy.photonView.RPC("SendProjectileShot", PhotonTargets.All, -1, -1, enemy.transform.position, Vector3.zero);
+		Host.Frame();
+		Assert.True(enemyDecoy.IsShot);
+		Assert.False(front.LockedTargets[0].IsReady);
+
+		// The player's decoy: a misc target of its team under its name, whose turret locks the enemy and fires the weapon's missiles at it
+		Press(KeyCode.Q);
+		Decoy decoy = GameObject.Find("Ship10's projectiles").GetComponentInChildren<Decoy>();
+		DecoyTargetableObject decoyTarget = decoy.GetComponent<DecoyTargetableObject>();
+		Assert.True(decoy.IsShot);
+		Assert.Equal(1000, decoyTarget.TargetID);
+		Assert.Equal("Pilot", decoyTarget.Name);
+		TurretMount turret = Child(decoy, "Weapon").GetComponent<TurretMount>();
+		Host.Frames(30);
+		Assert.Same(enemy.TargetObj, turret.WLS.LockedTargets[0].Target);
+		Missiles[] missiles = System.Array.FindAll(GameObject.Find("Ship1000's projectiles").GetComponentsInChildren<Missiles>(), m => m.IsShot);
+		Assert.NotEmpty(missiles);
+		Assert.All(missiles, m => Assert.Same(enemy.TargetObj, m.LookAtTarget));
 	}
 }

@@ -246,12 +246,280 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(shield, ann.TargetHealth);
 	}
 
+	// J23: a weapon's simple effects, applied by its firing system to Bob's half-shielded ship as a hit (fire rate 0)
+	// or a beam's frame (fire rate 0.5), change what their code says: his shield, his boost; an ammo supply refills.
+	[Fact]
+	public void SimpleEffectsChangeTheirTarget()
+	{
+		Match();
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		System.Func<ShipTargetableObject, float> shield = ship => ship.TargetHealth;
+		var rows = new (System.Func<ShipMount> fit, float fireRate, System.Func<ShipTargetableObject, float> value, float expected)[]
+		{
+			(() => Ability<PunctualDamage>(ann, 150), 0, shield, 350),
+			(() => Ability<PunctualDamage>(ann, 150, e => { e.MaxDamage = 100; e.MaxDamageTime = 1; }), 0, shield, 400),
+			(() => Ability<PunctualHealing>(ann, 0, e => e.Heal = 200), 0, shield, 700),
+			(() => Ability<ContinuousDamage>(ann, 100), 0.5f, shield, 450),
+			(() => Ability<ContinuousHealing>(ann, 0, e => e.Heal = 100), 0.5f, shield, 550),
+			(() => Ability<DisableBoost>(ann), 0, ship => ship.OwnerShip.BoostEnabled ? 1 : 0, 0),
+		};
+		foreach (var row in rows)
+		{
+			ShipTargetableObject bob = NewShip(m_bob, 2, 1000);
+			FitPart<Shield>(bob.OwnerShip, Part.PartTypeIDs.SHIELD_GENERATOR);
+			ShipMount weapon = row.fit();
+			Host.Frame();
+			bob.ReceiveDamage(500, m_cid.ID, 14);
+			weapon.MountedFS.UpdateHit(bob, Vector3.zero, row.fireRate);
+			Assert.Equal(row.expected, row.value(bob));
+		}
+
+		// Supplies on the pilot's ship (its owner is here): ammo refills its main weapon (40 shots) by half, energy its thrusters
+		Ship pilot = m_pilot.PlayerShips[0];
+		ShipMount gun = Ability<PunctualDamage>(pilot.TargetObj, 0, e => e.transform.parent.parent.parent.GetComponent<Stats>().YinStats[(int)Stats.StatName.Ammo] = 40);
+		FitPart(pilot, Part.PartTypeIDs.MAIN_WEAPON, gun);
+		gun.AmmoCount = 10;
+		Ability<PunctualAddAmmo>(ann, 0, e => e.RecoveryPercentage = 0.5f).MountedFS.UpdateHit(pilot.TargetObj, Vector3.zero, 0);
+		Assert.Equal(30, gun.AmmoCount);
+		pilot.ShipStats.YinStats[(int)Stats.StatName.Energy] = 100;
+		Thrusters thrusters = FitPart<Thrusters>(pilot, Part.PartTypeIDs.THRUSTERS);
+		Ability<PunctualAddEnergy>(ann, 0, e => e.AmmountRecovered = 30).MountedFS.UpdateHit(pilot.TargetObj, Vector3.zero, 0);
+		Assert.Equal(30, thrusters.EnergyAmount);
+	}
+
+	// J23: an area burst's blasts (three, 0.1 s apart) at the hit point, and a self burst's continuous blast hitting
+	// the enemies around its ship each 0.5 s until the effect stops
+	[Fact]
+	public void AreaAndContinuousBlastsHitTheirRadiusOverTime()
+	{
+		Match();
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		ShipMount area = Ability<PunctualHealing>(ann, 100, heal =>
+		{
+			AreaBlast burst = Add<AreaBlast>(heal.transform.parent, "AreaBurst");
+			burst.NbBlast = 3;
+			Blast blast = Add<Blast>(burst.transform, "Blast");
+			blast.Radius = 50;
+			blast.Enemies = blast.Ships = true;
+			Add<PunctualDamage>(blast.transform, "Damage");
+		});
+		ShipMount continuous = Ability<Burst>(ann, 100, burst =>
+		{
+			BlastContinuous blast = Add<BlastContinuous>(burst.transform, "Blast");
+			blast.Radius = 50;
+			blast.FireRate = 0.5f;
+			blast.Enemies = blast.Ships = true;
+			Add<ContinuousDamage>(blast.transform, "Damage");
+		});
+		ShipTargetableObject bob = NewShip(m_bob, 2, 1000, new Vector3(20, 0, 0));
+		Host.Frame();
+
+		area.MountedFS.UpdateHit(null, new Vector3(10, 0, 0), 0);
+		Assert.Equal(900, bob.TargetHealth);
+		Host.Frames(15);
+		Assert.Equal(700, bob.TargetHealth);
+		continuous.MountedFS.UpdateHit(ann, Vector3.zero, 0);
+		Host.Frames(60);
+		Assert.Equal(700 - 3 * 50, bob.TargetHealth);
+		continuous.MountedFS.EffectList[0].StopEffect();
+		Host.Frames(50);
+		Assert.Equal(550, bob.TargetHealth);
+	}
+
+	// J23: the Black Hole, Genesis and Nova abilities put their combo damage type on the ship they hit
+	[Fact]
+	public void ComboAbilitiesPutTheirDamageTypeOnTheShip()
+	{
+		Match();
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		var rows = new (ShipMount ability, DamageTypes combo)[]
+		{
+			(Ability<BlackHoleEffect>(ann), DamageTypes.BlackHole),
+			(Ability<GenesisEffect>(ann), DamageTypes.Genesis),
+			(Ability<NovaEffect>(ann), DamageTypes.Nova),
+		};
+		Host.Frame();
+		foreach (var row in rows)
+		{
+			ShipTargetableObject bob = NewShip(m_bob, 2, 1000);
+			Host.Frame();
+			row.ability.MountedFS.UpdateHit(bob, Vector3.zero, 0);
+			Assert.Equal(new[] { (int)row.combo }, bob.DTypeOrder);
+			Assert.Equal(1000, bob.TargetHealth);
+		}
+	}
+
+	// J23: the effects on a special target: a weapon mod fills Bob's trigger until its status effect comes; a tractor
+	// pulls the pilot's ship towards the weapon; a phase jump sets its multi-phase weapon back to its phase every other
+	// hit; Ann's yin-yang switch turns her ship to Yan mode and lights its Yan energy link; Ann's sabotages, fired on her client, shut the enemy carrier's force fields, slow its parts' regeneration
+	// and send its fake alert.
+	[Fact]
+	public void SpecialEffectsChangeTheirShipWeaponOrCarrier()
+	{
+		Match(true);
+		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
+		ShipTargetableObject bob = NewShip(m_bob, 2, 1000, new Vector3(100, 0, 0));
+		ShipTargetableObject own = NewShip(PhotonNetwork.player, 1, 1000, new Vector3(0, 0, 100));
+		OwnerInitialized(own.OwnerShip);
+		ShipMount mod = Ability<WeaponMod>(ann, 0, e => { e.CurrentNegEffectType = StatusEffects.EXPOSED; e.TriggerIncrease = 20; });
+		ShipMount tractor = Ability<AddForce>(ann, 0, e => e.ForceType = AddForce.ForceTypes.Tractor);
+		ShipMount phases = Ability<GoToPhase>(ann, 0, e => { e.RepeatAmount = 1; e.TargetPhaseID = 1; }, true);
+		GunShipHull energyLinks = FitPart<GunShipHull>(ann.OwnerShip, Part.PartTypeIDs.HULL);
+		energyLinks.EnergyLinkA = Add<MeshRenderer>(energyLinks.transform, "gBody1A").transform;
+		energyLinks.EnergyLinkB = Add<MeshRenderer>(energyLinks.transform, "gBody1B").transform;
+		ShipMount yinYang = Ability<YinYangSwitch>(ann, 0, e =>
+		{
+			e.YinColorG = new Gradient();
+			e.YanColorG = new Gradient();
+			e.YanColorG.SetKeys(new[] { new GradientColorKey(Color.red, 0), new GradientColorKey(Color.black, 1) }, e.YanColorG.alphaKeys);
+		});
+		Carrier enemy = ConnectedShipList.Carrier2;
+		var sabotages = new (Sabotage.SabotageType type, System.Func<bool> done)[]
+		{
+			(Sabotage.SabotageType.SHUTDOWN_FORCE_FIELDS, () => !enemy.CoreAccessShieldsHolder.activeSelf),
+			(Sabotage.SabotageType.DECREASE_PART_REGEN, () => enemy.CarrierPartRegenRatio == 0.5f),
+			(Sabotage.SabotageType.FAKE_ALERT, () => Alerts().Exists(text => text.StartsWith("Their ") && text.EndsWith(" sent a Fake Alert"))),
+		};
+		ShipMount[] saboteurs = System.Array.ConvertAll(sabotages, row => Ability<Sabotage>(ann, 0, e => e.CurrentSabotageType = row.type));
+		Host.Frame();
+
+		mod.MountedFS.UpdateHit(bob, Vector3.zero, 0);
+		Assert.Equal(0, bob.Statuses[(int)StatusEffects.EXPOSED].TotalIntensity);
+		mod.MountedFS.UpdateHit(bob, Vector3.zero, 0);
+		Assert.Equal(10, bob.Statuses[(int)StatusEffects.EXPOSED].TotalIntensity);
+
+		tractor.MountedFS.UpdateHit(own, Vector3.zero, 0.5f);
+		tractor.MountedFS.UpdateHit(own, Vector3.zero, 0.5f);
+		Host.Frame();
+		Assert.True(own.rigidbody.velocity.z < 0 && own.rigidbody.velocity.x == 0);
+
+		MultiPhaseWeapon weapon = (MultiPhaseWeapon)phases.MountedFS;
+		int[] indexes = new int[3];
+		for (int i = 0; i < 3; i++)
+		{
+			weapon.CurrentPhaseIndex = 2;
+			weapon.UpdateHit(ann, Vector3.zero, 0);
+			indexes[i] = weapon.CurrentPhaseIndex;
+		}
+		Assert.Equal(new[] { 0, 2, 0 }, indexes);
+
+		yinYang.MountedFS.UpdateHit(ann, Vector3.zero, 0);
+		Host.Frames(60);
+		Assert.Equal(Stats.PartMode.Yan, ann.OwnerShip.ShipStats.CurrentMode);
+		Assert.Equal(Color.red, energyLinks.EnergyLinkB.renderer.material.color);
+
+		for (int i = 0; i < sabotages.Length; i++)
+		{
+			Assert.False(sabotages[i].done());
+			Fire(saboteurs[i]);
+			Host.Frames(2);
+			Assert.True(sabotages[i].done(), sabotages[i].type.ToString());
+		}
+	}
+
+	// J25: the master spawns a perimeter turret at each placeholder of the carriers, active; without the main deck its
+	// turrets fire half as fast; a sabotage deactivates them; a turret destroyed damages its carrier's hull. Its core
+	// access doors open for the pilot's ship, stay open two seconds after it leaves and, closing on it, push it and
+	// hurt it. The dock's carrier overview shows the pilot's carrier (its integrity points, each part's shield bar,
+	// the cannon timer) or the enemy's (each part operational or destroyed).
+	[Fact]
+	public void CarrierTurretsAndOverviewFollowItsParts()
+	{
+		Match(true, 2);
+		Carrier own = ConnectedShipList.Carrier1, enemy = ConnectedShipList.Carrier2;
+		PerimeterTurret[] turrets = own.CarrierTurretsHolder.GetComponentsInChildren<PerimeterTurret>();
+		Assert.Equal(2, turrets.Length);
+		Assert.All(turrets, turret => Assert.True(turret.Turret.IsActivated));
+		Assert.Null(own.transform.Find("TurretPositions"));
+		DestroyPart(own, "Main Deck");
+		Assert.All(turrets, turret => Assert.Equal(2, turret.TurretStats.FireRateModifier));
+		own.DisableTurrets(true);
+		Assert.All(turrets, turret => Assert.False(turret.Turret.IsActivated));
+		turrets[0].TargetObj.ReceiveDamage(500, m_bob.ID, 20);
+		Host.Frames(26);
+		Assert.Equal(900, PartOf(own, "Hull").TargetObj.TargetHealth);
+
+		// The physics engine's part: the pilot's ship enters the open door detector, leaves it, then meets the closing doors
+		Ship pilot = m_pilot.PlayerShips[0];
+		OwnerInitialized(pilot);
+		Collider hull = pilot.transform.Find("Colliders/BCollider").collider;
+		Transform doors = own.CoreAccessDoorsHolder.transform.Find("Left");
+		Collider closing = doors.Find("CloseDoorDetector").collider;
+		doors.Find("OpenDoorDetector").SendMessage("OnTriggerEnter", hull);
+		Host.Frames(30);
+		Assert.Equal(new Vector3(-15, 13, 0), new Vector3(doors.Find("Male").localPosition.x, doors.Find("Female").localPosition.x));
+		doors.Find("OpenDoorDetector").SendMessage("OnTriggerExit", hull);
+		Host.Frames(70);
+		Assert.False(closing.enabled);
+		Host.Frames(10);
+		Assert.True(closing.enabled);
+		closing.SendMessage("OnTriggerEnter", hull);
+		closing.SendMessage("OnTriggerEnter", hull);
+		Assert.Equal(500, pilot.TargetObj.TargetHealth);
+		Assert.Equal(new[] { (int)DamageTypes.Distortion }, pilot.TargetObj.DTypeOrder);
+		Assert.True(pilot.rigidbody.velocity != Vector3.zero);
+		Host.Frames(50);
+		Assert.Equal(Vector3.zero, doors.Find("Male").localPosition);
+
+		GameObject ui = new GameObject("CarrierOverview");
+		ui.SetActive(false);
+		Transform dot = Host.NewPrefab("_HUD/Dot").transform;
+		foreach (string side in new[] { "Ally", "Enemy" })
+		{
+			DotBar points = Add<DotBar>(ui.transform, "IntegrityPoints/" + side + "Points/Points");
+			points.MaxNumber = 6;
+			points.DotPrefab = dot;
+			Add<UITexture>(ui.transform, "Overview/" + side + "Carrier");
+		}
+		Add<UILabel>(ui.transform, "AltDisplay");
+		Add<UILabel>(ui.transform, "CannonTimer");
+		foreach (Carrier.CarrierPartID id in new[] { Carrier.CarrierPartID.HULL, Carrier.CarrierPartID.MAIN_DECK, Carrier.CarrierPartID.RADAR })
+		{
+			PartOverview part = Add<PartOverview>(ui.transform, "PartsOverview/" + id);
+			part.PartID = id;
+			part.BarColors = new[] { Color.green, Color.yellow, Color.red };
+			Add<UISlider>(part.transform, "ShieldBar/Bar");
+			Add<UISprite>(part.transform, "ShieldBar/Bar/Foreground");
+			Add<UISprite>(part.transform, "ShieldBar/Bar/Background");
+			Add<UIProgressBar>(part.transform, "ShieldBar");
+			Add<UILabel>(part.transform, "PartState");
+		}
+		CarrierOverview overview = ui.AddComponent<CarrierOverview>();
+		ui.SetActive(true);
+		Host.Frame();
+		T Shown<T>(Carrier.CarrierPartID _id, string _path = null) where T : Component
+		{
+			return ui.transform.Find("PartsOverview/" + _id + (_path == null ? "" : "/" + _path)).GetComponent<T>();
+		}
+
+		// The dock menu shows the pilot's carrier
+		overview.SetDisplayedCarrier(own);
+		Host.Frame();
+		Assert.Equal("[Alt] See Enemy Carrier", ui.transform.Find("AltDisplay").GetComponent<UILabel>().text);
+		Assert.Equal(0.9f, Shown<UIProgressBar>(Carrier.CarrierPartID.HULL, "ShieldBar").CurrentValue, 3);
+		Assert.Equal(0, Shown<UIProgressBar>(Carrier.CarrierPartID.MAIN_DECK, "ShieldBar").CurrentValue);
+		Assert.False(Shown<PartOverview>(Carrier.CarrierPartID.MAIN_DECK).Alive);
+		Assert.Equal(1, Shown<UIProgressBar>(Carrier.CarrierPartID.RADAR, "ShieldBar").CurrentValue);
+		Assert.Matches("^2:5[0-9]$", ui.transform.Find("CannonTimer").GetComponent<UILabel>().text);
+		Assert.Equal(own.NbPartsAlive, ui.transform.Find("IntegrityPoints/AllyPoints/Points").GetComponentsInChildren<Transform>().Length - 1);
+
+		// then the enemy's
+		DestroyPart(enemy, "Radar");
+		overview.SetDisplayedCarrier(enemy);
+		Host.Frames(12);
+		Assert.Equal("[Alt] See Ally Carrier", ui.transform.Find("AltDisplay").GetComponent<UILabel>().text);
+		Assert.False(Shown<UIProgressBar>(Carrier.CarrierPartID.HULL, "ShieldBar").gameObject.activeSelf);
+		Assert.Equal("Operational", Shown<UILabel>(Carrier.CarrierPartID.HULL, "PartState").text);
+		Assert.Equal("Destroyed", Shown<UILabel>(Carrier.CarrierPartID.RADAR, "PartState").text);
+		Assert.Equal(5, ui.transform.Find("IntegrityPoints/EnemyPoints/Points").GetComponentsInChildren<Transform>().Length - 1);
+	}
+
 	#region Match
 
 	// The GamePlay scene on the master client: the local pilot (team 1, its ships in the dock) and three remote players
 	// (Bob team 2), the scene's hub objects (RPCManager, stats, spawn, map, cameras, HUD alerts, loading screen) and
 	// the started game
-	void Match(bool _carriers = false)
+	void Match(bool _carriers = false, int _turrets = 0)
 	{
 		Global.GameStarted = Global.TutorialMode = false;
 		PhotonNetwork.offlineMode = true;
@@ -353,7 +621,7 @@ public class DamageCarrierTests : GameTest
 			m_pilot.PlayerShips[i] = NewShip(PhotonNetwork.player, 1, 1000).OwnerShip;
 		m_pilot.PlayerCurrentShip = m_pilot.PlayerShips[0];
 		if (_carriers)
-			SpawnCarriers();
+			SpawnCarriers(_turrets);
 		Global.GameStarted = true;
 		Host.Frame();
 	}
@@ -404,7 +672,7 @@ public class DamageCarrierTests : GameTest
 
 	// A species ability as its prefab holds it (mount, self locking, instant firing, the Yin mode's effect and
 	// cooldown), fitted to the ship as Ship.InitShipParts fits it and activated out of the dock
-	ShipMount Ability<T>(ShipTargetableObject _ship, float _damage = 0, System.Action<T> _setup = null) where T : WeaponEffect
+	ShipMount Ability<T>(ShipTargetableObject _ship, float _damage = 0, System.Action<T> _setup = null, bool _multiPhase = false) where T : WeaponEffect
 	{
 		GameObject prefab = Host.NewPrefab(StatsManager.PATH_SPECIES_ABILITIES + ++m_prefabs);
 		prefab.AddComponent<PhotonView>();
@@ -416,7 +684,7 @@ public class DamageCarrierTests : GameTest
 		mount.ShootOnce = true;
 		mount.WLS = prefab.AddComponent<SelfWLS>();
 		mount.WLS.WeaponMount = mount;
-		mount.MountedFS = prefab.AddComponent<InstantWeapon>();
+		mount.MountedFS = _multiPhase ? (FiringSystem)prefab.AddComponent<MultiPhaseWeapon>() : prefab.AddComponent<InstantWeapon>();
 		mount.MountedFS.WeaponMount = mount;
 		PartMarkInfo mark = Add<PartMarkInfo>(prefab.transform, "Mark1");
 		mark.YinMode = Add<PartModeInfo>(prefab.transform, "Mark1/Yin");
@@ -441,8 +709,8 @@ public class DamageCarrierTests : GameTest
 	}
 
 	// Both carriers as SpawnScript spawns them before the game starts, from the carrier prefab and its nine part
-	// prefabs (no turret), once they have instantiated their parts
-	void SpawnCarriers()
+	// prefabs and its turrets, once they have instantiated their parts
+	void SpawnCarriers(int _turrets)
 	{
 		GameObject prefab = Host.NewPrefab("_Carriers/Carrier");
 		prefab.AddComponent<PhotonView>();
@@ -451,11 +719,23 @@ public class DamageCarrierTests : GameTest
 		foreach (string path in new[] { "TurretPositions", "HangarCameraHolder", "Parts" })
 			Node(prefab.transform, path);
 		Add<IndicatorDisplay>(prefab.transform, "DockIndicator");
+		carrier.CarrierTurretsHolder = Node(prefab.transform, "Turrets");
+		for (int i = 0; i < _turrets; i++)
+			Add<TurretPlaceholder>(prefab.transform, "TurretPositions/Turret" + i).transform.localPosition = new Vector3(0, 50, i * 10);
+		carrier.CarrierTurretsPrefab = TurretPrefab();
 		carrier.HangarAccessShield = Node(prefab.transform, "HangarAccessShield");
 		carrier.CoreAccessShieldsHolder = Node(prefab.transform, "CoreAccessShields");
 		carrier.CoreAccessDoorsHolder = Node(prefab.transform, "CoreAccessDoors");
-		foreach (string door in new[] { "Left/OpenDoorDetector", "Left/CloseDoorDetector", "Right/OpenDoorDetector", "Right/CloseDoorDetector" })
-			Node(carrier.CoreAccessDoorsHolder.transform, door);
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			Transform doors = Add<CoreAccessDoorTrigger>(carrier.CoreAccessDoorsHolder.transform, side).transform;
+			Node(doors, "Female");
+			Node(doors, "Male");
+			Add<SphereCollider>(doors, "OpenDoorDetector").isTrigger = true;
+			Add<CoreAccessDoorCollision>(doors, "OpenDoorDetector");
+			Add<SphereCollider>(doors, "CloseDoorDetector").isTrigger = true;
+			Add<CoreAccessCloseDoorCollision>(doors, "CloseDoorDetector");
+		}
 		PartPrefab<Hull>(carrier, Carrier.CarrierPartID.HULL, "Hull");
 		PartPrefab<Radar>(carrier, Carrier.CarrierPartID.RADAR, "Radar");
 		PartPrefab<AmmoWarehouse>(carrier, Carrier.CarrierPartID.AMMO_WAREHOUSE, "Ammo Warehouse");
@@ -490,6 +770,47 @@ public class DamageCarrierTests : GameTest
 		Host.Frames(60);
 	}
 
+	// A perimeter turret: its target object and stats, and its turret mount (locking, instant firing, mark modes),
+	// its stats as the login loads them into the part catalogue
+	static Transform TurretPrefab()
+	{
+		float[] stats = new float[38];
+		stats[(int)Stats.StatName.Shield] = 500;
+		stats[(int)Stats.StatName.MaxLockedTarget] = 1;
+		((Dictionary<int, PartInfo>)typeof(StatsManager).GetField("m_partDictionary", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.GetValue(Object.FindObjectOfType<StatsManager>()))[9001] = new PartInfo { PartID = 9001, PartStatsYin = new[] { stats } };
+		GameObject prefab = Host.NewPrefab("_Carriers/PerimeterTurret");
+		prefab.AddComponent<PhotonView>();
+		CarrierPartTargetableObject targetObj = prefab.AddComponent<CarrierPartTargetableObject>();
+		targetObj.HitColliderContainers = new Transform[0];
+		targetObj.IsTurret = true;
+		Node(prefab.transform, "LockingColliders");
+		prefab.AddComponent<StatsModifier>();
+		PerimeterTurret turret = prefab.AddComponent<PerimeterTurret>();
+		turret.TargetObj = targetObj;
+		turret.Name = "Perimeter Turret";
+		turret.Max_Health = 500;
+		turret.DamageToCarrier = 100;
+		turret.NBPoints = 0;
+		GameObject mount = Node(prefab.transform, "Turret");
+		mount.AddComponent<Stats>();
+		turret.Turret = mount.AddComponent<TurretMount>();
+		turret.Turret.TurretTargetObj = targetObj;
+		turret.Turret.CurrentMark = 1;
+		turret.Turret.ShopID = 9001;
+		turret.Turret.WLS = turret.WLS = mount.AddComponent<TurretWLS>();
+		turret.WLS.WeaponMount = turret.Turret;
+		turret.Turret.MountedFS = mount.AddComponent<InstantWeapon>();
+		turret.Turret.MountedFS.WeaponMount = turret.Turret;
+		PartMarkInfo mark = Add<PartMarkInfo>(mount.transform, "Mark1");
+		mark.YinMode = Add<PartModeInfo>(mount.transform, "Mark1/Yin");
+		mark.YanMode = Add<PartModeInfo>(mount.transform, "Mark1/Yan");
+		mark.YinMode.Traits = mark.YanMode.Traits = new Trait[0];
+		Add<PunctualDamage>(mark.YinMode.transform, "WeaponEffect");
+		Add<CoolDownManager>(mark.YinMode.transform, "ResourceManager");
+		return prefab.transform;
+	}
+
 	static T PartPrefab<T>(Carrier _carrier, Carrier.CarrierPartID _id, string _name) where T : CarrierPart
 	{
 		GameObject prefab = Host.NewPrefab("_Carriers/" + typeof(T).Name);
@@ -504,6 +825,25 @@ public class DamageCarrierTests : GameTest
 		part.NBPoints = 1;
 		_carrier.CarrierPartsPrefab[(int)_id] = prefab.transform;
 		return part;
+	}
+
+	// What Ship.Init sets beyond NewShip: its owner initialised, its parts in their slots
+	static void OwnerInitialized(Ship _ship)
+	{
+		typeof(MovableObject).GetField("m_ownerHasBeenInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(_ship, true);
+	}
+
+	static T FitPart<T>(Ship _ship, Part.PartTypeIDs _slot, T _part = null) where T : Part
+	{
+		if (_part == null)
+		{
+			GameObject holder = new GameObject(_slot.ToString());
+			holder.SetActive(false);
+			_part = holder.AddComponent<T>();
+			_part.OwnerStats = _ship.ShipStats;
+		}
+		((Part[])typeof(Ship).GetField("m_shipParts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(_ship))[(int)_slot] = _part;
+		return _part;
 	}
 
 	static CarrierPart PartOf(Carrier _carrier, string _name)

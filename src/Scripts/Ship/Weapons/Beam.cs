@@ -235,7 +235,7 @@ public class Beam : FiringSystem
 				{
 					if(!_isSpread)
 					{
-						if(!m_alreadyHitTargets.Contains(newTargetOffest))
+						if(!m_alreadyHitTargets.Contains(newReadyTargets[newTargetOffest].Target.TargetID))
 						{
 							addedTargets++;
 						}

@@ -24,7 +24,7 @@ public class ClusterProjectile : Projectile
 			{
 				if(PhotonNetwork.isMasterClient) 
 				{
-					indivProj = PhotonNetwork.Instantiate("_Projectiles/"+ProjectilePrefab.name, m_transform.position+m_transform.forward, m_transform.rotation, 1).transform;
+					indivProj = PhotonNetwork.Instantiate("_Projectiles/"+ProjectilePrefab.name, m_transform.position+m_transform.forward, m_transform.rotation, 1, new object[] { browseMountOwnerId, parent.Name, i+1, m_transform.GetGameObjectPath() }).transform;
 					PhotonView indivProjectileView = indivProj.GetComponent<PhotonView>();
 					indivProjectileView.RPC("SetProjectiles", PhotonTargets.All, browseMountOwnerId, parent.Name, i+1, m_transform.GetGameObjectPath());
 				}
