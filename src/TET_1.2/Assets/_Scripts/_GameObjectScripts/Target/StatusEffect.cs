@@ -331,7 +331,6 @@ public class StatusEffect : MonoBehaviour
 
             default:
                 // BURN, POISON (UpdateDamage) and SHIELD_BURST (ShieldBurst) act over time
-                m_appliedState = active;
                 break;
         }
     }
