@@ -974,4 +974,155 @@ public class CombatTests : GameTest
 		Assert.NotEmpty(missiles);
 		Assert.All(missiles, m => Assert.Same(enemy.TargetObj, m.LookAtTarget));
 	}
+
+	// J18: the launched ship's parts in their places, its animated hull, the external forces on it, its transform sent and applied
+	[Fact]
+	public void FlightPartsTakeTheirPlacesAndTheShipsMovesReachTheOtherClients()
+	{
+		Ship ship = Engage(out Ship enemy, () =>
+		{
+			PartPrefab<PowerCore>(StatsManager.PATH_POWER_CORES + 1, (int)Stats.StatName.Energy, 100f);
+			// The hull's visuals are animated; the ship takes external forces and moves on its own client, which sends its transform
+			GameObject hull = ((Transform)Resources.Load("_Parts/_Visuals/_Hulls/1_v", typeof(Transform))).gameObject;
+			hull.AddComponent<Animator>();
+			hull.AddComponent<AnimatedPart>();
+			GameObject prefab = ((Transform)Resources.Load("_Ships/Ship", typeof(Transform))).gameObject;
+			prefab.AddComponent<CumulativeForce>();
+			prefab.GetComponent<Ship>().AuthServerMovement = false;
+			// The hull's wing mounts give the wings their heading, and each wing holds its trail
+			Node(hull, "EmptyW1");
+			Node(hull, "EmptyW2");
+			GameObject wings = ((Transform)Resources.Load("_Parts/_Visuals/_Wings/1_v", typeof(Transform))).gameObject;
+			Node(wings, "Wing1Model/WingTrail");
+			Node(wings, "Wing2Model/WingTrail");
+			Host.NewPrefab("_FX/WingTrail");
+		});
+
+		// The hull's visuals under the ship, the hull's and wings' colliders gathered as the ship's shield, the computer and the
+		// core in their places, the core's energy added to the ship's
+		Transform visuals = Child(ship, "Visuals");
+		Assert.Same(visuals, ship.ShipHull.BodyCockpit.parent);
+		Assert.Equal(Ship.ShipShieldLayersID[0], Child(ship, "Colliders/BCollider").gameObject.layer);
+		Assert.Equal("Ship", Child(ship, "Colliders/WCollider2").tag);
+		Assert.NotNull(Child(ship, "Parts/MainComputer").GetComponentInChildren<MainComputer>());
+		Assert.NotNull(Child(ship, "Parts/PowerCore").GetComponentInChildren<PowerCore>());
+		Assert.Equal(ENERGY + 100f, ship.ShipStats.Energy);
+		Transform wing2 = ship.ShipWings.Wing2Shield.parent;
+		Assert.Equal(new Vector3(-1f, -1f, -1f), wing2.localScale);
+		Assert.Equal(1, wing2.Find("WingTrail").GetChildCount());
+
+		// The animated hull follows the speed states and the boost
+		Animator animator = visuals.GetComponent<Animator>();
+		Input.PressKey(KeyCode.W);
+		Host.Frame();
+		Assert.Equal(0.5f, animator.GetFloat("Speed"));
+		Host.Frames(150);
+		Assert.Equal(2, animator.GetInteger("Boost"));
+		Assert.True(animator.GetLayerWeight(1) > 0f);
+		Input.ReleaseKey(KeyCode.W);
+		Host.Frame();
+		Assert.Equal(1f, animator.GetFloat("Speed"));
+		Assert.Equal(0, animator.GetInteger("Boost"));
+
+		// A push aside for a tenth of a second moves the own ship only, the other client's ship is left to its client
+		float drift = Vector3.Dot(ship.rigidbody.velocity, ship.transform.right);
+		ship.GetComponent<CumulativeForce>().AddStack(-1, ship.transform.right * 1000f, 0.1f);
+		enemy.GetComponent<CumulativeForce>().AddStack(-1, Vector3.up * 1000f, 0.1f);
+		Host.Frames(10);
+		Assert.True(Vector3.Dot(ship.rigidbody.velocity, ship.transform.right) > drift);
+		Assert.Equal(0f, enemy.rigidbody.velocity.y);
+		drift = Vector3.Dot(ship.rigidbody.velocity, ship.transform.right);
+		Host.Frames(10);
+		Assert.True(Vector3.Dot(ship.rigidbody.velocity, ship.transform.right) <= drift);
+
+		// The own ship sends its velocity; the other client's ship goes where its client says and turns to its heading
+		Assert.Equal(ship.rigidbody.velocity, ship.GetWorldVelocity());
+		Vector3 place = enemy.transform.position + new Vector3(0f, 0f, 50f);
+		Quaternion heading = Quaternion.Euler(0f, 90f, 0f) * enemy.transform.rotation;
+		enemy.photonView.RPC("SendTransformData", PhotonTargets.All, heading, place, Vector3.zero);
+		Host.Frame();
+		Assert.Equal(place, enemy.transform.position);
+		Assert.InRange(Quaternion.Angle(heading, enemy.transform.rotation), 1f, 89f);
+		Host.Frames(100);
+		Assert.True(Quaternion.Angle(heading, enemy.transform.rotation) < 1f);
+	}
+
+	// J17: the dock's ship card (ShipSmallInfoDock under ShipOverviewSmall) shows the picked ship
+	[Fact]
+	public void DockShipCardShowsThePickedShipsStatsWeaponsAndAbilities()
+	{
+		StartMatch(() =>
+		{
+			// The weapons' damage types, as their prefabs hold them
+			foreach (int id in new[] { 1, 2 })
+			{
+				Transform weapon = (Transform)Resources.Load(StatsManager.PATH_WEAPONS + id, typeof(Transform));
+				weapon.GetComponent<ShipMount>().Name = "Weapon" + id;
+				weapon.gameObject.AddComponent<DamageType>().DTypes = new[] { (DamageTypeManager.DamageTypes)id };
+			}
+		});
+		// The login's part catalogue names the species ability
+		FieldInfo instance = typeof(StatsManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static);
+		((Dictionary<int, PartInfo>)typeof(StatsManager).GetField("m_partDictionary", BindingFlags.NonPublic | BindingFlags.Instance)
+			.GetValue(instance.GetValue(null)))[1] = new PartInfo { PartID = 1, PartMarkName = new[] { "Heal Mk1" },
+			PartShortDescription = new[] { "Restores the shield" } };
+		// The card under the dock's ship overview (added here: the other tests' ships carry parts the catalogue does not name)
+		GameObject card = Node(Global.HudCamera.DockMenuObj.gameObject, "TopPanel/ShipOverview/2SmallInfo");
+		foreach (string label in new[] { "Shield", "Energy", "Resists", "Speed", "Handling", "DeviceName", "DeviceDescription", "AddOnName",
+			"AddOnDescription", "WeaponTypes" })
+			Add<UILabel>(card, "StatsText/" + label);
+		Add<UILabel>(card, "Text/WeaponNames");
+		for (int i = 1; i <= 3; i++)
+		{
+			Add<UISprite>(card, "DTypeIcon" + i + "/Left");
+			Add<UISprite>(card, "DTypeIcon" + i + "/Right");
+			Add<DTypeIcon>(card, "DTypeIcon" + i);
+		}
+		card.AddComponent<ShipSmallInfoDock>();
+		Host.Frame();
+
+		Ship ship = m_local.PlayerShips[0];
+		Global.HudCamera.DockMenuObj.SelectShipSlot(0, 0);
+		Host.Frame();
+		System.Func<string, string> text = _path => card.transform.Find(_path).GetComponent<UILabel>().text;
+		Assert.Equal("Falcon", Child(Global.HudCamera.DockMenuObj, "TopPanel/ShipOverview/1ShipName/Label").GetComponent<UILabel>().text);
+		Assert.Equal(((int)ENERGY).ToString(), text("StatsText/Energy"));
+		Assert.Equal("700", text("StatsText/Handling"));
+		Assert.Equal("10", text("StatsText/Speed"));
+		Assert.Equal("CANNON\nCANNON", text("StatsText/WeaponTypes"));
+		Assert.Equal("Weapon1\nWeapon2", text("Text/WeaponNames"));
+		Assert.Equal("Heal Mk1", text("StatsText/DeviceName"));
+		Assert.Equal("Restores the shield", text("StatsText/DeviceDescription"));
+		Assert.Equal("None", text("StatsText/AddOnName"));
+		Assert.True(card.transform.Find("DTypeIcon2").gameObject.activeSelf);
+		Assert.False(card.transform.Find("DTypeIcon3").gameObject.activeSelf);
+		Assert.Equal(SHIELD + "/" + SHIELD, text("StatsText/Shield"));
+		ship.TargetObj.TargetHealth = 100f;
+		Host.Frame();
+		Assert.Equal("100/" + SHIELD, text("StatsText/Shield"));
+
+		// The overview shows the ship's preview while the dock menu is up
+		Transform preview = Child(Global.HudCamera.Hud, "ShipPreview");
+		Assert.True(preview.gameObject.activeSelf);
+		Press(KeyCode.Space);
+		Assert.False(ship.Docked);
+		Assert.False(preview.gameObject.activeSelf);
+	}
+
+	// J28: TutorialShipStarter launches the first ship through the dock menu and places it
+	[Fact]
+	public void TutorialLaunchesTheFirstShipHalfASecondAfterTheGameStarts()
+	{
+		// The tutorial's runner and steps are left out (HudMatchTests plays them): the mode is on once the match runs
+		StartMatch();
+		Global.TutorialMode = true;
+		Ship ship = m_local.PlayerShips[0];
+		new GameObject("TutorialShipStarter").AddComponent<TutorialShipStarter>().DockMenu = Global.HudCamera.DockMenuObj;
+		Host.Frames(20);
+		Assert.True(ship.Docked);
+		Host.Frames(10);
+		Assert.False(ship.Docked);
+		Assert.Equal(new Vector3(-145, -416, -219), ship.transform.position);
+		Assert.Equal(Thrusters.SpeedState.VERY_SLOW, ship.GetSpeedState());
+	}
 }
