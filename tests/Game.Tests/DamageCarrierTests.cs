@@ -779,36 +779,11 @@ public class DamageCarrierTests : GameTest
 		stats[(int)Stats.StatName.MaxLockedTarget] = 1;
 		((Dictionary<int, PartInfo>)typeof(StatsManager).GetField("m_partDictionary", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 			.GetValue(Object.FindObjectOfType<StatsManager>()))[9001] = new PartInfo { PartID = 9001, PartStatsYin = new[] { stats } };
-		GameObject prefab = Host.NewPrefab("_Carriers/PerimeterTurret");
-		prefab.AddComponent<PhotonView>();
-		CarrierPartTargetableObject targetObj = prefab.AddComponent<CarrierPartTargetableObject>();
-		targetObj.HitColliderContainers = new Transform[0];
-		targetObj.IsTurret = true;
-		Node(prefab.transform, "LockingColliders");
-		prefab.AddComponent<StatsModifier>();
-		PerimeterTurret turret = prefab.AddComponent<PerimeterTurret>();
-		turret.TargetObj = targetObj;
-		turret.Name = "Perimeter Turret";
+		PerimeterTurret turret = TurretPrefab("_Carriers/PerimeterTurret", "Perimeter Turret", 9001);
 		turret.Max_Health = 500;
 		turret.DamageToCarrier = 100;
 		turret.NBPoints = 0;
-		GameObject mount = Node(prefab.transform, "Turret");
-		mount.AddComponent<Stats>();
-		turret.Turret = mount.AddComponent<TurretMount>();
-		turret.Turret.TurretTargetObj = targetObj;
-		turret.Turret.CurrentMark = 1;
-		turret.Turret.ShopID = 9001;
-		turret.Turret.WLS = turret.WLS = mount.AddComponent<TurretWLS>();
-		turret.WLS.WeaponMount = turret.Turret;
-		turret.Turret.MountedFS = mount.AddComponent<InstantWeapon>();
-		turret.Turret.MountedFS.WeaponMount = turret.Turret;
-		PartMarkInfo mark = Add<PartMarkInfo>(mount.transform, "Mark1");
-		mark.YinMode = Add<PartModeInfo>(mount.transform, "Mark1/Yin");
-		mark.YanMode = Add<PartModeInfo>(mount.transform, "Mark1/Yan");
-		mark.YinMode.Traits = mark.YanMode.Traits = new Trait[0];
-		Add<PunctualDamage>(mark.YinMode.transform, "WeaponEffect");
-		Add<CoolDownManager>(mark.YinMode.transform, "ResourceManager");
-		return prefab.transform;
+		return turret.transform;
 	}
 
 	static T PartPrefab<T>(Carrier _carrier, Carrier.CarrierPartID _id, string _name) where T : CarrierPart

@@ -80,4 +80,37 @@ public abstract class GameTest : IDisposable
 		prefab.AddComponent<T>();
 		return prefab.transform;
 	}
+
+	// A carrier turret prefab at _path: its target object and stats, its turret mount (locking, instant firing, both
+	// mark modes with the mark's effect and resource)
+	protected static PerimeterTurret TurretPrefab(string _path, string _name, int _shopID)
+	{
+		GameObject prefab = Host.NewPrefab(_path);
+		prefab.AddComponent<PhotonView>();
+		CarrierPartTargetableObject target = prefab.AddComponent<CarrierPartTargetableObject>();
+		target.HitColliderContainers = new Transform[0];
+		target.IsTurret = true;
+		Node(prefab, "LockingColliders");
+		prefab.AddComponent<StatsModifier>();
+		PerimeterTurret turret = prefab.AddComponent<PerimeterTurret>();
+		turret.TargetObj = target;
+		turret.Name = _name;
+		GameObject mount = Node(prefab, "Turret");
+		mount.AddComponent<Stats>();
+		turret.Turret = mount.AddComponent<TurretMount>();
+		turret.Turret.TurretTargetObj = target;
+		turret.Turret.CurrentMark = 1;
+		turret.Turret.ShopID = _shopID;
+		turret.Turret.WLS = turret.WLS = mount.AddComponent<TurretWLS>();
+		turret.WLS.WeaponMount = turret.Turret;
+		turret.Turret.MountedFS = mount.AddComponent<InstantWeapon>();
+		turret.Turret.MountedFS.WeaponMount = turret.Turret;
+		PartMarkInfo mark = Add<PartMarkInfo>(mount.transform, "Mark1");
+		mark.YinMode = Add<PartModeInfo>(mount.transform, "Mark1/Yin");
+		mark.YanMode = Add<PartModeInfo>(mount.transform, "Mark1/Yan");
+		mark.YinMode.Traits = mark.YanMode.Traits = new Trait[0];
+		Add<PunctualDamage>(mark.YinMode.transform, "WeaponEffect");
+		Add<CoolDownManager>(mark.YinMode.transform, "ResourceManager");
+		return turret;
+	}
 }
