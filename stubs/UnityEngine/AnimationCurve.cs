@@ -27,8 +27,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length => m_keys.Length;
-
 		// Clamped outside the keys; cubic Hermite between two keys from the first's out-tangent and the second's in-tangent
 		// (an infinite tangent holds the first key's value, a stepped key).
 		public float Evaluate(float _time)

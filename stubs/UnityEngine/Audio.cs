@@ -14,7 +14,7 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute;
+		public bool loop;
 
 		// Playing from Play() until Stop() or the clip's end (a source without a clip plays until stopped).
 		public bool isPlaying { get { return m_playing && (clip == null || loop || Time.time - m_start < clip.length / System.Math.Abs(pitch)); } }

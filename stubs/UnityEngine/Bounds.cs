@@ -7,17 +7,8 @@ namespace UnityEngine
 
 		public Bounds(Vector3 _center, Vector3 _size) { center = _center; extents = _size * 0.5f; }
 
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
-
-		public void SetMinMax(Vector3 _min, Vector3 _max)
-		{
-			extents = (_max - _min) * 0.5f;
-			center = _min + extents;
-		}
-
-		public void Encapsulate(Vector3 _p) => SetMinMax(Vector3.Min(min, _p), Vector3.Max(max, _p));
 
 		public bool Contains(Vector3 _p)
 		{

@@ -5,8 +5,7 @@ namespace UnityEngine
 	{
 		float m_aspect;
 
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-		public int cullingMask = -1;
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public float[] layerCullDistances = new float[32];
 		public RenderTexture targetTexture;
 
@@ -15,16 +14,6 @@ namespace UnityEngine
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 		// Width over height of the target unless set.
 		public float aspect { get { return m_aspect > 0f ? m_aspect : (float)pixelWidth / pixelHeight; } set { m_aspect = value; } }
-
-		// The first enabled camera tagged "MainCamera".
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.enabled && c.tag == "MainCamera") return c;
-				return null;
-			}
-		}
 
 		// x, y in 0..1 across the view (bottom-left 0,0), z the distance in front of the camera along its forward axis.
 		public Vector3 WorldToViewportPoint(Vector3 _position)

@@ -20,8 +20,6 @@ namespace UnityEngine
 		public static Color cyan => new Color(0f, 1f, 1f, 1f);
 		public static Color magenta => new Color(1f, 0f, 1f, 1f);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public static Color Lerp(Color _a, Color _b, float _t)
 		{
@@ -29,12 +27,7 @@ namespace UnityEngine
 			return new Color(_a.r + (_b.r - _a.r) * _t, _a.g + (_b.g - _a.g) * _t, _a.b + (_b.b - _a.b) * _t, _a.a + (_b.a - _a.a) * _t);
 		}
 
-		public static Color operator +(Color _a, Color _b) => new Color(_a.r + _b.r, _a.g + _b.g, _a.b + _b.b, _a.a + _b.a);
-		public static Color operator -(Color _a, Color _b) => new Color(_a.r - _b.r, _a.g - _b.g, _a.b - _b.b, _a.a - _b.a);
-		public static Color operator *(Color _a, Color _b) => new Color(_a.r * _b.r, _a.g * _b.g, _a.b * _b.b, _a.a * _b.a);
 		public static Color operator *(Color _a, float _d) => new Color(_a.r * _d, _a.g * _d, _a.b * _d, _a.a * _d);
-		public static Color operator *(float _d, Color _a) => _a * _d;
-		public static Color operator /(Color _a, float _d) => new Color(_a.r / _d, _a.g / _d, _a.b / _d, _a.a / _d);
 		public static bool operator ==(Color _a, Color _b) => (Vector4)_a == (Vector4)_b;
 		public static bool operator !=(Color _a, Color _b) => !(_a == _b);
 		public static implicit operator Vector4(Color _c) => new Vector4(_c.r, _c.g, _c.b, _c.a);

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object _message) => Console.WriteLine(_message ?? "Null");
-		public static void Log(object _message, Object _context) => Log(_message);
 		public static void LogWarning(object _message) => Console.Error.WriteLine("Warning: " + (_message ?? "Null"));
 		public static void LogError(object _message) => Console.Error.WriteLine("Error: " + (_message ?? "Null"));
 

@@ -3,5 +3,5 @@ namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public enum Space { World, Self }
+	public enum Space { Self }
 }

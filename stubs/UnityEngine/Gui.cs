@@ -1,7 +1,7 @@
 // Stand-in for the Unity 4 immediate-mode GUI (GUI, GUILayout, GUIStyle, Event...): draws nothing; not the real engine.
 namespace UnityEngine
 {
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
+	public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Layout = 8 }
 
 	public class Event
 	{
@@ -27,21 +27,17 @@ namespace UnityEngine
 	public class GUIContent
 	{
 		public string text;
-		public Texture image;
-		public string tooltip = "";
-		public GUIContent() { text = ""; }
 		public GUIContent(string _text) { text = _text; }
 	}
 
 	public class GUIStyleState
 	{
 		public Texture2D background;
-		public Color textColor = Color.black;
 	}
 
 	public class GUIStyle
 	{
-		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
+		public GUIStyleState normal = new GUIStyleState();
 		public int fontSize;
 
 		// Size of the text in the default font: about 0.55 em a character, one line high, plus the style's padding.
@@ -54,7 +50,7 @@ namespace UnityEngine
 
 	public class GUISkin : Object
 	{
-		public GUIStyle box = new GUIStyle(), label = new GUIStyle(), button = new GUIStyle(), textField = new GUIStyle();
+		public GUIStyle box = new GUIStyle(), label = new GUIStyle();
 	}
 
 	public sealed class GUILayoutOption
@@ -78,8 +74,6 @@ namespace UnityEngine
 		public static void Box(Rect _position, string _text) { }
 		public static void Label(Rect _position, string _text) { LastLabel = _text; }
 		public static bool Button(Rect _position, string _text) { return false; }
-		public static string TextField(Rect _position, string _text) { return _text; }
-		public static void DrawTexture(Rect _position, Texture _image) { }
 		public static void SetNextControlName(string _name) { }
 		public static void FocusControl(string _name) { s_focused = _name ?? ""; }
 		public static string GetNameOfFocusedControl() { return s_focused; }
@@ -102,8 +96,6 @@ namespace UnityEngine
 		public static void BeginHorizontal(params GUILayoutOption[] _options) { }
 		public static void BeginHorizontal(string _style, params GUILayoutOption[] _options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] _options) { }
-		public static void EndVertical() { }
 		public static Vector2 BeginScrollView(Vector2 _scrollPosition, bool _alwaysShowHorizontal, bool _alwaysShowVertical, params GUILayoutOption[] _options) { return _scrollPosition; }
 		public static void EndScrollView() { }
 		public static bool Button(string _text, params GUILayoutOption[] _options) { return false; }

@@ -26,14 +26,6 @@ namespace UnityEngine
 			s_names[16] = "ShipShieldTeam2";
 		}
 
-		int m_mask;
-
-		public int value { get { return m_mask; } set { m_mask = value; } }
-
-		public static implicit operator int(LayerMask _mask) => _mask.m_mask;
-		public static implicit operator LayerMask(int _value) => new LayerMask { m_mask = _value };
-
 		public static int NameToLayer(string _name) => Array.IndexOf(s_names, _name);
-		public static string LayerToName(int _layer) => _layer >= 0 && _layer < 32 ? s_names[_layer] ?? "" : "";
 	}
 }

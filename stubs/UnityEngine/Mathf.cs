@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public const float PI = 3.14159274f;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static readonly float Epsilon = float.Epsilon;
@@ -16,19 +15,12 @@ namespace UnityEngine
 		public static int Abs(int _i) => Math.Abs(_i);
 		public static float Sqrt(float _f) => (float)Math.Sqrt(_f);
 		public static float Pow(float _f, float _p) => (float)Math.Pow(_f, _p);
-		public static float Sin(float _f) => (float)Math.Sin(_f);
-		public static float Cos(float _f) => (float)Math.Cos(_f);
-		public static float Acos(float _f) => (float)Math.Acos(_f);
-		public static float Atan2(float _y, float _x) => (float)Math.Atan2(_y, _x);
 		public static float Sign(float _f) => _f >= 0f ? 1f : -1f;
 		public static float Ceil(float _f) => (float)Math.Ceiling(_f);
 		public static int CeilToInt(float _f) => (int)Math.Ceiling(_f);
 		public static float Floor(float _f) => (float)Math.Floor(_f);
-		public static int FloorToInt(float _f) => (int)Math.Floor(_f);
 		public static float Round(float _f) => (float)Math.Round(_f);
-		public static int RoundToInt(float _f) => (int)Math.Round(_f);
 		public static float Min(float _a, float _b) => _a < _b ? _a : _b;
-		public static int Min(int _a, int _b) => _a < _b ? _a : _b;
 		public static float Max(float _a, float _b) => _a > _b ? _a : _b;
 		public static int Max(int _a, int _b) => _a > _b ? _a : _b;
 		public static float Clamp(float _v, float _min, float _max) => _v < _min ? _min : _v > _max ? _max : _v;
@@ -41,11 +33,6 @@ namespace UnityEngine
 		public static float MoveTowards(float _current, float _target, float _maxDelta)
 		{
 			return Math.Abs(_target - _current) <= _maxDelta ? _target : _current + Sign(_target - _current) * _maxDelta;
-		}
-
-		public static bool Approximately(float _a, float _b)
-		{
-			return Math.Abs(_b - _a) < Math.Max(1E-06f * Math.Max(Math.Abs(_a), Math.Abs(_b)), Epsilon * 8f);
 		}
 	}
 }

@@ -33,8 +33,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
 		// Translation * Rotation * Scale.
 		public static Matrix4x4 TRS(Vector3 _pos, Quaternion _q, Vector3 _s)
 		{
@@ -46,48 +44,6 @@ namespace UnityEngine
 				m20 = cx.z, m21 = cy.z, m22 = cz.z, m23 = _pos.z,
 				m33 = 1f
 			};
-		}
-
-		// Gauss-Jordan elimination with partial pivoting; a singular matrix gives the zero matrix.
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				double[,] a = new double[4, 8];
-				for (int r = 0; r < 4; r++)
-				{
-					for (int c = 0; c < 4; c++)
-						a[r, c] = this[r, c];
-					a[r, r + 4] = 1.0;
-				}
-				for (int c = 0; c < 4; c++)
-				{
-					int pivot = c;
-					for (int r = c + 1; r < 4; r++)
-						if (Math.Abs(a[r, c]) > Math.Abs(a[pivot, c]))
-							pivot = r;
-					if (Math.Abs(a[pivot, c]) < 1e-12)
-						return new Matrix4x4();
-					for (int k = 0; k < 8; k++)
-						(a[c, k], a[pivot, k]) = (a[pivot, k], a[c, k]);
-					double inv = 1.0 / a[c, c];
-					for (int k = 0; k < 8; k++)
-						a[c, k] *= inv;
-					for (int r = 0; r < 4; r++)
-					{
-						if (r == c || a[r, c] == 0.0)
-							continue;
-						double f = a[r, c];
-						for (int k = 0; k < 8; k++)
-							a[r, k] -= f * a[c, k];
-					}
-				}
-				Matrix4x4 m = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-					for (int c = 0; c < 4; c++)
-						m[r, c] = (float)a[r, c + 4];
-				return m;
-			}
 		}
 
 		public Vector3 MultiplyPoint(Vector3 _p)
@@ -102,11 +58,6 @@ namespace UnityEngine
 			return new Vector3(m00 * _p.x + m01 * _p.y + m02 * _p.z + m03, m10 * _p.x + m11 * _p.y + m12 * _p.z + m13, m20 * _p.x + m21 * _p.y + m22 * _p.z + m23);
 		}
 
-		public Vector3 MultiplyVector(Vector3 _v)
-		{
-			return new Vector3(m00 * _v.x + m01 * _v.y + m02 * _v.z, m10 * _v.x + m11 * _v.y + m12 * _v.z, m20 * _v.x + m21 * _v.y + m22 * _v.z);
-		}
-
 		public static Matrix4x4 operator *(Matrix4x4 _a, Matrix4x4 _b)
 		{
 			Matrix4x4 m = new Matrix4x4();
@@ -114,15 +65,6 @@ namespace UnityEngine
 				for (int c = 0; c < 4; c++)
 					m[r, c] = _a[r, 0] * _b[0, c] + _a[r, 1] * _b[1, c] + _a[r, 2] * _b[2, c] + _a[r, 3] * _b[3, c];
 			return m;
-		}
-
-		public static Vector4 operator *(Matrix4x4 _m, Vector4 _v)
-		{
-			return new Vector4(
-				_m.m00 * _v.x + _m.m01 * _v.y + _m.m02 * _v.z + _m.m03 * _v.w,
-				_m.m10 * _v.x + _m.m11 * _v.y + _m.m12 * _v.z + _m.m13 * _v.w,
-				_m.m20 * _v.x + _m.m21 * _v.y + _m.m22 * _v.z + _m.m23 * _v.w,
-				_m.m30 * _v.x + _m.m31 * _v.y + _m.m32 * _v.z + _m.m33 * _v.w);
 		}
 	}
 }

@@ -3,16 +3,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
-	public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15, AlreadyConnectedToServer = 16, TooManyConnectedPlayers = 18, InvalidPassword = 23 }
-	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
-	public enum RPCMode { Server = 0, Others = 1, All = 2, OthersBuffered = 5, AllBuffered = 6 }
+	public enum NetworkPeerType { Disconnected = 0, Client = 2 }
+	public enum NetworkConnectionError { NoError = 0 }
+	public enum NetworkDisconnection { LostConnection = 20 }
+	public enum RPCMode { Server = 0 }
 
 	public struct NetworkPlayer
 	{
 		readonly int m_index;
 		internal NetworkPlayer(int _index) { m_index = _index; }
-		public string ipAddress { get { return "127.0.0.1"; } }
 		public override string ToString() { return m_index.ToString(); }
 	}
 

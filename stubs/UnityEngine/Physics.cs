@@ -11,8 +11,6 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	// Settable so that a host can make the Collision it sends (nothing is simulated).
@@ -20,7 +18,6 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
 		public Collider otherCollider { get; set; }
 	}
 
@@ -28,29 +25,12 @@ namespace UnityEngine
 	{
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
 		public Vector3 relativeVelocity { get; set; }
-		public Collider collider { get; set; }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-
-		public Rigidbody attachedRigidbody
-		{
-			get
-			{
-				for (Transform t = transform; t != null; t = t.parent)
-				{
-					Rigidbody r = t.GetComponent<Rigidbody>();
-					if (r != null) return r;
-				}
-				return null;
-			}
-		}
 
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -178,22 +158,18 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
-		public float mass = 1f, drag, angularDrag = 0.05f;
+		public float mass = 1f;
 		public bool useGravity = true, isKinematic;
-		bool m_sleeping;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		// Forces change the velocity at once (one fixed step for Force/Acceleration); nothing moves the body by itself.
-		public void AddForce(Vector3 _force, ForceMode _mode = ForceMode.Force) { if (!isKinematic) { m_sleeping = false; velocity += Change(_force, _mode); } }
+		public void AddForce(Vector3 _force, ForceMode _mode = ForceMode.Force) { if (!isKinematic) velocity += Change(_force, _mode); }
 		public void AddRelativeForce(Vector3 _force, ForceMode _mode = ForceMode.Force) { AddForce(transform.TransformDirection(_force), _mode); }
 		// Inertia taken as the mass about every axis.
-		public void AddTorque(Vector3 _torque, ForceMode _mode = ForceMode.Force) { if (!isKinematic) { m_sleeping = false; angularVelocity += Change(_torque, _mode); } }
+		public void AddTorque(Vector3 _torque, ForceMode _mode = ForceMode.Force) { if (!isKinematic) angularVelocity += Change(_torque, _mode); }
 		public void AddRelativeTorque(Vector3 _torque, ForceMode _mode = ForceMode.Force) { AddTorque(transform.TransformDirection(_torque), _mode); }
-		public void Sleep() { m_sleeping = true; velocity = angularVelocity = Vector3.zero; }
-		public void WakeUp() { m_sleeping = false; }
-		public bool IsSleeping() { return m_sleeping; }
+		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
 
 		Vector3 Change(Vector3 _value, ForceMode _mode)
 		{
@@ -214,12 +190,6 @@ namespace UnityEngine
 		static readonly HashSet<long> s_ignoredLayers = new HashSet<long>();
 		static readonly List<KeyValuePair<Collider, Collider>> s_ignoredColliders = new List<KeyValuePair<Collider, Collider>>();
 
-		public static bool Raycast(Vector3 _origin, Vector3 _direction, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(_origin, _direction, out hit, _maxDistance, _layerMask);
-		}
-
 		public static bool Raycast(Vector3 _origin, Vector3 _direction, out RaycastHit _hit, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers)
 		{
 			List<RaycastHit> hits = Cast(_origin, _direction, 0f, _maxDistance, _layerMask);
@@ -227,7 +197,6 @@ namespace UnityEngine
 			return hits.Count > 0;
 		}
 
-		public static bool Raycast(Ray _ray, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) { return Raycast(_ray.origin, _ray.direction, _maxDistance, _layerMask); }
 		public static bool Raycast(Ray _ray, out RaycastHit _hit, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) { return Raycast(_ray.origin, _ray.direction, out _hit, _maxDistance, _layerMask); }
 
 		public static RaycastHit[] RaycastAll(Ray _ray, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) { return RaycastAll(_ray.origin, _ray.direction, _maxDistance, _layerMask); }
@@ -287,8 +256,6 @@ namespace UnityEngine
 			long key = LayerPair(_layer1, _layer2);
 			if (_ignore) s_ignoredLayers.Add(key); else s_ignoredLayers.Remove(key);
 		}
-
-		public static bool GetIgnoreLayerCollision(int _layer1, int _layer2) { return s_ignoredLayers.Contains(LayerPair(_layer1, _layer2)); }
 
 		static long LayerPair(int _a, int _b) { return _a < _b ? ((long)_a << 32) | (uint)_b : ((long)_b << 32) | (uint)_a; }
 

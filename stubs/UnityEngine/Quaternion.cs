@@ -138,8 +138,6 @@ namespace UnityEngine
 			return Normalize(new Quaternion(_a.x * s + _b.x * u, _a.y * s + _b.y * u, _a.z * s + _b.z * u, _a.w * s + _b.w * u));
 		}
 
-		public static Quaternion Slerp(Quaternion _a, Quaternion _b, float _t) => SlerpUnclamped(_a, _b, Mathf.Clamp01(_t));
-
 		static Quaternion SlerpUnclamped(Quaternion _a, Quaternion _b, float _t)
 		{
 			float d = Dot(_a, _b);

@@ -9,7 +9,6 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
 		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-		public Vector3 GetPoint(float _distance) => m_origin + m_direction * _distance;
 
 		public override string ToString() => "Origin: " + m_origin + ", Dir: " + m_direction;
 	}

@@ -13,10 +13,8 @@ namespace UnityEngine
 		public float yMin { get { return y; } set { float max = yMax; y = value; height = max - y; } }
 		public float xMax { get { return x + width; } set { width = value - x; } }
 		public float yMax { get { return y + height; } set { height = value - y; } }
-		public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
 
 		public bool Contains(Vector2 _p) => _p.x >= xMin && _p.x < xMax && _p.y >= yMin && _p.y < yMax;
-		public bool Contains(Vector3 _p) => Contains((Vector2)_p);
 
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 	}

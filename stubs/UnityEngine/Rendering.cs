@@ -15,7 +15,6 @@ namespace UnityEngine
 		// Repeat wrap mode, as a new Unity texture.
 		int Index(int _x, int _y) { return ((_y % height + height) % height) * width + (_x % width + width) % width; }
 		public void SetPixel(int _x, int _y, Color _color) { m_pixels[Index(_x, _y)] = _color; }
-		public Color GetPixel(int _x, int _y) { return m_pixels[Index(_x, _y)]; }
 		public void Apply() { }
 	}
 
@@ -29,7 +28,6 @@ namespace UnityEngine
 	{
 		// Colours and vectors share one table, as in Unity (SetVector then GetColor reads it back).
 		readonly Dictionary<string, Vector4> m_vectors = new Dictionary<string, Vector4>();
-		readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		readonly Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>(), m_scales = new Dictionary<string, Vector2>();
 
@@ -38,7 +36,6 @@ namespace UnityEngine
 		{
 			name = _source.name;
 			m_vectors = new Dictionary<string, Vector4>(_source.m_vectors);
-			m_floats = new Dictionary<string, float>(_source.m_floats);
 			m_textures = new Dictionary<string, Texture>(_source.m_textures);
 			m_offsets = new Dictionary<string, Vector2>(_source.m_offsets);
 			m_scales = new Dictionary<string, Vector2>(_source.m_scales);
@@ -46,15 +43,12 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public void SetColor(string _property, Color _color) { m_vectors[_property] = _color; }
 		public Color GetColor(string _property) { Vector4 v; return m_vectors.TryGetValue(_property, out v) ? (Color)v : Color.white; }
 		public void SetVector(string _property, Vector4 _vector) { m_vectors[_property] = _vector; }
 		public Vector4 GetVector(string _property) { Vector4 v; return m_vectors.TryGetValue(_property, out v) ? v : Vector4.zero; }
-		public void SetFloat(string _property, float _value) { m_floats[_property] = _value; }
-		public float GetFloat(string _property) { float v; return m_floats.TryGetValue(_property, out v) ? v : 0f; }
 		public void SetTexture(string _property, Texture _texture) { m_textures[_property] = _texture; }
 		public Texture GetTexture(string _property) { Texture t; return m_textures.TryGetValue(_property, out t) ? t : null; }
 		public void SetTextureOffset(string _property, Vector2 _offset) { m_offsets[_property] = _offset; }
@@ -70,7 +64,6 @@ namespace UnityEngine
 
 		public bool enabled = true;
 		public bool castShadows = true;
-		public bool receiveShadows = true;
 
 		// The art is not written: a renderer without a material gets a blank one.
 		public Material[] sharedMaterials
@@ -133,7 +126,6 @@ namespace UnityEngine
 		Vector3[] m_positions = new Vector3[2];
 		public float startWidth = 1f, endWidth = 1f;
 
-		public void SetVertexCount(int _count) { Vector3[] p = new Vector3[_count]; System.Array.Copy(m_positions, p, System.Math.Min(_count, m_positions.Length)); m_positions = p; }
 		// The vertex count is set in the art (not written): a position past the end grows the line.
 		public void SetPosition(int _index, Vector3 _position)
 		{
@@ -150,13 +142,12 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer
 	{
-		public float time = 5f, startWidth = 1f, endWidth = 1f;
+		public float time = 5f;
 	}
 
 	public class Light : Behaviour
 	{
-		public float intensity = 1f, range = 10f;
-		public Color color = Color.white;
+		public float intensity = 1f;
 	}
 
 	public class TextMesh : Component
@@ -197,7 +188,6 @@ namespace UnityEngine
 		public void SetBool(string _name, bool _value) { Own(); m_parameters[_name] = _value; }
 		public void SetFloat(string _name, float _value) { Own(); m_parameters[_name] = _value; }
 		public void SetInteger(string _name, int _value) { Own(); m_parameters[_name] = _value; }
-		public bool GetBool(string _name) { return Get<bool>(_name); }
 		public float GetFloat(string _name) { return Get<float>(_name); }
 		public int GetInteger(string _name) { return Get<int>(_name); }
 		// Base layer 0 weighs 1, the other layers 0 until set.

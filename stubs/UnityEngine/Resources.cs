@@ -9,7 +9,6 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Object> s_placeholders = new Dictionary<string, Object>();
 
 		public static Object Load(string _path) => Load(_path, typeof(Object));
-		public static T Load<T>(string _path) where T : Object => (T)Load(_path, typeof(T));
 
 		public static Object Load(string _path, Type _type)
 		{

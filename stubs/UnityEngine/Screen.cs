@@ -30,7 +30,6 @@ namespace UnityEngine
 
 	public static class Gizmos
 	{
-		public static Color color = Color.white;
 		public static void DrawCube(Vector3 _center, Vector3 _size) { }
 		public static void DrawWireCube(Vector3 _center, Vector3 _size) { }
 		public static void DrawWireSphere(Vector3 _center, float _radius) { }

@@ -10,29 +10,18 @@ namespace UnityEngine
 
 		public Vector2(float _x, float _y) { x = _x; y = _y; }
 
-		public float this[int _i]
-		{
-			get { return _i == 0 ? x : _i == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
-			set { if (_i == 0) x = value; else if (_i == 1) y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
-		}
-
 		public static Vector2 zero => new Vector2(0f, 0f);
 		public static Vector2 one => new Vector2(1f, 1f);
 		public static Vector2 up => new Vector2(0f, 1f);
-		public static Vector2 right => new Vector2(1f, 0f);
 
 		public float magnitude => (float)Math.Sqrt(x * x + y * y);
 		public float sqrMagnitude => x * x + y * y;
-		public Vector2 normalized { get { float m = magnitude; return m > 1E-05f ? this / m : zero; } }
 		public static float SqrMagnitude(Vector2 _v) => _v.sqrMagnitude;
-		public static float Distance(Vector2 _a, Vector2 _b) => (_a - _b).magnitude;
 
 		public static Vector2 operator +(Vector2 _a, Vector2 _b) => new Vector2(_a.x + _b.x, _a.y + _b.y);
 		public static Vector2 operator -(Vector2 _a, Vector2 _b) => new Vector2(_a.x - _b.x, _a.y - _b.y);
 		public static Vector2 operator -(Vector2 _a) => new Vector2(-_a.x, -_a.y);
 		public static Vector2 operator *(Vector2 _a, float _d) => new Vector2(_a.x * _d, _a.y * _d);
-		public static Vector2 operator *(float _d, Vector2 _a) => new Vector2(_a.x * _d, _a.y * _d);
-		public static Vector2 operator /(Vector2 _a, float _d) => new Vector2(_a.x / _d, _a.y / _d);
 		public static bool operator ==(Vector2 _a, Vector2 _b) => (_a - _b).sqrMagnitude < 9.99999944E-11f;
 		public static bool operator !=(Vector2 _a, Vector2 _b) => !(_a == _b);
 		public static implicit operator Vector2(Vector3 _v) => new Vector2(_v.x, _v.y);

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static Vector3 up => new Vector3(0f, 1f, 0f);
 		public static Vector3 down => new Vector3(0f, -1f, 0f);
 		public static Vector3 forward => new Vector3(0f, 0f, 1f);
-		public static Vector3 back => new Vector3(0f, 0f, -1f);
 		public static Vector3 right => new Vector3(1f, 0f, 0f);
 		public static Vector3 left => new Vector3(-1f, 0f, 0f);
 
@@ -43,8 +42,6 @@ namespace UnityEngine
 		public static Vector3 Cross(Vector3 _a, Vector3 _b) => new Vector3(_a.y * _b.z - _a.z * _b.y, _a.z * _b.x - _a.x * _b.z, _a.x * _b.y - _a.y * _b.x);
 		public static float Distance(Vector3 _a, Vector3 _b) => (_a - _b).magnitude;
 		public static Vector3 Scale(Vector3 _a, Vector3 _b) => new Vector3(_a.x * _b.x, _a.y * _b.y, _a.z * _b.z);
-		public static Vector3 Min(Vector3 _a, Vector3 _b) => new Vector3(Math.Min(_a.x, _b.x), Math.Min(_a.y, _b.y), Math.Min(_a.z, _b.z));
-		public static Vector3 Max(Vector3 _a, Vector3 _b) => new Vector3(Math.Max(_a.x, _b.x), Math.Max(_a.y, _b.y), Math.Max(_a.z, _b.z));
 
 		public static float Angle(Vector3 _from, Vector3 _to)
 		{

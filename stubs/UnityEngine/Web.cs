@@ -28,8 +28,6 @@ namespace UnityEngine
 		public bool isDone { get { return true; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
-		public WWW(string _url) : this(_url, null) { }
-
 		public WWW(string _url, WWWForm _form)
 		{
 			url = _url;

@@ -166,11 +166,6 @@ public static class PhotonNetwork
 		});
 	}
 
-	public static GameObject Instantiate(string _prefabName, Vector3 _position, Quaternion _rotation, int _group)
-	{
-		return Instantiate(_prefabName, _position, _rotation, _group, null);
-	}
-
 	public static GameObject Instantiate(string _prefabName, Vector3 _position, Quaternion _rotation, int _group, object[] _data)
 	{
 		return DoInstantiate(_prefabName, _position, _rotation, _group, _data, player);

@@ -1,7 +1,7 @@
 // Stand-in for the small types of Photon Unity Networking classic (Exit Games): targets, states, settings, peer; not the real PUN.
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered }
 
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
+public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting }
 
 // data only: connecting opens no socket
 public class ServerSettings

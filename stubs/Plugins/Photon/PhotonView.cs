@@ -34,12 +34,6 @@ public class PhotonView : MonoBehaviour
 		get { return viewID != null ? viewID.owner : null; }
 	}
 
-	// scene objects (no owner) belong to the master client
-	public bool isMine
-	{
-		get { return owner == null ? PhotonNetwork.isMasterClient : owner == PhotonNetwork.player; }
-	}
-
 	// one machine: the RPC runs here when the targets include the local player (never for Others)
 	public void RPC(string _methodName, PhotonTargets _target, params object[] _parameters)
 	{

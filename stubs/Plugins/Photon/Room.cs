@@ -19,7 +19,6 @@ public class RoomInfo
 	public int maxPlayers { get; private set; }
 	public int playerCount { get { return players.Count; } }
 	public bool open { get { return m_open; } }
-	public bool visible { get { return m_visible; } }
 }
 
 public class Room : RoomInfo
