@@ -35,35 +35,24 @@ public class CombatTests : GameTest
 	// mark 1 with both modes
 	static T PartPrefab<T>(string _path, params float[] _stats) where T : Part
 	{
-		GameObject prefab = Host.NewPrefab(_path);
-		prefab.AddComponent<PhotonView>();
-		Stats stats = prefab.AddComponent<Stats>();
+		T part = GameTest.PartPrefab<T>(_path, 1);
+		SetStats(part, _stats);
+		return part;
+	}
+
+	static void SetStats(Part _part, float[] _stats)
+	{
+		Stats stats = _part.GetComponent<Stats>();
 		for (int i = 0; i + 1 < _stats.Length; i += 2)
 			stats.YinStats[(int)_stats[i]] = stats.YanStats[(int)_stats[i]] = _stats[i + 1];
-		T part = prefab.AddComponent<T>();
-		part.ShopID = 1;
-		PartMarkInfo mark = Add<PartMarkInfo>(prefab, "Mark1");
-		mark.YinMode = Add<PartModeInfo>(prefab, "Mark1/Yin");
-		mark.YanMode = Add<PartModeInfo>(prefab, "Mark1/Yan");
-		mark.YinMode.Traits = mark.YanMode.Traits = new Trait[0];
-		return part;
 	}
 
 	// A weapon mount with its locking and firing systems; the Yin mode holds the effect and the resource
 	static ShipMount MountPrefab<TWls, TFs, TEffect, TResource>(string _path, ShipMount.DeviceKind _kind, params float[] _stats)
 		where TWls : WeaponLockingSystem where TFs : FiringSystem where TEffect : WeaponEffect where TResource : RessourceManager
 	{
-		ShipMount mount = PartPrefab<ShipMount>(_path, _stats);
-		mount.DeviceType = _kind;
-		mount.WLS = mount.gameObject.AddComponent<TWls>();
-		mount.WLS.WeaponMount = mount;
-		mount.WLS.Enemies = mount.WLS.Ships = true;
-		mount.MountedFS = mount.gameObject.AddComponent<TFs>();
-		mount.MountedFS.WeaponMount = mount;
-		Node(mount.gameObject, "Graphics1");
-		Node(mount.gameObject, "Graphics2");
-		Add<TEffect>(mount.gameObject, "Mark1/Yin/WeaponEffect");
-		Add<TResource>(mount.gameObject, "Mark1/Yin/ResourceManager");
+		ShipMount mount = GameTest.MountPrefab<TWls, TFs, TEffect, TResource>(_path, 1, _kind);
+		SetStats(mount, _stats);
 		return mount;
 	}
 

@@ -113,4 +113,39 @@ public abstract class GameTest : IDisposable
 		Add<CoolDownManager>(mark.YinMode.transform, "ResourceManager");
 		return turret;
 	}
+
+	// A part as its prefab at _path holds it: the part script (shop id _id) on its PhotonView and Stats, and its mark 1
+	// with both modes
+	protected static T PartPrefab<T>(string _path, int _id) where T : Part
+	{
+		GameObject prefab = Host.NewPrefab(_path);
+		prefab.AddComponent<PhotonView>();
+		prefab.AddComponent<Stats>();
+		T part = prefab.AddComponent<T>();
+		part.ShopID = _id;
+		PartMarkInfo mark = Add<PartMarkInfo>(prefab, "Mark1");
+		mark.YinMode = Add<PartModeInfo>(prefab, "Mark1/Yin");
+		mark.YanMode = Add<PartModeInfo>(prefab, "Mark1/Yan");
+		mark.YinMode.Traits = mark.YanMode.Traits = new Trait[0];
+		return part;
+	}
+
+	// A weapon or ability as its prefab holds it: the part with its locking and firing systems, its graphics, and its
+	// mark's effect and resource in the Yin mode
+	protected static ShipMount MountPrefab<TWls, TFs, TEffect, TResource>(string _path, int _id, ShipMount.DeviceKind _kind)
+		where TWls : WeaponLockingSystem where TFs : FiringSystem where TEffect : WeaponEffect where TResource : RessourceManager
+	{
+		ShipMount mount = PartPrefab<ShipMount>(_path, _id);
+		mount.DeviceType = _kind;
+		mount.WLS = mount.gameObject.AddComponent<TWls>();
+		mount.WLS.WeaponMount = mount;
+		mount.WLS.Enemies = mount.WLS.Ships = true;
+		mount.MountedFS = mount.gameObject.AddComponent<TFs>();
+		mount.MountedFS.WeaponMount = mount;
+		Node(mount.gameObject, "Graphics1");
+		Node(mount.gameObject, "Graphics2");
+		Add<TEffect>(mount.gameObject, "Mark1/Yin/WeaponEffect");
+		Add<TResource>(mount.gameObject, "Mark1/Yin/ResourceManager");
+		return mount;
+	}
 }
