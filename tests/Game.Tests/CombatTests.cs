@@ -117,19 +117,9 @@ public class CombatTests : GameTest
 		PartPrefab<Cockpit>(StatsManager.PATH_COCKPITS + 1);
 		Host.NewPrefab("_Parts/_Visuals/_Cockpits/1_v");
 		PartPrefab<Wings>(StatsManager.PATH_WINGS + 1);
-		GameObject wings = Host.NewPrefab("_Parts/_Visuals/_Wings/1_v");
-		foreach (string wing in new[] { "Wing1Model", "Wing2Model" })
-		{
-			Add<MeshRenderer>(wings, wing + "/shieldWing");
-			foreach (string holder in new[] { "WingWeapon1", "WingWeapon2", "WingThruster1", "WingThruster2" })
-				Node(wings, wing + "/" + holder);
-		}
-		Add<BoxCollider>(wings, "WCollider1");
-		Add<BoxCollider>(wings, "WCollider2");
+		WingsVisualPrefab("_Parts/_Visuals/_Wings/1_v");
 		PartPrefab<Thrusters>(StatsManager.PATH_THRUSTERS + 1);
-		GameObject thrusters = Host.NewPrefab("_Parts/_Visuals/_Thrusters/1_v");
-		Add<ThrusterFX>(thrusters, "Thruster1/FX");
-		Add<Light>(thrusters, "ThrusterLight");
+		ThrustersVisualPrefab("_Parts/_Visuals/_Thrusters/1_v");
 		PartPrefab<PowerCore>(StatsManager.PATH_POWER_CORES + 1);
 		PartPrefab<Shield>(StatsManager.PATH_SHIELDS + 1);
 		PartPrefab<MainComputer>(StatsManager.PATH_MAIN_COMPUTERS + 1);

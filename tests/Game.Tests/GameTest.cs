@@ -148,4 +148,26 @@ public abstract class GameTest : IDisposable
 		Add<TResource>(mount.gameObject, "Mark1/Yin/ResourceManager");
 		return mount;
 	}
+
+	// The wings' visuals: both wing models with their shields and the holders of their weapons and thrusters, and colliders
+	protected static void WingsVisualPrefab(string _path)
+	{
+		GameObject wings = Host.NewPrefab(_path);
+		foreach (string wing in new[] { "Wing1Model", "Wing2Model" })
+		{
+			Add<MeshRenderer>(wings, wing + "/shieldWing");
+			foreach (string holder in new[] { "WingWeapon1", "WingWeapon2", "WingThruster1", "WingThruster2" })
+				Node(wings, wing + "/" + holder);
+		}
+		Add<BoxCollider>(wings, "WCollider1");
+		Add<BoxCollider>(wings, "WCollider2");
+	}
+
+	// The thrusters' visuals: the flame effect and the light
+	protected static void ThrustersVisualPrefab(string _path)
+	{
+		GameObject thrusters = Host.NewPrefab(_path);
+		Add<ThrusterFX>(thrusters, "Thruster1/FX");
+		Add<Light>(thrusters, "ThrusterLight");
+	}
 }
