@@ -95,6 +95,15 @@ public class NetworkTests : GameTest
 		Host.Frame();
 		Assert.Equal(("Pilot's game", 2), (PhotonNetwork.room.name, PhotonNetwork.room.playerCount));
 		Assert.False(PhotonNetwork.isMasterClient);
+		Assert.True(m_lobbyMenu.LobbyElements.activeInHierarchy && !m_browserElements.activeSelf);
+		LobbySlot[] slots = m_lobbyMenu.GetComponentsInChildren<LobbySlot>();
+
+		// leaving the joined game resets the lobby's slots and loads the menus again
+		m_master.LeaveGame();
+		Host.Frame();
+		Assert.Null(PhotonNetwork.room);
+		Assert.All(slots, _slot => Assert.Equal(LobbySlot.LOBBY_SLOT_DEFAULT_NAME, _slot.Name));
+		Assert.Equal("Menus_NGUI", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -178,8 +187,8 @@ public class NetworkTests : GameTest
 		m_browserElements.SetActive(true);
 		Host.Frame();
 		m_browser.SelectServerRow("Pilot's game");
-		Assert.True(m_browser.ConnectToGame());
-		ServerList().GetComponent<ScreenChange>().Activate();
+		Host.Frame();
+		m_browser.JoinButton.SendMessage("OnClick");
 		Host.Frame();
 
 		// Bob's machine, the master, makes the players' PlayerSystems here, sends his info and the slots
@@ -449,8 +458,8 @@ public class NetworkTests : GameTest
 		m_browser.ServerListViewPrefab = listPrefab.transform;
 		m_browser.ServerBrowserElements = m_browserElements.transform;
 		m_browser.JoinButton = TextFreeButton<JoinGame>(m_browserElements.transform, "JoinButton");
-		browser.SetActive(true);
 		m_browserElements.SetActive(false);	// until the main menu's Play shows it
+		browser.SetActive(true);
 
 		// the top bar shows the create button out of a game and the lobby buttons in one
 		GameObject topBar = Root("TopBar");
