@@ -248,6 +248,7 @@ public class DamageCarrierTests : GameTest
 
 	// J23: a weapon's simple effects, applied by its firing system to Bob's half-shielded ship as a hit (fire rate 0)
 	// or a beam's frame (fire rate 0.5), change what their code says: his shield, his boost; an ammo supply refills.
+	// A two-type shot (Ignition and Decay, no amplifier) keeps its full damage, less the types' average resistance (20, 0).
 	[Fact]
 	public void SimpleEffectsChangeTheirTarget()
 	{
@@ -256,7 +257,7 @@ public class DamageCarrierTests : GameTest
 		System.Func<ShipTargetableObject, float> shield = ship => ship.TargetHealth;
 		var rows = new (System.Func<ShipMount> fit, float fireRate, System.Func<ShipTargetableObject, float> value, float expected)[]
 		{
-			(() => Ability<PunctualDamage>(ann, 150), 0, shield, 350),
+			(() => Ability<PunctualDamage>(ann, 150, e => TwoTypes(e.gameObject)), 0, shield, 365),
 			(() => Ability<PunctualDamage>(ann, 150, e => { e.MaxDamage = 100; e.MaxDamageTime = 1; }), 0, shield, 400),
 			(() => Ability<PunctualHealing>(ann, 0, e => e.Heal = 200), 0, shield, 700),
 			(() => Ability<ContinuousDamage>(ann, 100), 0.5f, shield, 450),
@@ -267,6 +268,7 @@ public class DamageCarrierTests : GameTest
 		{
 			ShipTargetableObject bob = NewShip(m_bob, 2, 1000);
 			FitPart<Shield>(bob.OwnerShip, Part.PartTypeIDs.SHIELD_GENERATOR);
+			bob.OwnerShip.ShipStats.YinStats[(int)Stats.StatName.IgnitionResistance] = 20;
 			ShipMount weapon = row.fit();
 			Host.Frame();
 			bob.ReceiveDamage(500, m_cid.ID, 14);
@@ -629,6 +631,13 @@ public class DamageCarrierTests : GameTest
 
 	// A player's ship as the master holds it, in the dock (the pilot's) or launched (what Ship.Init, its hull and
 	// Shield.LateInit set)
+	static void TwoTypes(GameObject _weaponEffect)
+	{
+		DamageType types = _weaponEffect.AddComponent<DamageType>();
+		types.DTypes = new[] { DamageTypes.Ignition, DamageTypes.Decay };
+		types.Times = new[] { 3f, 3f };
+	}
+
 	ShipTargetableObject NewShip(PhotonPlayer _owner, int _team, float _shield, Vector3 _position = default(Vector3))
 	{
 		Ship ship = ((Transform)Object.Instantiate(Resources.Load("_Ships/Ship", typeof(Transform)), _position, Quaternion.identity)).GetComponent<Ship>();

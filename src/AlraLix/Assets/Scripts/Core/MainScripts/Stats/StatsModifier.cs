@@ -693,7 +693,7 @@ public class StatsModifier : Stats {
 			{
 				totalAmp += m_totalAmplifyDamageMofidier[(int)_dtypes.DTypes[i]];
 			}
-			totalAmp /= _dtypes.DTypes.Length;
+			totalAmp = 1f + (totalAmp - 1f) / _dtypes.DTypes.Length;
 		}
 		
 		return totalAmp;
