@@ -328,6 +328,9 @@ public class HangarTests : GameTest
 		Assert.Equal(402f, ship.Shield);
 		Assert.Equal(112.5f, ship.Energy);
 		Assert.Equal(1f + (1400f - 395f) / 395f * 0.5f, ship.AmmoModifier, 4);
+		// in Yan mode its cockpit and wings handle 1.2 times better and its hull, cockpit and wings hold 0.8 times the structure
+		ship.SwitchMode();
+		Assert.Equal((84f, 1120f), (ship.Handling, ship.StructuralCapacity));
 	}
 
 	[Fact]
@@ -590,6 +593,9 @@ public class HangarTests : GameTest
 		mk2.Press();
 		Assert.Equal("Plasma Drive II", Text(holder.transform, "Title/Label"));
 		Assert.True(mk2.Button.Selected);
+		holder.transform.Find("Marks/MarkButtons/mk4").GetComponent<MarkButtonHangar>().Press();
+		Assert.Equal("Plasma Drive IV", Text(holder.transform, "Title/Label"));
+		Assert.Contains("145\n253.75\n45.31", Text(holder.transform, "4Details/EnableItems/StatsText"));	// speed, boost speed, boost efficiency
 	}
 
 	#endregion
