@@ -89,6 +89,7 @@ public class NetworkTests : GameTest
 		Host.Frame();
 		m_browser.JoinButton.SendMessage("OnClick");
 		Assert.Equal("The game is not available anymore", MessageBoxText());
+		Assert.True(m_browserElements.activeSelf);
 		m_browser.SelectServerRow(row.ServerName);
 		Host.Frame();
 		m_browser.JoinButton.SendMessage("OnClick");
