@@ -629,8 +629,7 @@ public class DamageCarrierTests : GameTest
 	}
 
 
-	// A player's ship as the master holds it, in the dock (the pilot's) or launched (what Ship.Init, its hull and
-	// Shield.LateInit set)
+	// The damage types a weapon effect's object holds, as its prefab would: Ignition and Decay, 3 s each
 	static void TwoTypes(GameObject _weaponEffect)
 	{
 		DamageType types = _weaponEffect.AddComponent<DamageType>();
@@ -638,6 +637,8 @@ public class DamageCarrierTests : GameTest
 		types.Times = new[] { 3f, 3f };
 	}
 
+	// A player's ship as the master holds it, in the dock (the pilot's) or launched (what Ship.Init, its hull and
+	// Shield.LateInit set)
 	ShipTargetableObject NewShip(PhotonPlayer _owner, int _team, float _shield, Vector3 _position = default(Vector3))
 	{
 		Ship ship = ((Transform)Object.Instantiate(Resources.Load("_Ships/Ship", typeof(Transform)), _position, Quaternion.identity)).GetComponent<Ship>();
