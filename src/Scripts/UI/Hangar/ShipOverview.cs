@@ -192,7 +192,7 @@ public class ShipOverview : PartHolder
 				_curWeight = _stats[0][0];
 				_overWeight = _curWeight-_stats[0][1];
 				_allowedOverWeightPercent = StatsModifier.DefaultHandlingPenality + ((100*(_overWeight/_stats[0][1]))*(100*(_overWeight/_stats[0][1]))*0.07f);
-				_percentLeft = 1-(_allowedOverWeightPercent/100);
+				_percentLeft = Mathf.Max(0f, 1-(_allowedOverWeightPercent/100));
 
 				if(!float.IsInfinity(_percentLeft))
 					(_index == 0 ? m_info.PartStatsYin : m_info.PartStatsYan)[0][18] *= _percentLeft;

@@ -212,6 +212,8 @@ public class StatsModifier : Stats {
 	
 	private void CalculateResistAverage()
 	{
+		m_averageResist[(int)WeaponMode.YIN] = 0f;
+		m_averageResist[(int)WeaponMode.YAN] = 0f;
 		for(int i = (int)StatsDefinition.Index.perf_res; i <= (int)StatsDefinition.Index.combo_res; i++)
 		{
 			m_averageResist[(int)WeaponMode.YIN] += m_statsYin[i];
@@ -247,7 +249,7 @@ public class StatsModifier : Stats {
 				{
 					m_handlingPenality = true;
 					float tempPenality = DefaultHandlingPenality + 100 * ((Weight - StructuralCapacity) / StructuralCapacity) * 100 * ((Weight - StructuralCapacity)/StructuralCapacity) * 0.07f;
-					HandlingModifier = 1f - (tempPenality * 0.01f);
+					HandlingModifier = Mathf.Max(0f, 1f - (tempPenality * 0.01f));
 				}
 				
 				m_ammoBonusActive = false;
