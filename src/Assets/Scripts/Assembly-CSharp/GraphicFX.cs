@@ -196,8 +196,8 @@ public class GraphicFX : MonoBehaviour {
 	public virtual void SetParticleSystemsActive(bool _active){
 		if(m_particleSystems != null){
 			for(int i = 0; i < m_particleSystems.Length; i++){
-				if(m_particleSystems[i].gameObject.activeInHierarchy){
-					m_particleSystems[i].gameObject.SetActive(false);
+				if(m_particleSystems[i].gameObject.activeInHierarchy != _active){
+					m_particleSystems[i].gameObject.SetActive(_active);
 				}
 			}
 		}
@@ -215,6 +215,9 @@ public class GraphicFX : MonoBehaviour {
 	}
 	
 	public virtual void ClearParticleSystem(){
+		if(m_particleSystems == null){
+			return;
+		}
 		for(int i = 0; i < m_particleSystems.Length; i++){
 			m_particleSystems[i].Clear();
 		}
