@@ -14,6 +14,7 @@ public class ParticleWorldLocal : MonoBehaviour {
 	
 	private void Update(){
 		
+		if(!Parent) return;
 		m_posDelta = Parent.position - m_previousPos;
 		
 		if(Parent && m_particleSystem.particleCount > 0 && m_posDelta != Vector3.zero){
