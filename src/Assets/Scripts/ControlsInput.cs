@@ -289,7 +289,7 @@ public class ControlsInput
                 {
                     split = main.Split('*');
 
-                    for (int j = 0; j < (int)Action.COUNT; ++j)
+                    for (int j = 0; j < (int)Action.COUNT && j < split.Length; ++j)
                     {
                         m_controlProfiles[i, 0][j].SetControlFromPrefs(split[j]);
                     }
@@ -298,12 +298,12 @@ public class ControlsInput
                 {
                     Debug.LogError("Error in ProfileControl" + (i + 1).ToString() + " Main Inputs");
                 }
-                alt = splitString[1];
+                alt = splitString.Length > 1 ? splitString[1] : string.Empty;
                 if (!string.IsNullOrEmpty(alt))
                 {
                     split = alt.Split('*');
 
-                    for (int j = 0; j < (int)Action.COUNT; ++j)
+                    for (int j = 0; j < (int)Action.COUNT && j < split.Length; ++j)
                     {
                         m_controlProfiles[i, 1][j].SetControlFromPrefs(split[j]);
                     }
