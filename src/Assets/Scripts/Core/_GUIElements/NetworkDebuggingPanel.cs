@@ -129,7 +129,7 @@ public class NetworkDebuggingPanel : MonoBehaviour {
     gameObject.SetActive(true);
     this.m_display = !this.m_display;
     this.m_updatePos = true;
-    if (this.m_display) LoadConfig();
+    if (this.m_display && !this.m_initialized) LoadConfig();
   }
 
   /// <summary>
