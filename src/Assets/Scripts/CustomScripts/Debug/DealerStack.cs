@@ -37,8 +37,8 @@ public class DealerStack
 
 	public void ClassicPush(int _item)
 	{
-		for (int i = m_size - 1; i > 0; i--) 
-			m_items[i+1] = m_items[i];
+		for (int i = 0; i < m_size - 1; i++) 
+			m_items[i] = m_items[i+1];
 
 		m_items[m_size-1] = _item;
 	}
