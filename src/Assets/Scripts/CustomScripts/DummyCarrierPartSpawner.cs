@@ -60,7 +60,7 @@ public class DummyCarrierPartSpawner : MonoBehaviour
 			// Check if initialization is finished
 			m_partInit = (m_dummyPart != null) && m_dummyPart.HasBeenInitialized;
 		}
-		else if (Global.GameStarted && !m_dummySpawned)
+		else if (Global.GameStarted && !m_dummySpawned && m_dummyPart != null)
 		{
 			m_dummySpawned = true;
 			m_dummyPart.gameObject.GetComponent<TutorialUseWeapons>().Init(m_stepID);
