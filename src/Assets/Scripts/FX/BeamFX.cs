@@ -53,7 +53,10 @@ public class BeamFX : GraphicFX
         m_endAudio = m_explosionHit.GetComponent<AudioSourceController>();
 		
         SetActive(false);
-        m_ray.enableEmission = true;
+        if(m_ray)
+        {
+            m_ray.enableEmission = true;
+        }
     }
 
     void Update()
@@ -66,7 +69,7 @@ public class BeamFX : GraphicFX
 
     void LateUpdate()
     {
-        if (m_ray.particleCount >= 0)
+        if (m_ray && m_ray.particleCount >= 0)
         {
             ParticleSystem.Particle[] particles = new ParticleSystem.Particle[m_ray.particleCount];
             int amt = m_ray.GetParticles(particles);
@@ -100,7 +103,7 @@ public class BeamFX : GraphicFX
         }
         if(!LastActive)
         {
-            if(m_ray.particleCount == 0 && m_ray.gameObject.activeInHierarchy)
+            if(m_ray && m_ray.particleCount == 0 && m_ray.gameObject.activeInHierarchy)
             {
                 m_ray.gameObject.SetActive(false);
                 m_ray.enableEmission = false;
