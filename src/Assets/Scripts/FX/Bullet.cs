@@ -25,7 +25,7 @@ public class Bullet
 
     public void Update()
     {
-        if(Target is ShipTargetableObject)
+        if(Target is ShipTargetableObject && Target != null)
         {
             EndPos = Target.transform.TransformPoint(RelativeEndPos);
             Trans.forward = (EndPos - Trans.position);
