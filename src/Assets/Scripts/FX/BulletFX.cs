@@ -13,6 +13,7 @@ public class BulletFX : GraphicFX
 	private ParticleSystem m_startExplosion;
     private ParticleSystem m_endExplosion;
     private bool m_hit;
+    private bool[] m_bulletHit;
     public float Acceleration;
     private Vector3 m_startPosition;
     private Vector3 m_endPosition;
@@ -36,6 +37,7 @@ public class BulletFX : GraphicFX
     {
         base.Awake();
 		m_bullets = new Bullet[BulletCount];
+        m_bulletHit = new bool[BulletCount];
         m_bulletTemplate = transform.Find("NormalGraphics/Bullet");
         m_startExplosion = transform.Find("ParticleSystems/StartExplosion").GetComponent<ParticleSystem>();
         m_endExplosion = transform.Find("ParticleSystems/EndExplosion").GetComponent<ParticleSystem>();
@@ -130,6 +132,7 @@ public class BulletFX : GraphicFX
             inheritedVelocity = transform.position - m_lastPosition;
             inheritedVelocity = Vector3.Project(inheritedVelocity, transform.forward);
         }
+        m_bulletHit[m_currentBullet] = m_hit;
         m_bullets[m_currentBullet].Fire(m_startPosition, m_endPosition, Acceleration == 0f ? Speed : Mathf.Clamp(StartSpeed + InheritVel * inheritedVelocity.magnitude, StartSpeed, Speed));
         m_bullets[m_currentBullet].Trans.gameObject.SetActive(true);
         enabled = true;
@@ -159,7 +162,7 @@ public class BulletFX : GraphicFX
     public void Explode(int _bullet)
     {
         m_bullets[_bullet].Trans.gameObject.SetActive(false);
-        if(m_hit)
+        if(m_bulletHit[_bullet])
         {
             if (!m_endExplosion.gameObject.activeInHierarchy)
             {
