@@ -55,6 +55,12 @@ public class FXSystem : MonoBehaviour
     FXSystem[] m_childFXSystems;
     bool m_affectChildren;
 
+    void Awake()
+    {
+        SetBase();
+        m_originalParent = transform.parent;
+    }
+
 	// Use this for initialization
 	protected void Start ()
     {
