@@ -24,6 +24,10 @@ public class FXSystemText : FXSystem
     {
         base.StartFX (_loop);
         m_currentChar = 0;
+        if (Text != null && m_baseText != null)
+        {
+            Text.text = string.Empty;
+        }
         
     }
 
