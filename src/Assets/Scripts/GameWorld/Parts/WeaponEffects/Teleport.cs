@@ -139,6 +139,7 @@ public class Teleport : WeaponEffect {
                     if(m_dock.collider.bounds.Contains(m_target.transform.position))
                     {
                         m_dock.DockingBay.DockingRequest(m_target.OwnerShip);
+                        m_collided = false;
                     }
                     else
                     {
