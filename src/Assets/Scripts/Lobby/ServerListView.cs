@@ -106,7 +106,7 @@ public class ServerListView : ListView {
 
     private void InitSwitchScripts()
     {
-        if ( m_screenChangeHasBeenInitialized == false || m_screenChange == null && m_serverBrowser )
+        if ( ( m_screenChangeHasBeenInitialized == false || m_screenChange == null ) && m_serverBrowser )
         {
             m_screenChange                      = GetComponent<ScreenChange>();
             m_screenChange.DisplayedScreens     = new Transform[1]{ Global.Lobby.LobbyVisual.LobbyElements.transform };
