@@ -16,9 +16,7 @@ public class ScreenChange : ButtonReaction
             MenuScreen s = DisplayedScreens[i].GetComponent<MenuScreen>();
             if (s == null)
                 DisplayedScreens[i].gameObject.SetActive(true);
-            else if (DisplayedScreens[i].gameObject.activeInHierarchy)
-                s.Deactivate();
-            else
+            else if (!DisplayedScreens[i].gameObject.activeInHierarchy)
                 s.Activate();
             
         }
