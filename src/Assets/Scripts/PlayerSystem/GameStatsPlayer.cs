@@ -1,3 +1,5 @@
+using System.Globalization;
+
 [System.Serializable]
 public class GameStatsPlayer  {
 	public float[] Stats = new float[3];	
@@ -19,7 +21,7 @@ public class GameStatsPlayer  {
 	{
 		string stats = string.Empty;
 		for(int i = 0; i < Stats.Length; ++i){
-			stats += Stats[i].ToString("0.000") + ",";
+			stats += Stats[i].ToString("0.000", CultureInfo.InvariantCulture) + ",";
 		}
 		return stats;
 	}
@@ -35,7 +37,7 @@ public class GameStatsPlayer  {
 		string[] stats = _value.Split(",".ToCharArray());
 		for(int i = 0; i < Stats.Length && i < stats.Length; ++i){
 			float value;
-			float.TryParse(stats[i], out value);
+			float.TryParse(stats[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
 			Stats[i] = value;
 		
 		}
