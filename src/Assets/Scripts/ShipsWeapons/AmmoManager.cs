@@ -73,7 +73,7 @@ public class AmmoManager : RessourceManager
 
     public override void ConsumeResource()
     {
-        AmmoCount -= (m_isOnShip ? (int)(AMMO_CONSUMPTION * m_ship.AmmoUseMultiplier) : AMMO_CONSUMPTION);
+        AmmoCount -= (m_isOnShip ? Mathf.Max(AMMO_CONSUMPTION, (int)(AMMO_CONSUMPTION * m_ship.AmmoUseMultiplier)) : AMMO_CONSUMPTION);
 
         if (AmmoCount <= 0 && !WeaponMount.MountedFS.IsEmptyAmmo)
         {
