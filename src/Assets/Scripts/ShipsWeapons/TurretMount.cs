@@ -67,7 +67,7 @@ public class TurretMount : Mount
         }
 
         m_sqrTriggerDistance = TriggerDistance * TriggerDistance;
-        m_currentSqrDistanceToTarget = TriggerDistance + 1.0f;
+        m_currentSqrDistanceToTarget = (TriggerDistance + 1.0f) * (TriggerDistance + 1.0f);
 
         float[] YinStat = new float[38];
         bool success = StatsManager.GetTurretStats(ShopID, CurrentMark, ref YinStat);
