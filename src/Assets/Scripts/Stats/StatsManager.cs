@@ -229,7 +229,7 @@ public class StatsManager : MonoBehaviour
 
 			for(int j = 0; j < m_partPerSpeciePerTypeBuffer[i].Length; ++j)
 			{
-				m_partCatalog[i][j] = m_partPerSpeciePerTypeBuffer[i][j].ToArray();
+				m_partCatalog[i][j] = m_partPerSpeciePerTypeBuffer[i][j] != null ? m_partPerSpeciePerTypeBuffer[i][j].ToArray() : new int[0];
 			}
 		}
 		
