@@ -1,7 +1,7 @@
 // Stand-in for the Unity 4 immediate-mode GUI (GUI, GUILayout, GUIStyle, Event...): draws nothing; not the real engine.
 namespace UnityEngine
 {
-	public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Layout = 8 }
+	public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Layout = 8, Used = 12 }
 
 	public class Event
 	{
@@ -19,6 +19,8 @@ namespace UnityEngine
 			button = _button;
 			mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 		}
+
+		public void Use() { type = EventType.Used; }
 
 		// The key or mouse event the host made this frame (Input.PressKey...), else a Layout event.
 		public static Event current { get { return Input.s_event ?? new Event(EventType.Layout, KeyCode.None, '\0', 0); } }

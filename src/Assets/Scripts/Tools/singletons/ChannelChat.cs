@@ -134,7 +134,7 @@ public class ChannelChat : MonoBehaviour
             }
             else if (Event.current.keyCode == KeyCode.F7)
             {
-                m_show = false;
+                Event.current.Use();
             }
         }
     }
