@@ -49,6 +49,9 @@ public class AbilityDisplay : MonoBehaviour
     {
         if (m_displayInitialized)
         {
+            if (ConnectedShipList.LocalPlayer == null || ConnectedShipList.LocalPlayer.PlayerCurrentShip == null)
+                return;
+
             if (AbilityID == AbilityType.Special)
             {
                 if (m_targetAbility != ConnectedShipList.LocalPlayer.PlayerCurrentShip.AddOnAbility)
