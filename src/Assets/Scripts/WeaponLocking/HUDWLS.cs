@@ -31,7 +31,7 @@ public class HUDWLS : WeaponLockingSystem
     }
     new void Update()
     {
-        if (m_ownerShipHasBeenInitialized && m_ownerShip.IsLocalPlayer)
+        if (m_ownerShipHasBeenInitialized && m_ownerShip && m_ownerShip.IsLocalPlayer)
         {
             base.Update();
             if (WeaponMount.IsActivated && !AtLeast1TargetReady())
