@@ -239,7 +239,7 @@ public class IndicatorDisplay : MonoBehaviour
 				if (!outOfRangeAndInvisible && !outOfBounds && !SeeThroughWall &&
 				    Physics.Linecast(shipCenter.position, tis, out hit, ConnectedShipList.IgnoreProjectilesAndShipsLayerMasks))
 				{
-					CarrierPartTargetableObject hitTarget = (CarrierPartTargetableObject)UnityEngineExtensions.RetreiveTargetObjFromCollider(hit.collider);
+					CarrierPartTargetableObject hitTarget = UnityEngineExtensions.RetreiveTargetObjFromCollider(hit.collider) as CarrierPartTargetableObject;
 					if (hitTarget == null || hitTarget != this)
 					{
 						outOfRangeAndInvisible = true;

@@ -306,7 +306,7 @@ public class WeaponLockingSystem : Photon.MonoBehaviour
             // hit ship layer 
             if (hit.collider != null && hit.collider.tag != "Ship")
             {
-                CarrierPartTargetableObject hitObj = (CarrierPartTargetableObject)hit.collider.RetreiveTargetObjFromCollider();
+                CarrierPartTargetableObject hitObj = hit.collider.RetreiveTargetObjFromCollider() as CarrierPartTargetableObject;
                 if (hitObj)
                 {
                     if (hitObj.name == "Hull")
