@@ -26,6 +26,10 @@ public class MultiPhaseWeapon : FiringSystem {
 			m_yinPhases = new Phase[0];
 		}
 
+		if(m_yanPhases == null){
+			m_yanPhases = new Phase[0];
+		}
+
 		if(WeaponMount.IsGuantriCompatible && !UseSameWeaponEffect){
 			for(int i = 0; i < m_yanPhases.Length; i++){
 				m_yanPhases[i].SyncStats(OwnerStats);
