@@ -87,7 +87,7 @@ public class Phase : MonoBehaviour{
 		m_progressionTimer = PhaseDuration;
 		
 		for(int i = 0; i < _targets.Length; i++){
-			if(_targets[i].Target != null && _targets[i].IsReady){
+			if(_permissionToAffect && _targets[i].Target != null && _targets[i].IsReady){
 				Affect(_targets[i].Target, _fireRate);
 			}
 		}
