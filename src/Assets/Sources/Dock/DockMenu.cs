@@ -215,6 +215,7 @@ public class DockMenu : MonoBehaviour
 			// We don't want to loop back to the first slot
 			if (currentDockingSlot < 0)
 			{
+				currentDockingSlot = m_dockPlayerSlots.Length - 1;
 				// We try to find the last accessible slot, ie, the number of players in game
 				// We suppose that every slot inside the number of players in game IS enabled, since they joining sequentially
 				for (int i = 1; i < m_dockPlayerSlots.Length; i++)
