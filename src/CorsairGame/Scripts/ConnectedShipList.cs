@@ -281,9 +281,17 @@ public class ConnectedShipList : Photon.MonoBehaviour {
 		{
 			l = m_listTargetableCarrierPartsTeam1;
 		}
-		else						// Team 2 boss parts are from 200 to 299
+		else if (_targetID < 1000)	// Team 2 boss parts are from 200 to 299
 		{
 			l = m_listTargetableCarrierPartsTeam2;
+		}
+		else if (_targetID < 2000)	// Team 1 miscs are from 1000 to 1999
+		{
+			l = m_listTargetableMiscTeam1;
+		}
+		else						// Team 2 miscs are from 2000 to 2999
+		{
+			l = m_listTargetableMiscTeam2;
 		}
 
 		for (int i = 0; i < l.Count; i++)
