@@ -92,6 +92,8 @@ public class PlayerSystem : Photon.MonoBehaviour
 		bool valid = true;
 		for(int i = 0; i < 2; ++ i)
 		{
+			if(m_chosenShipsIndex[i] < 0 || m_chosenShipsIndex[i] >= m_shipsInfo.Count)
+				return false;
 			for(int j = 0; j < m_shipsInfo[m_chosenShipsIndex[i]].Parts.Length; ++ j)
 				if(m_shipsInfo[m_chosenShipsIndex[i]].Parts[j].ID == 0 && j != 9 && j != 12 && j!=11)
 					valid = false;
@@ -165,6 +167,8 @@ public class PlayerSystem : Photon.MonoBehaviour
 	public ShipInfo[] StringToShipInfoArray(string _shipInfoString, bool _fromDB = false)
 	{
 		//Syntax of the string: shipID:name:specieID:id,mark;id,mark;...;id,mark
+		if(string.IsNullOrEmpty(_shipInfoString))
+			return new ShipInfo[0];
 		string[] shipsInfo 	= _shipInfoString.Split ('|');
 		ShipInfo[] shipInfos= new ShipInfo[shipsInfo.Length];
 		string[] info = null;
@@ -252,10 +256,13 @@ public class PlayerSystem : Photon.MonoBehaviour
 	{
 		if(_index < m_shipsInfo.Count && _index >= 0)
 		{
-			if(_index == m_chosenShipsIndex[0])
-				m_chosenShipsIndex[0] = -1;
-			else if(_index == m_chosenShipsIndex[1])
-				m_chosenShipsIndex[1] = -1;
+			for(int i = 0; i < 2; ++i)
+			{
+				if(_index == m_chosenShipsIndex[i])
+					m_chosenShipsIndex[i] = -1;
+				else if(_index < m_chosenShipsIndex[i])
+					m_chosenShipsIndex[i]--;
+			}
 			
 			m_shipsInfo.RemoveAt(_index);
 
