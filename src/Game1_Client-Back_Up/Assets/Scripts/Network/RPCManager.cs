@@ -36,10 +36,11 @@ public class RPCManager : Photon.MonoBehaviour
 			m_healthSendString = string.Empty;
 			ConnectedShipList.TargetObjDictionary.Values.CopyTo(m_targetObjs,0);
 			 
-			for(int i = 0; i < m_targetObjs.Length; i ++){
+			int targetCount = ConnectedShipList.TargetObjDictionary.Count;
+			for(int i = 0; i < targetCount; i ++){
 				if(m_targetObjs[i].HealthSuppliesChanged){
 					m_healthSendString += m_targetObjs[i].SendHealthString();
-					if(i < m_targetObjs.Length - 1) m_healthSendString += ";";		
+					if(i < targetCount - 1) m_healthSendString += ";";		
 				}
 			}
 
