@@ -110,7 +110,6 @@ public class ServerBrowser : MonoBehaviour
 
 	public bool ConnectToGame()
 	{
-		m_timeout = 10f;
 		bool found = false;
 
 		if(Global.LocalPlayerSystem.NbShipsInHangar >= 2)
@@ -119,9 +118,11 @@ public class ServerBrowser : MonoBehaviour
 			{
 				if (m_selectedGame != string.Empty)
 				{
+					m_timeout = 10f;
 					found = Global.ConnectMaster.ConnectToGame(m_selectedGame);
 					if(!found)
 					{
+						m_timeout = -999f;
 						Global.MessageBox.Show("The game is not available anymore");
 						RefreshServerList();
 					}
