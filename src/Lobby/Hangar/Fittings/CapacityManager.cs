@@ -100,6 +100,7 @@ public class CapacityManager : MonoBehaviour
 		float num3 = 0f;
 		if (m_capacity >= m_consumption)
 		{
+			Bonus = 0;
 			if (UpdateBonus())
 			{
 				Bonus = 1;
