@@ -22,11 +22,11 @@ public class SpawnScript : Photon.MonoBehaviour
 
     // Positions
     public Vector3[] CarrierPositions = new Vector3[] { new Vector3(-700, 0, 0), new Vector3(700, 0, 0) };
-    public static Quaternion[] CarrierRotation = new Quaternion[] { new Quaternion(0, 180, 0, 0) , new Quaternion(0, 0, 0, 0) };
+    public static Quaternion[] CarrierRotation = new Quaternion[] { new Quaternion(0, 1, 0, 0) , new Quaternion(0, 0, 0, 1) };
     public static Vector3[] PlayerStartingPos = new Vector3[] {new Vector3(3f, -109.5f, 30.5f), new Vector3(-3f, -109.5f, 30.5f), new Vector3(9.2f, -109.5f, 25), new Vector3(-9.2f, -109.5f, 25),
                                                                new Vector3(3f, -109.5f, -30.5f), new Vector3(-3f, -109.5f, -30.5f), new Vector3(9.2f, -109.5f, -25), new Vector3(-9.2f, -109.5f, -25)};
-    public static Quaternion[] PlayerStartingRotation = new Quaternion[] { new Quaternion(0 , 0, 0, 0), new Quaternion(0, 0, 0, 0), new Quaternion(0 , 0, 0, 0), new Quaternion(0, 0, 0, 0),
-                                                                           new Quaternion(0, 180 , 0, 0), new Quaternion(0, 180 , 0, 0), new Quaternion(0, 180 , 0, 0), new Quaternion(0, 180 , 0, 0) };
+    public static Quaternion[] PlayerStartingRotation = new Quaternion[] { new Quaternion(0 , 0, 0, 1), new Quaternion(0, 0, 0, 1), new Quaternion(0 , 0, 0, 1), new Quaternion(0, 0, 0, 1),
+                                                                           new Quaternion(0, 1 , 0, 0), new Quaternion(0, 1 , 0, 0), new Quaternion(0, 1 , 0, 0), new Quaternion(0, 1 , 0, 0) };
     public Dock[] TeamDocks;
     private LobbySystem m_lobby;
 
