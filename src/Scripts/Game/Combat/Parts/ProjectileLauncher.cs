@@ -156,6 +156,10 @@ public class ProjectileLauncher : FiringSystem {
                             this.CurrentModeProjectilesList[m_nextProjectileShot].FireProjectile(this.AimingHead, tmpTargets[i].Target,
                                                                     tmpTargets[i].SelectedLockablePointIndex, tmpAimerShotPosition, 
                                                                     this.transform.forward, !(this.m_shootingAimer == 0));
+                            if (j < this.CurrentModeNbProjectilesPerTarget - 1) {
+                                this.CurrentModeAvailableProjectileIDs.Remove(this.CurrentModeProjectilesList[m_nextProjectileShot].ID);
+                                m_launchedProjectiles.Add(this.CurrentModeProjectilesList[m_nextProjectileShot]);
+                            }
                         }
                         if (this.LoseLockAfterFire) WeaponMount.WLS.AddTargetToReset(tmpTargets[i]);
                     }
@@ -279,7 +283,7 @@ public class ProjectileLauncher : FiringSystem {
             nextid = availableIds[0];
         } else {
             for (int i = 0; i < m_launchedProjectiles.Count; i++) {
-                if (m_launchedProjectiles[i].ListID == (int)this.WeaponMount.PartStats.CurrentMode) {
+                if (m_launchedProjectiles[i].ListID == (this.UseSameProjectile ? 0 : (int)this.WeaponMount.PartStats.CurrentMode)) {
                     if (this.DestroyOlderProjectileOnOver && i == 0) continue;
                     else nextid = m_launchedProjectiles[i].ID;
                 }
