@@ -7,7 +7,7 @@ public class ContinuousHealing : WeaponEffect
     {
         if ((_target != null) && (!_target.IsTargetDestroyed))
         {
-            if (_target.TargetHealth < _target.GetComponent<Ship>().ShipShieldGenerator.MaxShieldPower)
+            if ((_target.GetComponent<Ship>() != null) && (_target.TargetHealth < _target.GetComponent<Ship>().ShipShieldGenerator.MaxShieldPower))
             {
                 _target.ReceiveDamage(-Heal * _fireRate * m_effectPotency, OwnerID, OwnerTargetID);
                 _target.Supply(TargetableObject.SupplyTypes.Shield);
