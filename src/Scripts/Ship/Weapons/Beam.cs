@@ -240,6 +240,10 @@ public class Beam : FiringSystem
 							addedTargets++;
 						}
 					}
+					else
+					{
+						addedTargets = 1;
+					}
 
 					if(IsRemote)
 					{
