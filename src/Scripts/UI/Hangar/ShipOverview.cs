@@ -250,7 +250,7 @@ public class ShipOverview : PartHolder
 			for(int _index=0; _index<2; _index++)
 			{
 				_stats = (_index == 0 ? m_info.PartStatsYin : m_info.PartStatsYan);
-				_maxOverHeat = CurrentModeStats[0][5];
+				_maxOverHeat = _stats[0][5];
 				_overHeat = -_value;
 				_allowedOverHeatPercent = StatsModifier.DefaultHeatPenality + ((100*(_overHeat/_maxOverHeat))*(100*(_overHeat/_maxOverHeat))*0.07f);
 				_percentLeft = 1-(_allowedOverHeatPercent/100);
