@@ -277,7 +277,7 @@ public abstract class FiringSystem : Photon.MonoBehaviour
 
     public void UpdateHit(TargetableObject _target, Vector3 _hitPos, float _fireRate)
     {
-        UpdateHit(_target, _hitPos, _target == null ? Vector3.zero : _target.transform.InverseTransformDirection((_target.transform.position + _target.transform.TransformPoint(_hitPos) - transform.position).normalized), _fireRate);
+        UpdateHit(_target, _hitPos, _target == null ? Vector3.zero : _target.transform.InverseTransformDirection((_target.transform.TransformPoint(_hitPos) - transform.position).normalized), _fireRate);
     }
 
     public void UpdateHit(TargetableObject _target, Vector3 _hitPos, Vector3 _hitDir, float _fireRate)
