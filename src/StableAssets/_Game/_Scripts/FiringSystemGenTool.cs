@@ -120,6 +120,8 @@ public class FiringSystemGenTool
             {
                 if (newEffectCount < oldCount)
                 {
+                    WeaponEffect we = effects[effects.Count - 1];
+                    if (we) { m_parent.DestroyWeaponEffectComponent(ref we); }
                     effects.RemoveAt(effects.Count - 1);
                     foldouts.RemoveAt(foldouts.Count - 1);
                 }
