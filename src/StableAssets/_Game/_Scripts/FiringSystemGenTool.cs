@@ -219,6 +219,7 @@ public class FiringSystemGenTool
         _to.YanTargetRequired = _from.YanTargetRequired;
         _to.YinLoseLockAfterFire = _from.YinLoseLockAfterFire;
         _to.YanLoseLockAfterFire = _from.YanLoseLockAfterFire;
+        _to.ShootOnce = _from.ShootOnce;
 
         _to.EffectDoneByLocalPlayer = _from.EffectDoneByLocalPlayer;
         _to.EffectDoneByBoth = _from.EffectDoneByBoth;
@@ -264,6 +265,11 @@ public class FiringSystemGenTool
             for (int j = 0; j < _from.YinWeaponEffectsEnum[i].Length; j++)
             {
                 _to.YinWeaponEffectsEnum[i][j] = _from.YinWeaponEffectsEnum[i][j];
+            }
+            if (_to.YanWeaponEffectsEnum[i].Length != _from.YanWeaponEffectsEnum[i].Length) { Array.Resize(ref _to.YanWeaponEffectsEnum[i], _from.YanWeaponEffectsEnum[i].Length); }
+            for (int j = 0; j < _from.YanWeaponEffectsEnum[i].Length; j++)
+            {
+                _to.YanWeaponEffectsEnum[i][j] = _from.YanWeaponEffectsEnum[i][j];
             }
 
 

@@ -20,9 +20,12 @@ public class WeaponGenHolder : MonoBehaviour
     void Awake()
     {
         FoldOutGeneralParams = true;
-        FiringSystem = new FiringSystemGenTool();
+        if (FiringSystem == null)
+            FiringSystem = new FiringSystemGenTool();
         FiringSystem.SetParent(this);
-        WLS = new WLSGenTool();
+        UpdateFiringSystemType();
+        if (WLS == null)
+            WLS = new WLSGenTool();
 
         for (int i = 0; i < 4; i++)
         {
