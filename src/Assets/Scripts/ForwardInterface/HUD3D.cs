@@ -134,7 +134,7 @@ public class HUD3D : MonoBehaviour {
 	private void UpdateDamageTypeIcons() {
 		if (m_playerShip.TargetObj.DTypes != null) {
 			for (int i = 0; i < m_playerShip.TargetObj.DTypes.Length; ++i) {
-				if (m_playerShip.TargetObj.DTypes[i].Timer > 0) {
+				if (m_playerShip.TargetObj.DTypes[i] != null && m_playerShip.TargetObj.DTypes[i].Timer > 0) {
 					if (m_playerShip.TargetObj.DTypes[i].Refreshed) {
 						m_playerShip.TargetObj.DTypes[i].Refreshed = false;
 						m_damageTypeIcons[i].StartIcon(m_playerShip.TargetObj.DTypes[i].Timer, 0);

@@ -362,6 +362,10 @@ public class TargetableObject : Photon.MonoBehaviour
         // Update damage timers
         for (int i = 0; i < m_dTypes.Length; i++)
         {
+            if (m_dTypes[i] == null)
+            {
+                continue;
+            }
             m_dTypes[i].Update(regen);
             CheckDTypeEnd(i);
         }
@@ -396,6 +400,10 @@ public class TargetableObject : Photon.MonoBehaviour
                 string DTypes = string.Empty;
                 for (int i = 0; i < m_dTypes.Length; i++)
                 {
+                    if (m_dTypes[i] == null)
+                    {
+                        continue;
+                    }
                     DTypes += m_dTypes[i].ToString() + ";";
                 }
                 
@@ -852,6 +860,10 @@ public class TargetableObject : Photon.MonoBehaviour
     {
         for (int i = 0; i < m_dTypes.Length; i++)
         {
+            if (m_dTypes[i] == null)
+            {
+                continue;
+            }
             m_dTypes[i].Timer = 0;
         }
 
@@ -1205,6 +1217,10 @@ public class TargetableObject : Photon.MonoBehaviour
         float timeLeft;
         for (int i = 0; i < m_dTypes.Length; i++)
         {
+            if (m_dTypes[i] == null)
+            {
+                continue;
+            }
             temp = values[i];
             timeLeft = float.Parse(temp.Split(':')[(int)DTypeInstance.Params.Timer]);
 
