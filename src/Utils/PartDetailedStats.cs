@@ -148,6 +148,11 @@ public class PartDetailedStats : PartHolderPart
 			{
 				m_defaultPanelVisual.gameObject.SetActive(!m_displayWeaponPanel);
 				m_weaponPanelVisual.gameObject.SetActive(m_displayWeaponPanel);
+				if(!m_updatePosition)
+				{
+					m_enableItems.gameObject.SetActive(true);
+					m_extraEnable.gameObject.SetActive(HasExtra);
+				}
 			}
 			m_resistanceHolder.gameObject.SetActive(!m_displayWeaponPanel);
 			m_targetingHolder.gameObject.SetActive(!m_displayWeaponPanel);
