@@ -80,6 +80,8 @@ public class Decoy : Projectile
 		m_decoyStats.CopyStats(		m_OwnerShip.ShipStats);
 		InitTargetableObject();
 		InitWeapon();
+		m_projectile.SetActive(false);
+		m_ownerHasBeenInitialized = true;
 
 	}
 
@@ -377,7 +379,8 @@ public class Decoy : Projectile
 		m_targetObj.Revive(					m_targetObj.MaxTargetHealth);
 
 		m_collidersHolder.gameObject.SetActive(			true);	
-		m_autoWeapon.ActivateWeapon(true);
+		if(m_autoWeapon)
+			m_autoWeapon.ActivateWeapon(true);
 		m_sphereCollider.enabled = true;
 		
 		if(m_explosiveDetectionCollider)
@@ -427,13 +430,15 @@ public class Decoy : Projectile
 	{
 		m_targetObj.UnTargetable = true;
 		m_collidersHolder.gameObject.SetActive(false);
-		m_autoWeapon.ActivateWeapon(false);
+		if(m_autoWeapon)
+			m_autoWeapon.ActivateWeapon(false);
 		m_sphereCollider.enabled 		= false;
 
 		if(m_explosiveDetectionCollider)
 			m_explosiveDetectionCollider.enabled = false;
 
-		m_autoWeapon.MountedFS.StopShooting();
+		if(m_autoWeapon)
+			m_autoWeapon.MountedFS.StopShooting();
 		base.SendProjectileDestroyed(_hitTarget, _position, _localPosition, _targetID);
 
 		Global.Map.RemoveTarget(m_targetObj, m_targetObj.ServerTeam != Global.LocalPlayerSystem.TeamID ? MapCursor.CursorAllegiance.ENEMY : MapCursor.CursorAllegiance.FRIENDLY, MapCursor.CursorType.DECOY);
