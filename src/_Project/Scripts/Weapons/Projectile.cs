@@ -157,7 +157,7 @@ public class Projectile : MovableObject
 		}
 		
 		// Retrieve local/global position depending if we hit the target or not
-		Vector3 localPosition = m_hitRightTarget ? LookAtTarget.transform.InverseTransformPoint(m_transform.position) : m_transform.position;
+		Vector3 localPosition = m_hitRightTarget && LookAtTarget ? LookAtTarget.transform.InverseTransformPoint(m_transform.position) : m_transform.position;
 		Vector3 globalPosition = m_hitRightTarget && LookAtTarget ? m_transform.position - LookAtTarget.transform.position : m_transform.position;
 		
 		OwnerWeapon.photonView.RPC("SendProjectileDestroyed", PhotonTargets.All, ID, m_hitRightTarget, globalPosition, localPosition, _targetID);
