@@ -123,7 +123,7 @@ public class TraitsManager : MonoBehaviour {
 		for(int i = 0; i < _traits.Length; i++){
 			for(int j = 0; j < _traits[i].Length; j++){
 				
-				for(int a = 0; a < _traits[i][j].Conditions.Count; a++){
+				{
 					
 					//we go through all the conditions
 					foreach(Trait.Condition.Type condType in _traits[i][j].Conditions){
