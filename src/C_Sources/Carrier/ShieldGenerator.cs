@@ -19,7 +19,7 @@ public class ShieldGenerator : CarrierPart
     {
         base.InitCarrierPart();
         
-        if (TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
+        if (m_carrierOwner != null && TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
             m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.SHIELD_GENERATOR);
     }
     

@@ -28,7 +28,7 @@ public class SupportPowerSource : CarrierPart
     {
         base.InitCarrierPart();
         
-        if (TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
+        if (m_carrierOwner != null && TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
             m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.SUPPORT_POWERSOURCE);
     }
     

@@ -13,7 +13,7 @@ public class AmmoWarehouse : CarrierPart
 	protected override void InitCarrierPart()
 	{
 		base.InitCarrierPart();
-		if (TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
+		if (m_carrierOwner != null && TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
 		{
 			m_carrierOwner.SetPart(this, 3);
 		}
