@@ -98,7 +98,7 @@ public class CannonBattery : CarrierPart
 		base.InitCarrierPart();
 		if (TargetObj.TargetID != -1)
 		{
-			if (PhotonNetwork.isNonMasterClientInRoom)
+			if (PhotonNetwork.isNonMasterClientInRoom && m_carrierOwner != null)
 			{
 				m_carrierOwner.SetPart(this, 7);
 			}
@@ -223,9 +223,9 @@ public class CannonBattery : CarrierPart
 
 	private void ShootMainCannons()
 	{
-		if (PhotonNetwork.isMasterClient)
+		if (PhotonNetwork.isMasterClient && m_enemyCarrier != null)
 		{
-			m_enemyCarrier.NbPartsAlive--;
+			m_enemyCarrier.NbPartsAlive = Mathf.Max(0, m_enemyCarrier.NbPartsAlive - 1);
 		}
 		m_shooted = true;
 		m_sendAlert = true;
