@@ -195,11 +195,11 @@ public class ShipTargetableObject : TargetableObject
         }
     }
 
-    public virtual void IncreaseNegEffect(DamageTypeManager.StatusEffects _type, NegativeEffectManager.NegEffectPotency _potency, float _tiggerValue)
+    public virtual void IncreaseNegEffect(DamageTypeManager.StatusEffects _type, NegativeEffectManager.NegEffectPotency _potency, float _triggerValue)
     {
         if (this.m_negEffectManager)
         {
-            this.m_negEffectManager.IncreaseNegEffect(_type, _potency, _tiggerValue);
+            this.m_negEffectManager.IncreaseNegEffect(_type, _potency, _triggerValue);
         }
         else
         {

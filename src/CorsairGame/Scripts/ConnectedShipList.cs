@@ -133,17 +133,17 @@ public class ConnectedShipList : Photon.MonoBehaviour {
 	public static int AddShip(TargetableObject _to)
 	{
 		List<TargetableObject> l = null;
-		int _3rdDigit = -1;
+		int newID = -1;
 
 		if (_to.ServerTeam == 1)
 		{
 			l = m_listTargetableShipsTeam1;
-			_3rdDigit = 10;		// Team1 ships ids are in the 1st range. (10-19)
+			newID = 10;		// Team1 ships ids are in the 1st range. (10-19)
 		}
 		else
 		{
 			l = m_listTargetableShipsTeam2;
-			_3rdDigit = 20;	// Team2 ships ids are in the 2nd range (20-29) 
+			newID = 20;	// Team2 ships ids are in the 2nd range (20-29) 
 		}
 
 		if (l.Count > 0)	// If there's no ship yet, start using the first IDs
@@ -151,55 +151,55 @@ public class ConnectedShipList : Photon.MonoBehaviour {
 			TargetableObject last = l[l.Count - 1];		// Get the last ship in the list
 			if (((last.TargetID + 1) % 10) != 0) // If the ID isn't 9 (and so we didn't leave the range) we use the next ID
 			{
-				_3rdDigit = last.TargetID + 1;			// Take the next ID
+				newID = last.TargetID + 1;			// Take the next ID
 			}
 			else
 			{
-				_3rdDigit = last.TargetID + 20;		// OR we start over with the first ID of the team and skip the second one
+				newID = last.TargetID + 20;		// OR we start over with the first ID of the team and skip the second one
 			}
 		}
 
-		if (_3rdDigit >= 100)
+		if (newID >= 100)
 		{
 			Debug.LogError("We have reached the max amount of ships for a team! Must find another way to calculate IDs");
 		}
-		_to.TargetID = _3rdDigit;
+		_to.TargetID = newID;
 
 		AddTargetableObject(_to);
 
-		return _3rdDigit;
+		return newID;
 	}
 
 	public static int AddMisc(TargetableObject _to)
 	{
 		List<TargetableObject> l = null;
-		int _3rdDigit = -1;
+		int newID = -1;
 
 		if (_to.ServerTeam == 1)
 		{
 			l = m_listTargetableMiscTeam1;
-			_3rdDigit = 1000;	// Team1 miscs ids are in the 1st range. (1000-1999)
+			newID = 1000;	// Team1 miscs ids are in the 1st range. (1000-1999)
 		}
 		else
 		{
 			l = m_listTargetableMiscTeam2;
-			_3rdDigit = 2000;	// Team2 miscs ids are in the 2nd range (2000-2999) 
+			newID = 2000;	// Team2 miscs ids are in the 2nd range (2000-2999) 
 		}
 
 		if (l.Count > 0)	// If there's no misc yet, start using the first IDs
 		{
-			_3rdDigit = l[l.Count - 1].TargetID+1; // Take the next id
+			newID = l[l.Count - 1].TargetID+1; // Take the next id
 		}
 
-		if (_3rdDigit >= 3000)
+		if (newID >= 3000)
 		{
 			Debug.LogError("We have reached the max amount of miscs for a team! Must find another way to calculate IDs");
 		}
-		_to.TargetID = _3rdDigit;
+		_to.TargetID = newID;
 		
 		AddTargetableObject(_to);
 
-		return _3rdDigit;
+		return newID;
 	}
 
 	public static void AddTargetableObject(TargetableObject _to, bool _turret = false, bool _isDummy = false)

@@ -136,14 +136,14 @@ public class HUDWLS : WeaponLockingSystem
                     {
                         Vector3 globalLockablePos = _to.transform.TransformPoint(_to.LockablePoints[i]);
                         bool pointInRange = InRange(globalLockablePos);
-                        bool pointInWocsRange = m_ownerShip.ShipWCU.InAimingZone(_to, i);
+                        bool pointInAimingZone = m_ownerShip.ShipWCU.InAimingZone(_to, i);
                         // check if the target's position is inside the view cone of the weapon
                         bool pointInView = false;
-                        if (pointInRange && pointInWocsRange)
+                        if (pointInRange && pointInAimingZone)
                             pointInView = (Passthrough || ClearView(transform.position, globalLockablePos, _to, i))
                                 && !_to.Stealth;
 
-                        if (pointInRange && pointInView && pointInWocsRange)
+                        if (pointInRange && pointInView && pointInAimingZone)
                         {
                             if (targetToLockIndex == -1 || m_ownerShip.ShipWCU.CloserToCenter(_to.AllCoordsOnScreen[i],
                                 _to.AllCoordsOnScreen[targetToLockIndex]))

@@ -212,14 +212,14 @@ public class LinecastWeapon : FiringSystem {
 				else if(!CurrentModeTargetRequired){
 					oneBeamActive = true;
 
-					Vector3 campPos = transform.position + transform.forward * Range;
+					Vector3 aimPos = transform.position + transform.forward * Range;
 
 					for(int projectile = 0; projectile < ShotsPerRound; projectile++){
 						GraphicFX tempFX = GetModeGraphicFX((int)WeaponMount.PartStats.CurrentMode)[beam, projectile];
 						
 						UnityEngine.Random.seed = m_randomSeed++;
 						Vector3 random = FiringRandom = UnityEngine.Random.insideUnitSphere;
-						Vector3 newPos = campPos + random * ScatterMaxRange;
+						Vector3 newPos = aimPos + random * ScatterMaxRange;
 	
 						direction = newPos - transform.position;
 							

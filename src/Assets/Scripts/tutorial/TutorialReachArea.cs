@@ -29,11 +29,11 @@ public class TutorialReachArea : TutorialObjective
 		base.Update();
 		if (Step != -1)
 		{
-			bool conditionRemsp = Global.TutorialManager.Steps[Step].NbCompletedObjectives == RequireObjectiveCount;
-			if (m_indicator && conditionRemsp != m_indicator.Invisible)
+			bool objectivesDone = Global.TutorialManager.Steps[Step].NbCompletedObjectives == RequireObjectiveCount;
+			if (m_indicator && objectivesDone != m_indicator.Invisible)
 			{
-				m_indicator.Invisible = !conditionRemsp;
-				if (conditionRemsp)
+				m_indicator.Invisible = !objectivesDone;
+				if (objectivesDone)
 				{
 					m_indicator.SetMaxDistance(3000);
 				}

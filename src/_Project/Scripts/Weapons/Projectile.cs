@@ -318,17 +318,17 @@ public class Projectile : MovableObject
     public virtual void CollisionEnter(Collider _collider)
     {
 		if(IsLocalPlayer && m_serverShot) {
-			var ignoreCollision = true;
+			var foreignCollider = true;
 	        for (int i = 0; i < m_ownerColliders.Length; i++)
 	        {
 	            if (_collider == m_ownerColliders[i])
 	            {
-	                ignoreCollision = false;
+	                foreignCollider = false;
 	                i = m_ownerColliders.Length; // break!
 	            }
 	        }
 
-        	if(ignoreCollision) {
+        	if(foreignCollider) {
 	            TargetableObject hitObject = null;
 	            hitObject = _collider.RetreiveTargetObjFromCollider();
 

@@ -63,7 +63,7 @@ public class DecoyTargetableObject : ShipTargetableObject
 		base.ReceiveDamageAndTypes(_damage, null, null, _dealerPhotonPlayerID, _dealerTargetID);
 	}
 
-	public override void IncreaseNegEffect(DamageTypeManager.StatusEffects _type, NegativeEffectManager.NegEffectPotency _potency, float _tiggerValue)
+	public override void IncreaseNegEffect(DamageTypeManager.StatusEffects _type, NegativeEffectManager.NegEffectPotency _potency, float _triggerValue)
 	{
 		// A decoy is affected by no negative effects
 	}

@@ -17,7 +17,7 @@ public class StatsModifier : Stats {
 	protected float[] m_statModifier = new float[StatsDefinition.NB_STATS ];
 	
 	private List<StatBonus>[][] m_amplifyDamageModifier = new List<StatBonus>[NB_MODE][]; 
-	private float[] m_totalAmplifyDamageMofidier = new float[6];
+	private float[] m_totalAmplifyDamageModifier = new float[6];
 		
 	private List<StatBonus>[][] m_bonusList = new List<StatBonus>[NB_MODE][]; 
 	private float[] m_totalBonus = new float[NB_STATS];
@@ -29,7 +29,7 @@ public class StatsModifier : Stats {
 	private bool m_shieldBonusActive = false;
 	private bool m_speedPenality = false;
 	private bool m_energyBonusActive = false;
-	private bool m_heathPenality = false;
+	private bool m_heatPenality = false;
 	
 	protected float[] m_averageResist = new float[NB_MODE];
 
@@ -129,7 +129,7 @@ public class StatsModifier : Stats {
 		{
 			m_totalAmpDmgModHasChanged = false;
 			StatBonus[] ampDmgBonuses = null;
-			for(int i = 0; i < m_totalAmplifyDamageMofidier.Length; i++)
+			for(int i = 0; i < m_totalAmplifyDamageModifier.Length; i++)
 			{
 				newTotalBonus = 0f;
 				int j = 0;
@@ -149,7 +149,7 @@ public class StatsModifier : Stats {
 						j++;
 					}
 				}
-				m_totalAmplifyDamageMofidier[i] = newTotalBonus;
+				m_totalAmplifyDamageModifier[i] = newTotalBonus;
 			}
 		}
 	}
@@ -314,14 +314,14 @@ public class StatsModifier : Stats {
 				m_energyBonusActive = true;
 				EnergyBonus = tempHeat * 0.5f;
 				
-				m_heathPenality = false;
+				m_heatPenality = false;
 				EnergyRechargeRateModifier = 1f;
 				AbilityCooldownModifier = 1f;
 				IgnitionResistanceModifier = 1f;
 			}
 			else if( tempHeat < 0 )
 			{
-				m_heathPenality = true;
+				m_heatPenality = true;
 				float tempPenality = DefaultHeatPenality + 100 * (-tempHeat / HeatCapacity) * 100 * (-tempHeat/HeatCapacity) * 0.07f;
 			
 				EnergyRechargeRateModifier = 1f - (tempPenality * 0.01f);
@@ -336,7 +336,7 @@ public class StatsModifier : Stats {
 				m_energyBonusActive = false;
 				EnergyBonus = 0f;
 				
-				m_heathPenality = false;
+				m_heatPenality = false;
 				EnergyRechargeRateModifier = 1f;
 				AbilityCooldownModifier = 1f;
 				IgnitionResistanceModifier = 1f;
@@ -693,7 +693,7 @@ public class StatsModifier : Stats {
 		{
 			for(int i = 0; i < _dtypes.DTypes.Length; i++)
 			{
-				totalAmp += m_totalAmplifyDamageMofidier[(int)_dtypes.DTypes[i]];
+				totalAmp += m_totalAmplifyDamageModifier[(int)_dtypes.DTypes[i]];
 			}
 			totalAmp = 1f + (totalAmp - 1f) / _dtypes.DTypes.Length;
 		}
