@@ -15,7 +15,7 @@ public class AmmoWarehouse : CarrierPart
 		base.InitCarrierPart();
 		if (m_carrierOwner != null && TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
 		{
-			m_carrierOwner.SetPart(this, 3);
+			m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.AMMO_WAREHOUSE);
 		}
 	}
 

@@ -100,7 +100,7 @@ public class CannonBattery : CarrierPart
 		{
 			if (PhotonNetwork.isNonMasterClientInRoom && m_carrierOwner != null)
 			{
-				m_carrierOwner.SetPart(this, 7);
+				m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.CANNON_BATTERY);
 			}
 			m_enemyCarrier = ConnectedShipList.GetEnemyCarrier(TargetObj.TargetID);
 		}

@@ -16,7 +16,7 @@ public class ComTower : CarrierPart
 		base.InitCarrierPart();
 		if (m_carrierOwner != null && TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
 		{
-			m_carrierOwner.SetPart(this, 6);
+			m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.COM_TOWER);
 		}
 	}
 

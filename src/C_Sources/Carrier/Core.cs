@@ -21,7 +21,7 @@ public class Core : CarrierPart
 		if (TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
 		{
 			m_corePurgeExplosion.OwnerTargetID = TargetObj.TargetID;
-			if (m_carrierOwner != null) m_carrierOwner.SetPart(this, 2);
+			if (m_carrierOwner != null) m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.CORE);
 		}
 	}
 

@@ -15,7 +15,7 @@ public class MainDeck : CarrierPart
 		base.InitCarrierPart();
 		if (m_carrierOwner != null && TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
 		{
-			m_carrierOwner.SetPart(this, 5);
+			m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.MAIN_DECK);
 		}
 	}
 

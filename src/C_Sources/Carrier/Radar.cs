@@ -14,7 +14,7 @@ public class Radar : CarrierPart
 		base.InitCarrierPart();
 		if (m_carrierOwner != null && TargetObj.TargetID != -1 && PhotonNetwork.isNonMasterClientInRoom)
 		{
-			m_carrierOwner.SetPart(this, 1);
+			m_carrierOwner.SetPart(this, (int)Carrier.CarrierPartID.RADAR);
 		}
 	}
 
