@@ -93,11 +93,11 @@ public class ShipCapacityManagers : PartHolderPart
 
 	public void ResetManagers()
 	{
-		if((bool)m_weigthManager)
+		if(m_weigthManager)
 			m_weigthManager.ResetValues();
-		if((bool)m_powerManager)
+		if(m_powerManager)
 			m_powerManager.ResetValues();
-		if((bool)m_heatManager)
+		if(m_heatManager)
 			m_heatManager.ResetValues();
 	}
 

@@ -105,7 +105,7 @@ public class CannonBattery : CarrierPart
 			m_enemyCarrier = ConnectedShipList.GetEnemyCarrier(TargetObj.TargetID);
 		}
 		m_defaultFoward = base.transform.forward;
-		if ((bool)m_carrierOwner)
+		if (m_carrierOwner)
 		{
 			m_nextTargetIndex = (int)((PhotonNetwork.masterClient.name[2] + PhotonNetwork.time) % (double)m_carrierTargetPoints.Length);
 			if (m_carrierOwner.TeamID == 2)
@@ -155,7 +155,7 @@ public class CannonBattery : CarrierPart
 				m_sendAlert = false;
 				string text = (m_friendly ? "Our Cannon Battery is about to fire!" : "Enemy Cannon Battery is about to fire!");
 				m_animator.SetBool("PreparingShoot", true);
-				if ((bool)Global.HudCamera)
+				if (Global.HudCamera)
 				{
 					Global.HudCamera.Hud.Alert(text, m_friendly);
 				}
@@ -167,7 +167,7 @@ public class CannonBattery : CarrierPart
 				m_graphicFX.SetActive(true);
 				m_shootAnimPlay = true;
 				string text2 = (m_friendly ? "Our Cannon Battery is charging up!" : "Enemy Cannon Battery is charging up!");
-				if ((bool)Global.HudCamera)
+				if (Global.HudCamera)
 				{
 					Global.HudCamera.Hud.Alert(text2, m_friendly);
 				}

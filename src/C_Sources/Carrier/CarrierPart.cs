@@ -75,7 +75,7 @@ public class CarrierPart : Photon.MonoBehaviour
 		if (!IsDummyPart)
 		{
 			GameObject gameObject = GameObject.Find("Carrier" + TargetObj.ServerTeam);
-			if ((bool)gameObject)
+			if (gameObject)
 			{
 				m_carrierOwner = gameObject.GetComponent<Carrier>();
 				base.transform.parent = gameObject.transform.Find("Parts");

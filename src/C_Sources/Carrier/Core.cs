@@ -31,7 +31,7 @@ public class Core : CarrierPart
 		if (m_purgeActivationTimer > 0f)
 		{
 			m_purgeActivationTimer -= Time.deltaTime;
-			if (m_purgeActivationTimer <= 0f && (bool)m_corePurgeExplosion)
+			if (m_purgeActivationTimer <= 0f && m_corePurgeExplosion)
 			{
 				m_corePurgeExplosion.Activated();
 			}
@@ -40,7 +40,7 @@ public class Core : CarrierPart
 
 	public void ActivePurge()
 	{
-		if ((bool)m_corePurgeExplosion)
+		if (m_corePurgeExplosion)
 		{
 			m_purgeActivationTimer = PurgeActivationDelay;
 		}

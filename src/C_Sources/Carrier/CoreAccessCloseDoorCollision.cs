@@ -31,7 +31,7 @@ public class CoreAccessCloseDoorCollision : MonoBehaviour
 	private void OnTriggerEnter(Collider _collider)
 	{
 		ShipTargetableObject shipTargetableObject = _collider.RetreiveTargetObjFromCollider() as ShipTargetableObject;
-		if ((bool)shipTargetableObject && m_collidedShipsList.FindIndex((CollidedShips obj) => obj.CollidedShip == shipTargetableObject) == -1)
+		if (shipTargetableObject && m_collidedShipsList.FindIndex((CollidedShips obj) => obj.CollidedShip == shipTargetableObject) == -1)
 		{
 			Debug.Log(_collider);
 			m_collidedShipsList.Add(new CollidedShips(shipTargetableObject));

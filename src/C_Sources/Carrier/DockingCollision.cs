@@ -18,7 +18,7 @@ public class DockingCollision : MonoBehaviour
 		if (m_ownerCarrier.TeamID != -1 && Global.LocalPlayerSystem.TeamID == m_ownerCarrier.TeamID && m_dock == null)
 		{
 			Transform transform = GameObject.Find("DockTeam").transform;
-			if ((bool)transform)
+			if (transform)
 			{
 				m_dock = transform.GetComponent<Dock>();
 			}
@@ -30,7 +30,7 @@ public class DockingCollision : MonoBehaviour
 		if (_collider.name == "BCollider")
 		{
 			TargetableObject targetableObject = _collider.RetreiveTargetObjFromCollider();
-			if ((bool)targetableObject && targetableObject is ShipTargetableObject && !(targetableObject is DecoyTargetableObject))
+			if (targetableObject && targetableObject is ShipTargetableObject && !(targetableObject is DecoyTargetableObject))
 			{
 				ShipTargetableObject shipTargetableObject = (ShipTargetableObject)targetableObject;
 				if (shipTargetableObject.OwnerShip.IsLocalPlayer && !shipTargetableObject.OwnerShip.IsDestroying && !shipTargetableObject.OwnerShip.LeavingDock && !shipTargetableObject.OwnerShip.Docked)

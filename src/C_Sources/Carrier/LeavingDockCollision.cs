@@ -17,7 +17,7 @@ public class LeavingDockCollision : DockingCollision
 		if (_collider.name == "BCollider")
 		{
 			TargetableObject targetableObject = _collider.RetreiveTargetObjFromCollider();
-			if ((bool)targetableObject && targetableObject is ShipTargetableObject)
+			if (targetableObject && targetableObject is ShipTargetableObject)
 			{
 				ShipTargetableObject shipTargetableObject = (ShipTargetableObject)targetableObject;
 				if (shipTargetableObject.OwnerShip.LeavingDock)

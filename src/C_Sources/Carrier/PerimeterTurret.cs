@@ -31,7 +31,7 @@ public class PerimeterTurret : CarrierPart
 		if (!IsDummyPart)
 		{
 			GameObject gameObject = GameObject.Find("Carrier" + TargetObj.ServerTeam);
-			if ((bool)gameObject)
+			if (gameObject)
 			{
 				m_carrierOwner = gameObject.GetComponent<Carrier>();
 				base.transform.parent = m_carrierOwner.CarrierTurretsHolder.transform;

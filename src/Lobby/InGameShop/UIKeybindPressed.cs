@@ -18,7 +18,7 @@ public class UIKeybindPressed : UIButtonClickEvent
 
     protected override void OnClick()
     {
-        if ((bool)EventReceiver && !string.IsNullOrEmpty(FunctionName))
+        if (EventReceiver && !string.IsNullOrEmpty(FunctionName))
         {
             EventReceiver.SendMessage(FunctionName, IsAltKeybind, SendMessageOptions.DontRequireReceiver);
         }
@@ -33,7 +33,7 @@ public class UIKeybindPressed : UIButtonClickEvent
         }
         if (m_doubleClicked)
         {
-            if ((bool)DoubleClickEventListener && !string.IsNullOrEmpty(DoubleClickFunctionName))
+            if (DoubleClickEventListener && !string.IsNullOrEmpty(DoubleClickFunctionName))
             {
                 DoubleClickEventListener.SendMessage(DoubleClickFunctionName, IsAltKeybind, SendMessageOptions.DontRequireReceiver);
             }

@@ -24,13 +24,13 @@ public class SelectMark : UIButtonClickEvent
 	{
 		base.Awake();
 		Transform transform = base.transform.Find("EquipedPressed");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_equipedPressed = transform.GetComponent<UISprite>();
 			m_equipedPressed.gameObject.SetActive(false);
 		}
 		transform = base.transform.Find("EquipedUnpressed");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_equipedUnpressed = transform.GetComponent<UISprite>();
 			m_equipedUnpressed.gameObject.SetActive(false);
@@ -52,11 +52,11 @@ public class SelectMark : UIButtonClickEvent
 	protected override void Press(bool _pressed)
 	{
 		m_isPressed = _pressed;
-		if ((bool)m_unpressedEffect)
+		if (m_unpressedEffect)
 		{
 			m_unpressedEffect.gameObject.SetActive(!_pressed && !m_isEquiped);
 		}
-		if ((bool)m_equipedUnpressed)
+		if (m_equipedUnpressed)
 		{
 			m_equipedUnpressed.gameObject.SetActive(!_pressed && m_isEquiped);
 		}

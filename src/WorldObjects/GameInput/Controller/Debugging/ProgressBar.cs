@@ -33,7 +33,7 @@ public class ProgressBar : MonoBehaviour
 		set
 		{
 			m_barColor = value;
-			if ((bool)m_barGraphic)
+			if (m_barGraphic)
 			{
 				m_barGraphic.material.color = value;
 			}
@@ -41,7 +41,7 @@ public class ProgressBar : MonoBehaviour
 			{
 				m_tooSoonColor = true;
 			}
-			if ((bool)m_barBackground)
+			if (m_barBackground)
 			{
 				m_barBackground.material.color = value;
 			}
@@ -62,11 +62,11 @@ public class ProgressBar : MonoBehaviour
 		m_progressBar = m_scalableBar.Find("Bar");
 		m_barGraphic = m_progressBar.GetComponentInChildren<Renderer>();
 		m_barMissing = base.transform.Find("ScalableBar/MissingBar");
-		if ((bool)m_barMissing)
+		if (m_barMissing)
 		{
 			m_barMissingGraphic = m_barMissing.GetComponentInChildren<Renderer>();
 		}
-		if ((bool)base.transform.Find("ScalableBar/MiddleBackGround"))
+		if (base.transform.Find("ScalableBar/MiddleBackGround"))
 		{
 			m_barBackground = base.transform.Find("ScalableBar/MiddleBackGround").GetComponent<Renderer>();
 		}
@@ -79,7 +79,7 @@ public class ProgressBar : MonoBehaviour
 		{
 			m_barGraphic.material.color = m_barColor;
 		}
-		if ((bool)m_barBackground && m_tooSoonColor)
+		if (m_barBackground && m_tooSoonColor)
 		{
 			m_barBackground.material.color = m_barColor;
 		}
@@ -88,10 +88,10 @@ public class ProgressBar : MonoBehaviour
 	public virtual void UpdateProgress(float _value)
 	{
 		m_currentValue = _value;
-		if ((bool)m_progressBar)
+		if (m_progressBar)
 		{
 			float num = Mathf.Lerp(0f, m_maxScale, m_currentValue);
-			if ((bool)m_barMissing)
+			if (m_barMissing)
 			{
 				if (num < (0f - m_barMissing.localPosition.x) && m_showMissingBarTimer > 0f)
 				{
@@ -111,7 +111,7 @@ public class ProgressBar : MonoBehaviour
 
 	public void ShowMissingBar(float _position)
 	{
-		if ((bool)m_barMissing)
+		if (m_barMissing)
 		{
 			m_barMissing.localPosition = new Vector3(0f - _position, m_barMissing.localPosition.y, m_barMissing.localPosition.z);
 			Color color = m_barMissingGraphic.renderer.material.color;

@@ -35,17 +35,17 @@ public class RadarIndicator : MonoBehaviour
 		m_indicatorsHolder = base.transform.Find("Indicators").gameObject;
 		m_normalIndicator = base.transform.Find("Indicators/NormalIndicator").gameObject;
 		Transform transform = m_normalIndicator.transform.Find("MainIndicator");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_normalTexture = transform.GetComponent<UISprite>();
 		}
 		transform = base.transform.Find("Indicators/SpecialIndicator");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_specialIndicator = transform.gameObject;
 			m_specialTexture = m_specialIndicator.transform.Find("MainIndicator").GetComponent<UISprite>();
 		}
-		if ((bool)m_specialIndicator)
+		if (m_specialIndicator)
 		{
 			m_specialIndicator.SetActive(value: false);
 		}
@@ -86,7 +86,7 @@ public class RadarIndicator : MonoBehaviour
 	{
 		m_isSpecialTarget = _active;
 		m_normalIndicator.SetActive(!_active);
-		if ((bool)m_specialIndicator)
+		if (m_specialIndicator)
 		{
 			m_specialIndicator.SetActive(_active);
 		}

@@ -25,11 +25,11 @@ public class TargetIndicator : RadarIndicator
 		}
 		set
 		{
-			if ((bool)m_normalNameIndicator)
+			if (m_normalNameIndicator)
 			{
 				m_normalNameIndicator.text = value;
 			}
-			if ((bool)m_specialNameIndicator)
+			if (m_specialNameIndicator)
 			{
 				m_specialNameIndicator.text = value;
 			}
@@ -47,11 +47,11 @@ public class TargetIndicator : RadarIndicator
 		set
 		{
 			m_distance = value;
-			if ((bool)m_normalDistanceIndicator)
+			if (m_normalDistanceIndicator)
 			{
 				m_normalDistanceIndicator.text = value.ToString();
 			}
-			if ((bool)m_specialDistanceIndicator)
+			if (m_specialDistanceIndicator)
 			{
 				m_specialDistanceIndicator.text = value.ToString();
 			}
@@ -62,22 +62,22 @@ public class TargetIndicator : RadarIndicator
 	{
 		base.Awake();
 		Transform transform = m_normalIndicator.transform.Find("Distance");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_normalDistanceIndicator = transform.GetComponent<UILabel>();
 		}
 		transform = m_normalIndicator.transform.Find("Name");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_normalNameIndicator = transform.GetComponent<UILabel>();
 		}
 		transform = m_normalIndicator.transform.Find("ShieldBar");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_normalShieldIndicator = transform.GetComponent<UISlider>();
 		}
 		transform = m_normalIndicator.transform.Find("Shield");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_normalShieldText = transform.GetComponent<UILabel>();
 			m_normalShieldText.alpha = 0f;
@@ -85,22 +85,22 @@ public class TargetIndicator : RadarIndicator
 		if (m_specialIndicator != null)
 		{
 			transform = m_specialIndicator.transform.Find("Distance");
-			if ((bool)transform)
+			if (transform)
 			{
 				m_specialDistanceIndicator = transform.GetComponent<UILabel>();
 			}
 			transform = m_specialIndicator.transform.Find("Name");
-			if ((bool)transform)
+			if (transform)
 			{
 				m_specialNameIndicator = transform.GetComponent<UILabel>();
 			}
 			transform = m_specialIndicator.transform.Find("ShieldBar");
-			if ((bool)transform)
+			if (transform)
 			{
 				m_specialShieldIndicator = transform.GetComponent<UISlider>();
 			}
 			transform = m_specialIndicator.transform.Find("Shield");
-			if ((bool)transform)
+			if (transform)
 			{
 				m_specialShieldText = transform.GetComponent<UILabel>();
 				m_specialShieldText.alpha = 0f;
@@ -124,27 +124,27 @@ public class TargetIndicator : RadarIndicator
 	public void UpdateShield(float _currentValue, float _maxValue)
 	{
 		m_shieldLevel = _currentValue;
-		if ((bool)m_normalShieldText)
+		if (m_normalShieldText)
 		{
 			m_normalShieldText.text = ((int)_currentValue).ToString();
 		}
-		if ((bool)m_specialShieldText)
+		if (m_specialShieldText)
 		{
 			m_specialShieldText.text = m_normalShieldText.text;
 		}
 		float num = ((_maxValue > 0f) ? (_currentValue / _maxValue) : 0f);
-		if ((bool)m_normalShieldIndicator)
+		if (m_normalShieldIndicator)
 		{
 			m_normalShieldIndicator.sliderValue = num;
 		}
-		if ((bool)m_specialShieldIndicator)
+		if (m_specialShieldIndicator)
 		{
 			m_specialShieldIndicator.sliderValue = num;
 		}
 		if (m_isSpecialTarget || m_distance <= 300)
 		{
 			m_normalDistanceIndicator.alpha = 1f;
-			if ((bool)m_specialShieldIndicator)
+			if (m_specialShieldIndicator)
 			{
 				m_specialDistanceIndicator.alpha = 1f;
 			}
@@ -152,7 +152,7 @@ public class TargetIndicator : RadarIndicator
 		else
 		{
 			m_normalDistanceIndicator.alpha = 0f;
-			if ((bool)m_specialShieldIndicator)
+			if (m_specialShieldIndicator)
 			{
 				m_specialDistanceIndicator.alpha = 0f;
 			}

@@ -34,7 +34,7 @@ public class UIProgressBar : MonoBehaviour
 		set
 		{
 			m_barColor = value;
-			if ((bool)m_barForeground)
+			if (m_barForeground)
 			{
 				m_barForeground.color = value;
 			}
@@ -42,7 +42,7 @@ public class UIProgressBar : MonoBehaviour
 			{
 				m_tooSoonColor = true;
 			}
-			if ((bool)m_barBackground)
+			if (m_barBackground)
 			{
 				m_barBackground.color = value;
 			}
@@ -61,7 +61,7 @@ public class UIProgressBar : MonoBehaviour
 		m_barForeground = m_bar.transform.Find("Foreground").GetComponent<UISprite>();
 		m_barBackground = m_bar.transform.Find("Background").GetComponent<UISprite>();
 		Transform transform = base.transform.Find("DebugValue");
-		if ((bool)transform)
+		if (transform)
 		{
 			m_lblDebugValue = transform.GetComponent<UILabel>();
 			NGUITools.SetActive(m_lblDebugValue.gameObject, state: false);
@@ -80,7 +80,7 @@ public class UIProgressBar : MonoBehaviour
 		{
 			m_barForeground.color = m_barColor;
 		}
-		if ((bool)m_barBackground && m_tooSoonColor)
+		if (m_barBackground && m_tooSoonColor)
 		{
 			m_barBackground.color = m_barColor;
 		}
@@ -109,7 +109,7 @@ public class UIProgressBar : MonoBehaviour
 			return;
 		}
 		m_bar.sliderValue = _value;
-		if ((bool)m_missingIndicator && m_showMissingIndicatorTimer > 0f)
+		if (m_missingIndicator && m_showMissingIndicatorTimer > 0f)
 		{
 			if (m_missingValue > m_bar.sliderValue)
 			{
@@ -126,7 +126,7 @@ public class UIProgressBar : MonoBehaviour
 	public void ShowMissingBar(float _barValue)
 	{
 		m_missingValue = _barValue;
-		if ((bool)m_missingIndicator)
+		if (m_missingIndicator)
 		{
 			Vector3 zero = Vector3.zero;
 			switch (m_barBackground.pivot)

@@ -171,10 +171,10 @@ public class WeaponDisplay : MonoBehaviour
 
 	private void SetWeaponDisplay()
 	{
-		if ((bool)ConnectedShipList.LocalPlayer)
+		if (ConnectedShipList.LocalPlayer)
 		{
 			m_localPlayerShip = ConnectedShipList.LocalPlayer.PlayerCurrentShip;
-			if ((bool)m_localPlayerShip)
+			if (m_localPlayerShip)
 			{
 				if (WeaponID == WeaponTypes.MainWeapon)
 				{
@@ -188,10 +188,10 @@ public class WeaponDisplay : MonoBehaviour
 				else if (m_localPlayerShip.WeaponInitialized((int)WeaponID))
 				{
 					m_targetWeapon = m_localPlayerShip.WingWeapons[(int)(WeaponID - 1)];
-					m_isActiveWeapon = (((bool)m_targetWeapon && m_targetWeapon == m_localPlayerShip.CurrentWingWeapon) ? true : false);
+					m_isActiveWeapon = ((m_targetWeapon && m_targetWeapon == m_localPlayerShip.CurrentWingWeapon) ? true : false);
 					m_displayInitialized = true;
 				}
-				if ((bool)m_targetWeapon)
+				if (m_targetWeapon)
 				{
 					m_ammoBar.gameObject.SetActive(value: true);
 					m_lblWeaponName.text = m_targetWeapon.Name;
