@@ -127,8 +127,8 @@ public class Thrusters : ShipPart
         }
 
         // Boost speed
-        m_speed[0][m_speed[0].Length - 1] = (int)(m_speed[0][m_speed[0].Length - 2] + OwnerStats.YinStats[21]);
-        m_speed[1][m_speed[1].Length - 1] = (int)(m_speed[1][m_speed[1].Length - 2] + OwnerStats.YanStats[21]);
+        m_speed[0][m_speed[0].Length - 1] = (int)(m_speed[0][m_speed[0].Length - 2] + OwnerStats.YinStats[(int)Stats.StatName.BoostSpeed]);
+        m_speed[1][m_speed[1].Length - 1] = (int)(m_speed[1][m_speed[1].Length - 2] + OwnerStats.YanStats[(int)Stats.StatName.BoostSpeed]);
     }
 
 
@@ -626,8 +626,8 @@ public class Thrusters : ShipPart
 
     public void SetSpeedToShipStats()
     {
-        m_speed[0][0] = (int)(OwnerStats.YinStats[20] * SpeedRatio[0]);
-        m_speed[1][0] = (int)(OwnerStats.YanStats[20] * SpeedRatio[0]);
+        m_speed[0][0] = (int)(OwnerStats.YinStats[(int)Stats.StatName.Speed] * SpeedRatio[0]);
+        m_speed[1][0] = (int)(OwnerStats.YanStats[(int)Stats.StatName.Speed] * SpeedRatio[0]);
     }
 
 

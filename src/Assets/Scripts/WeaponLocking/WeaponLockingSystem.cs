@@ -65,7 +65,7 @@ public class WeaponLockingSystem : Photon.MonoBehaviour
     {
         if (WeaponMount.PartStats) 
         {
-            m_maxTargets = (int)Mathf.Max(WeaponMount.PartStats.YinStats[36], WeaponMount.PartStats.YanStats[36]);
+            m_maxTargets = (int)Mathf.Max(WeaponMount.PartStats.YinStats[(int)Stats.StatName.MaxLockedTarget], WeaponMount.PartStats.YanStats[(int)Stats.StatName.MaxLockedTarget]);
             int maxTarg = WeaponMount.PartStats.MaxLockedTarget;
             m_lockedTargets = new List<TargetWeaponLockElement>(maxTarg);
             m_serverLockedTargets = new TargetWeaponLockElement[maxTarg];
@@ -228,7 +228,7 @@ public class WeaponLockingSystem : Photon.MonoBehaviour
 
     public void UpdateMode()
     {
-        if (WeaponMount.PartStats.YinStats[36] != WeaponMount.PartStats.YanStats[36])
+        if (WeaponMount.PartStats.YinStats[(int)Stats.StatName.MaxLockedTarget] != WeaponMount.PartStats.YanStats[(int)Stats.StatName.MaxLockedTarget])
         {
             int newSize = WeaponMount.PartStats.MaxLockedTarget;
             int oldSize = m_lockedTargets.Count;
