@@ -95,9 +95,9 @@ public class CapacityManager : MonoBehaviour
 		m_capacity = _capacity;
 		m_consumption = _consumption;
 		CapacityDifference = m_capacity - m_consumption;
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
+		float capacityValue = 0f;
+		float consumptionValue = 0f;
+		float overValue = 0f;
 		if (m_capacity >= m_consumption)
 		{
 			Bonus = 0;
@@ -106,18 +106,18 @@ public class CapacityManager : MonoBehaviour
 				Bonus = 1;
 				m_bonusIcon.gameObject.SetActive(true);
 			}
-			num = m_capacity * m_multiplier;
-			num2 = m_consumption * m_multiplier;
+			capacityValue = m_capacity * m_multiplier;
+			consumptionValue = m_consumption * m_multiplier;
 		}
 		else
 		{
 			Bonus = -1;
-			num = (num2 = m_capacity * m_multiplier);
-			num3 = m_consumption * m_multiplier;
+			capacityValue = (consumptionValue = m_capacity * m_multiplier);
+			overValue = m_consumption * m_multiplier;
 			m_malusIcon.gameObject.SetActive(true);
 		}
 		UpdateLabels();
-		UpdateBars(num2, num3, num);
+		UpdateBars(consumptionValue, overValue, capacityValue);
 	}
 
 	private bool UpdateBonus()
@@ -147,10 +147,10 @@ public class CapacityManager : MonoBehaviour
 
 	public void UpdateLabels()
 	{
-		int num = m_shipOverview.IsStatBetter(0, m_shipOverview.CurrentDisplayedMode, (int)CurrentResource);
-		num = ((num != 0) ? ((num != 1) ? 1 : 2) : 0);
-		int num2 = m_shipOverview.IsStatBetter(0, m_shipOverview.CurrentDisplayedMode, (int)(CurrentResource + 1));
-		m_consumptionText.text = m_shipOverview.STATS_COLOR[num] + m_consumption + "[FFFFFF]/" + m_shipOverview.STATS_COLOR[num2] + m_capacity;
+		int consumptionColor = m_shipOverview.IsStatBetter(0, m_shipOverview.CurrentDisplayedMode, (int)CurrentResource);
+		consumptionColor = ((consumptionColor != 0) ? ((consumptionColor != 1) ? 1 : 2) : 0);
+		int capacityColor = m_shipOverview.IsStatBetter(0, m_shipOverview.CurrentDisplayedMode, (int)(CurrentResource + 1));
+		m_consumptionText.text = m_shipOverview.STATS_COLOR[consumptionColor] + m_consumption + "[FFFFFF]/" + m_shipOverview.STATS_COLOR[capacityColor] + m_capacity;
 	}
 
 	public void ResetValues()
@@ -179,16 +179,16 @@ public class CapacityManager : MonoBehaviour
 
 	private void ShowToolTip()
 	{
-		int num = 0;
+		int toolTipIndex = 0;
 		if (CurrentResource == ShipResources.POWER)
 		{
-			num = 1;
+			toolTipIndex = 1;
 		}
 		else if (CurrentResource == ShipResources.HEAT)
 		{
-			num = 2;
+			toolTipIndex = 2;
 		}
-		UICapacityToolTip.ShowText(m_toolTipText[num], m_toolTipTitle[num] + "   [9FC690]Bonus[FFFFFF]/[D66B69]Penalties");
+		UICapacityToolTip.ShowText(m_toolTipText[toolTipIndex], m_toolTipTitle[toolTipIndex] + "   [9FC690]Bonus[FFFFFF]/[D66B69]Penalties");
 	}
 
 	private void HideToolTip()
