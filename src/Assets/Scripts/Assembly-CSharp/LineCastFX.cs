@@ -39,16 +39,16 @@ public class LineCastFX : GraphicFX {
 
 	private void LateUpdate(){
 		if(m_ray.particleCount >= 0){
-			ParticleSystem.Particle[] array = new ParticleSystem.Particle[m_ray.particleCount];
-			int num = m_ray.GetParticles(array);
+			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[m_ray.particleCount];
+			int particleCount = m_ray.GetParticles(particles);
 			
-			for(int i = num - 1; i >= 0; i--){
-				if(array[i].position.sqrMagnitude > m_maxDistanceSqr && array[i].lifetime > 0.1f){
-					array[i].lifetime = array[i].position.sqrMagnitude - m_maxDistanceSqr > 2 ? 0 : 0;
+			for(int i = particleCount - 1; i >= 0; i--){
+				if(particles[i].position.sqrMagnitude > m_maxDistanceSqr && particles[i].lifetime > 0.1f){
+					particles[i].lifetime = particles[i].position.sqrMagnitude - m_maxDistanceSqr > 2 ? 0 : 0;
 				}
 			}
 			
-			m_ray.SetParticles(array, num);
+			m_ray.SetParticles(particles, particleCount);
 			
 			if(m_simulateNextFrame) {
 				m_simulateNextFrame = false;
@@ -64,16 +64,16 @@ public class LineCastFX : GraphicFX {
 	public override void SetActive(bool _active){
 		if(!_active){
 			if(m_ray.particleCount >= 0){
-				ParticleSystem.Particle[] array = new ParticleSystem.Particle[m_ray.particleCount];
-				int num = m_ray.GetParticles(array);
+				ParticleSystem.Particle[] particles = new ParticleSystem.Particle[m_ray.particleCount];
+				int particleCount = m_ray.GetParticles(particles);
 				
-				for(int i = num - 1; i >= 0; i--){
-					array[i].lifetime = 0.1f;
+				for(int i = particleCount - 1; i >= 0; i--){
+					particles[i].lifetime = 0.1f;
 				}
 				
 				m_ray.startLifetime = 0;
 	
-				m_ray.SetParticles(array, array.Length);
+				m_ray.SetParticles(particles, particles.Length);
 			}
 
 		}else if(!LastActive){
