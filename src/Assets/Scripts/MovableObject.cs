@@ -89,17 +89,17 @@ public class MovableObject : Photon.MonoBehaviour
 
     protected void UpdateSmoothMove()
     {
-        float num = 4f * Time.deltaTime;
+        float lerpFactor = 4f * Time.deltaTime;
         float magnitude = (this.m_wantedPosition - this.m_transform.position).magnitude;
         if (magnitude < 20f)
         {
-            num += (num * ((20f - magnitude) / 20f)) * 0.5f;
+            lerpFactor += (lerpFactor * ((20f - magnitude) / 20f)) * 0.5f;
         }
         if (this.UseSmoothPositioning)
         {
             if (Vector3.SqrMagnitude(this.m_transform.position - this.m_wantedPosition) < 40000f)
             {
-                this.m_transform.position = Vector3.Lerp(this.m_transform.position, this.m_wantedPosition, num);
+                this.m_transform.position = Vector3.Lerp(this.m_transform.position, this.m_wantedPosition, lerpFactor);
             }
             else
             {
@@ -116,12 +116,12 @@ public class MovableObject : Photon.MonoBehaviour
     {
         if (this.IsLocalPlayer)
         {
-            Vector3 vector;
-            float magnitude = (vector = this.m_rigidbody.position - this.m_lastPos).magnitude;
+            Vector3 movement;
+            float magnitude = (movement = this.m_rigidbody.position - this.m_lastPos).magnitude;
             RaycastHit hit;
-            if ((magnitude > 1.5f) && ((magnitude < 6f) && Physics.Raycast(this.m_lastPos, vector, out hit, magnitude, Global.CarrierTerrainMask)))
+            if ((magnitude > 1.5f) && ((magnitude < 6f) && Physics.Raycast(this.m_lastPos, movement, out hit, magnitude, Global.CarrierTerrainMask)))
             {
-                this.m_rigidbody.position = hit.point - ((vector / magnitude) * 1.5f);
+                this.m_rigidbody.position = hit.point - ((movement / magnitude) * 1.5f);
                 this.m_rigidbody.velocity *= 0.5f;
             }
         }
