@@ -26,13 +26,13 @@ public class InventoryMenu : MonoBehaviour
 	{
 		for (int i = 0; i < PartTypeButtons.Length; i++)
 		{
-			bool flag = PartTypeButtons[i].ButtonNumber == _index;
-			if (flag)
+			bool isSelected = PartTypeButtons[i].ButtonNumber == _index;
+			if (isSelected)
 			{
 				Header.text = PartTypeButtons[i].m_listName;
 			}
-			PartTypeButtons[i].Sticky = (PartTypeButtons[i].Selected = flag);
-			PartTypeButtons[i].m_partList.gameObject.SetActive(flag);
+			PartTypeButtons[i].Sticky = (PartTypeButtons[i].Selected = isSelected);
+			PartTypeButtons[i].m_partList.gameObject.SetActive(isSelected);
 		}
 	}
 }
