@@ -134,20 +134,20 @@ public class ShipTargetableObject : TargetableObject
 
     protected override void UpdateGuiIndicator(bool _hidden, Vector3 _position)
     {
-        int num = (int) Vector3.Distance(this.m_currentPosition, this.m_currentPlayer.PlayerCurrentShip.transform.position);
+        int distance = (int) Vector3.Distance(this.m_currentPosition, this.m_currentPlayer.PlayerCurrentShip.transform.position);
         this.m_guiScreenIndicator.Name = this.Name;
         if (this.m_guiScreenIndicator)
         {
-            this.m_guiScreenIndicator.Distance = num;
+            this.m_guiScreenIndicator.Distance = distance;
         }
         RadarIndicator indicator = this.m_showBlip ? this.m_guiBlipIndicator : this.m_guiScreenIndicator;
         if (indicator)
         {
             indicator.transform.localPosition = _position;
-            bool flag = !this.m_outOfBounds && !this.m_outOfRange && (!_hidden && !this.m_serverCurrentIsDestroyed) && Global.HudCamera.Hud.ShowRadar;
-            if ((this.m_currentPlayer.PlayerCurrentShip.TargetObj != this) && (flag != indicator.IsActive))
+            bool showIndicator = !this.m_outOfBounds && !this.m_outOfRange && (!_hidden && !this.m_serverCurrentIsDestroyed) && Global.HudCamera.Hud.ShowRadar;
+            if ((this.m_currentPlayer.PlayerCurrentShip.TargetObj != this) && (showIndicator != indicator.IsActive))
             {
-                indicator.Show(flag);
+                indicator.Show(showIndicator);
             }
         }
         if (this.m_showBlip)
@@ -170,20 +170,20 @@ public class ShipTargetableObject : TargetableObject
 
     protected override float CalculteResistModifier(float _damage, DamageTypeManager.DamageTypes[] _types)
     {
-        float num = 1f;
+        float resistModifier = 1f;
         if ((_types != null) && (_types.Length > 0))
         {
-            num = 0f;
+            resistModifier = 0f;
             for (int i = 0; i < _types.Length; i++)
             {
-                num += this.m_ownerShip.ShipStats.GetResistance(_types[i]);
+                resistModifier += this.m_ownerShip.ShipStats.GetResistance(_types[i]);
             }
-            num /= (float) _types.Length;
-            num *= 1f - (this.VulnerabilityModifier * 0.01f);
-            num *= 0.01f;
-            num = 1f - num;
+            resistModifier /= (float) _types.Length;
+            resistModifier *= 1f - (this.VulnerabilityModifier * 0.01f);
+            resistModifier *= 0.01f;
+            resistModifier = 1f - resistModifier;
         }
-        return (_damage * num);
+        return (_damage * resistModifier);
     }
 
     public override void SetSpecialIndicator(bool _active)
