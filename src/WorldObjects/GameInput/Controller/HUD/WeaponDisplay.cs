@@ -94,12 +94,12 @@ public class WeaponDisplay : MonoBehaviour
 		}
 		m_maxAmmo = m_targetWeapon.MaxAmmo;
 		m_currentAmmo = m_targetWeapon.AmmoCount;
-		float num = ((m_maxAmmo > 0f) ? (m_currentAmmo / m_maxAmmo) : 0f);
-		if (num >= 0.5f)
+		float ammoRatio = ((m_maxAmmo > 0f) ? (m_currentAmmo / m_maxAmmo) : 0f);
+		if (ammoRatio >= 0.5f)
 		{
 			m_ammoBar.BarColor = Color.green;
 		}
-		else if (num >= 0.25f)
+		else if (ammoRatio >= 0.25f)
 		{
 			m_ammoBar.BarColor = Color.yellow;
 		}
@@ -107,7 +107,7 @@ public class WeaponDisplay : MonoBehaviour
 		{
 			m_ammoBar.BarColor = Color.red;
 		}
-		m_ammoBar.UpdateProgress(num);
+		m_ammoBar.UpdateProgress(ammoRatio);
 		m_lblAmmo.text = $"{m_currentAmmo:000}";
 		if (m_lastMode != m_targetWeapon.PartStats.CurrentMode)
 		{
@@ -125,48 +125,48 @@ public class WeaponDisplay : MonoBehaviour
 		m_switchWeapon = false;
 		m_inactiveNameColor.w = m_lblWeaponName.alpha;
 		m_inactiveAmmoTextColor.w = m_lblAmmo.alpha;
-		Vector4 vector = m_lblWeaponName.color;
-		Vector4 vector2 = m_lblAmmo.color;
-		float num = m_inactiveAmmoBar.alpha;
+		Vector4 nameColor = m_lblWeaponName.color;
+		Vector4 ammoTextColor = m_lblAmmo.color;
+		float inactiveBarAlpha = m_inactiveAmmoBar.alpha;
 		if (m_isActiveWeapon)
 		{
-			if (vector != m_defaultNameColor)
+			if (nameColor != m_defaultNameColor)
 			{
-				vector = Vector4.MoveTowards(vector, m_defaultNameColor, 0.5f * Time.deltaTime);
+				nameColor = Vector4.MoveTowards(nameColor, m_defaultNameColor, 0.5f * Time.deltaTime);
 				m_switchWeapon = true;
 			}
-			if (vector2.ToColor() != Color.white)
+			if (ammoTextColor.ToColor() != Color.white)
 			{
-				vector2 = Vector4.MoveTowards(vector2, Color.white, 0.5f * Time.deltaTime);
+				ammoTextColor = Vector4.MoveTowards(ammoTextColor, Color.white, 0.5f * Time.deltaTime);
 				m_switchWeapon = true;
 			}
-			if (num > 0f)
+			if (inactiveBarAlpha > 0f)
 			{
-				num -= Time.deltaTime / 0.5f;
+				inactiveBarAlpha -= Time.deltaTime / 0.5f;
 				m_switchWeapon = true;
 			}
 		}
 		else
 		{
-			if (vector != m_inactiveNameColor)
+			if (nameColor != m_inactiveNameColor)
 			{
-				vector = Vector4.MoveTowards(vector, m_inactiveNameColor, 0.5f * Time.deltaTime);
+				nameColor = Vector4.MoveTowards(nameColor, m_inactiveNameColor, 0.5f * Time.deltaTime);
 				m_switchWeapon = true;
 			}
-			if (vector2 != m_inactiveAmmoTextColor)
+			if (ammoTextColor != m_inactiveAmmoTextColor)
 			{
-				vector2 = Vector4.MoveTowards(vector2, m_inactiveAmmoTextColor, 0.5f * Time.deltaTime);
+				ammoTextColor = Vector4.MoveTowards(ammoTextColor, m_inactiveAmmoTextColor, 0.5f * Time.deltaTime);
 				m_switchWeapon = true;
 			}
-			if (num < m_inactiveAmmoBarAlpha)
+			if (inactiveBarAlpha < m_inactiveAmmoBarAlpha)
 			{
-				num += Time.deltaTime / 0.5f;
+				inactiveBarAlpha += Time.deltaTime / 0.5f;
 				m_switchWeapon = true;
 			}
 		}
-		m_lblWeaponName.color = vector;
-		m_lblAmmo.color = vector2;
-		m_inactiveAmmoBar.alpha = Mathf.Clamp(num, 0f, m_inactiveAmmoBarAlpha);
+		m_lblWeaponName.color = nameColor;
+		m_lblAmmo.color = ammoTextColor;
+		m_inactiveAmmoBar.alpha = Mathf.Clamp(inactiveBarAlpha, 0f, m_inactiveAmmoBarAlpha);
 	}
 
 	private void SetWeaponDisplay()
