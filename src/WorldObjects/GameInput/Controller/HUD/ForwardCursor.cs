@@ -25,9 +25,9 @@ public class ForwardCursor : MonoBehaviour
 		}
 		if (!(m_target == null))
 		{
-			Vector3 vector = new Vector2((float)Screen.width * 0.5f, (float)Screen.height * 0.5f);
-			base.transform.localPosition = m_camera.WorldToScreenPoint(m_target.transform.position + m_target.transform.forward * 10f) - vector;
-			m_smallCursor.transform.localPosition = m_camera.WorldToScreenPoint(m_target.transform.position + m_target.transform.forward * 130f) - vector;
+			Vector3 screenCenter = new Vector2((float)Screen.width * 0.5f, (float)Screen.height * 0.5f);
+			base.transform.localPosition = m_camera.WorldToScreenPoint(m_target.transform.position + m_target.transform.forward * 10f) - screenCenter;
+			m_smallCursor.transform.localPosition = m_camera.WorldToScreenPoint(m_target.transform.position + m_target.transform.forward * 130f) - screenCenter;
 		}
 	}
 

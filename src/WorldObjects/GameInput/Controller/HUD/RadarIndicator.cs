@@ -57,10 +57,10 @@ public class RadarIndicator : MonoBehaviour
 
 	protected void Update()
 	{
-		float num = 1f - FlickerTimer / BlipFrequency;
-		if (num != m_panel.alpha && m_isActive)
+		float alpha = 1f - FlickerTimer / BlipFrequency;
+		if (alpha != m_panel.alpha && m_isActive)
 		{
-			ChangeAlpha(num);
+			ChangeAlpha(alpha);
 		}
 	}
 

@@ -132,14 +132,14 @@ public class TargetIndicator : RadarIndicator
 		{
 			m_specialShieldText.text = m_normalShieldText.text;
 		}
-		float num = ((_maxValue > 0f) ? (_currentValue / _maxValue) : 0f);
+		float shieldRatio = ((_maxValue > 0f) ? (_currentValue / _maxValue) : 0f);
 		if (m_normalShieldIndicator)
 		{
-			m_normalShieldIndicator.sliderValue = num;
+			m_normalShieldIndicator.sliderValue = shieldRatio;
 		}
 		if (m_specialShieldIndicator)
 		{
-			m_specialShieldIndicator.sliderValue = num;
+			m_specialShieldIndicator.sliderValue = shieldRatio;
 		}
 		if (m_isSpecialTarget || m_distance <= 300)
 		{

@@ -155,12 +155,12 @@ public class UIProgressBar : MonoBehaviour
 	public void SetMaxValue(float _maxValue)
 	{
 		float t = Mathf.InverseLerp(ValueLimit.x, ValueLimit.y, _maxValue);
-		float num = Mathf.Lerp(XScaleLimit.x, XScaleLimit.y, t);
+		float xScale = Mathf.Lerp(XScaleLimit.x, XScaleLimit.y, t);
 		Vector3 localScale = m_barForeground.transform.localScale;
-		localScale.x = num;
+		localScale.x = xScale;
 		m_barForeground.transform.localScale = localScale;
 		localScale = m_barBackground.transform.localScale;
-		localScale.x = num;
+		localScale.x = xScale;
 		m_barBackground.transform.localScale = localScale;
 	}
 }
