@@ -90,10 +90,10 @@ public class ProgressBar : MonoBehaviour
 		m_currentValue = _value;
 		if (m_progressBar)
 		{
-			float num = Mathf.Lerp(0f, m_maxScale, m_currentValue);
+			float barScale = Mathf.Lerp(0f, m_maxScale, m_currentValue);
 			if (m_barMissing)
 			{
-				if (num < (0f - m_barMissing.localPosition.x) && m_showMissingBarTimer > 0f)
+				if (barScale < (0f - m_barMissing.localPosition.x) && m_showMissingBarTimer > 0f)
 				{
 					m_showMissingBarTimer -= Time.deltaTime;
 					float a = Mathf.Lerp(0f, 1f, m_showMissingBarTimer);
@@ -105,7 +105,7 @@ public class ProgressBar : MonoBehaviour
 					m_barMissingGraphic.renderer.enabled = false;
 				}
 			}
-			m_progressBar.localScale = (XAxis ? new Vector3(num, m_progressBar.localScale.y, m_progressBar.localScale.z) : new Vector3(m_progressBar.localScale.x, num, m_progressBar.localScale.z));
+			m_progressBar.localScale = (XAxis ? new Vector3(barScale, m_progressBar.localScale.y, m_progressBar.localScale.z) : new Vector3(m_progressBar.localScale.x, barScale, m_progressBar.localScale.z));
 		}
 	}
 

@@ -20,23 +20,23 @@ public class StatusIcon : MonoBehaviour
 
 	private void Update()
 	{
-		float num = 0f;
+		float targetAlpha = 0f;
 		Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		color.a = m_iconMat.color.a;
 		if (m_time > 0f)
 		{
-			num = Mathf.Lerp(0.5f, 1f, m_time / m_startTime);
+			targetAlpha = Mathf.Lerp(0.5f, 1f, m_time / m_startTime);
 		}
-		color.a = Mathf.MoveTowards(color.a, num, 4f * Time.deltaTime);
+		color.a = Mathf.MoveTowards(color.a, targetAlpha, 4f * Time.deltaTime);
 		m_iconMat.color = color;
 		color = Color.red;
 		color.a = m_manyMat.color.a;
-		num = 0f;
+		targetAlpha = 0f;
 		if (m_intensity > 0f && m_time > 0f)
 		{
-			num = Mathf.Lerp(0f, 1f, (m_intensity - 10f) / 50f);
+			targetAlpha = Mathf.Lerp(0f, 1f, (m_intensity - 10f) / 50f);
 		}
-		color = Color.red * Mathf.MoveTowards(color.a, num, 2f * Time.deltaTime);
+		color = Color.red * Mathf.MoveTowards(color.a, targetAlpha, 2f * Time.deltaTime);
 		m_manyMat.color = color;
 		m_time = 0f;
 	}
