@@ -166,10 +166,10 @@ public class CannonBattery : CarrierPart
 				m_fxPlaying = true;
 				m_graphicFX.SetActive(true);
 				m_shootAnimPlay = true;
-				string text2 = (m_friendly ? "Our Cannon Battery is charging up!" : "Enemy Cannon Battery is charging up!");
+				string chargingAlert = (m_friendly ? "Our Cannon Battery is charging up!" : "Enemy Cannon Battery is charging up!");
 				if (Global.HudCamera)
 				{
-					Global.HudCamera.Hud.Alert(text2, m_friendly);
+					Global.HudCamera.Hud.Alert(chargingAlert, m_friendly);
 				}
 			}
 		}
@@ -203,8 +203,8 @@ public class CannonBattery : CarrierPart
 	{
 		if (m_shootAnimState == 0)
 		{
-			Vector3 vector2 = (m_shootAnimCurrentPos = Vector3.Lerp(m_shootAnimCurrentPos, m_shootAnimPositions[1], Time.deltaTime * 20f));
-			ShootAnimTrans.localPosition = vector2;
+			Vector3 animPos = (m_shootAnimCurrentPos = Vector3.Lerp(m_shootAnimCurrentPos, m_shootAnimPositions[1], Time.deltaTime * 20f));
+			ShootAnimTrans.localPosition = animPos;
 			if (Vector3.SqrMagnitude(ShootAnimTrans.localPosition - m_shootAnimPositions[1]) < 0.1f)
 			{
 				m_shootAnimState = 1;
@@ -212,8 +212,8 @@ public class CannonBattery : CarrierPart
 		}
 		else if (m_shootAnimState == 1)
 		{
-			Vector3 vector2 = (m_shootAnimCurrentPos = Vector3.Lerp(m_shootAnimCurrentPos, m_shootAnimPositions[0], Time.deltaTime * 10f));
-			ShootAnimTrans.localPosition = vector2;
+			Vector3 animPos = (m_shootAnimCurrentPos = Vector3.Lerp(m_shootAnimCurrentPos, m_shootAnimPositions[0], Time.deltaTime * 10f));
+			ShootAnimTrans.localPosition = animPos;
 			if (Vector3.SqrMagnitude(ShootAnimTrans.localPosition - m_shootAnimPositions[0]) < 0.1f)
 			{
 				m_shootAnimState = -1;
@@ -249,14 +249,14 @@ public class CannonBattery : CarrierPart
 		{
 			m_nextTargetIndex -= m_carrierTargetPoints.Length;
 		}
-		int num = m_carrierTargetPoints[m_nextTargetIndex];
+		int targetPointIndex = m_carrierTargetPoints[m_nextTargetIndex];
 		if (m_enemyCarrier == null)
 		{
 			m_enemyCarrier = ConnectedShipList.GetEnemyCarrier(TargetObj.TargetID);
 		}
 		if (m_enemyCarrier != null)
 		{
-			m_targetPos = m_enemyCarrier.transform.TransformPoint(m_enemyCarrier.CannonBatteryTargetPoints[num]);
+			m_targetPos = m_enemyCarrier.transform.TransformPoint(m_enemyCarrier.CannonBatteryTargetPoints[targetPointIndex]);
 		}
 		else
 		{
