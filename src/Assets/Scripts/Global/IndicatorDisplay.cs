@@ -225,9 +225,9 @@ public class IndicatorDisplay : MonoBehaviour
 
 				bool outOfRangeAndInvisible = false;
 				RaycastHit hit;
-				Vector3 tis = transform.position;
+				Vector3 indicatorPosition = transform.position;
 
-				float distance = Vector3.Distance(tis, shipCenter.position);
+				float distance = Vector3.Distance(indicatorPosition, shipCenter.position);
 
 
 				bool tmpOutOfRange = IgnoreRadarRange ? false : distance > ConnectedShipList.LocalPlayer.PlayerCurrentShip.MaxRadarRange;
@@ -237,7 +237,7 @@ public class IndicatorDisplay : MonoBehaviour
 				outOfRangeAndInvisible = tmpOutOfRange;
 
 				if (!outOfRangeAndInvisible && !outOfBounds && !SeeThroughWall &&
-				    Physics.Linecast(shipCenter.position, tis, out hit, ConnectedShipList.IgnoreProjectilesAndShipsLayerMasks))
+				    Physics.Linecast(shipCenter.position, indicatorPosition, out hit, ConnectedShipList.IgnoreProjectilesAndShipsLayerMasks))
 				{
 					CarrierPartTargetableObject hitTarget = UnityEngineExtensions.RetreiveTargetObjFromCollider(hit.collider) as CarrierPartTargetableObject;
 					if (hitTarget == null || hitTarget != this)

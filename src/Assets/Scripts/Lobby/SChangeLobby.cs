@@ -5,16 +5,16 @@ public class SChangeLobby : MonoBehaviour {
 	// Use this for initialization
     void Awake()
     {
-        ScreenChange mysc = GetComponent<ScreenChange>();
-        if (mysc)
+        ScreenChange screenChange = GetComponent<ScreenChange>();
+        if (screenChange)
         {
-            if (mysc.DisplayedScreens[0] == null)
+            if (screenChange.DisplayedScreens[0] == null)
             {
-                mysc.DisplayedScreens[0] = Global.Lobby.LobbyVisual.LobbyElements.transform;
+                screenChange.DisplayedScreens[0] = Global.Lobby.LobbyVisual.LobbyElements.transform;
             }
-            if (mysc.HidenScreens[0] == null)
+            if (screenChange.HidenScreens[0] == null)
             {
-                mysc.HidenScreens[0] = Global.Lobby.LobbyVisual.LobbyElements.transform;
+                screenChange.HidenScreens[0] = Global.Lobby.LobbyVisual.LobbyElements.transform;
             }
         }
     }

@@ -33,35 +33,35 @@ public class Map : MonoBehaviour {
 		m_playerCursor = transform.Find("Cursors/Player").GetComponent<MapCursor>();
 		m_playerCursor.Reversed = m_reversed;
 		m_playerCursor.ApplyReversed();
-		Transform tran = transform.Find("Cursors/Friendly");
+		Transform cursorTemplate = transform.Find("Cursors/Friendly");
 		for (int i = 0; i < m_friendlyCursors.Length; ++i) {
-			m_friendlyCursors[i] = ((Transform)Instantiate(tran)).GetComponent<MapCursor>();
+			m_friendlyCursors[i] = ((Transform)Instantiate(cursorTemplate)).GetComponent<MapCursor>();
 			m_friendlyCursors[i].name = "Friendly" + (i + 1);
-			m_friendlyCursors[i].transform.parent = tran.parent;
-			m_friendlyCursors[i].transform.localScale = tran.localScale;
+			m_friendlyCursors[i].transform.parent = cursorTemplate.parent;
+			m_friendlyCursors[i].transform.localScale = cursorTemplate.localScale;
 			m_friendlyCursors[i].Reversed = m_reversed;
 		}
-		tran.gameObject.SetActive(false);
-		tran = transform.Find ("Cursors/FriendlyDecoy");
+		cursorTemplate.gameObject.SetActive(false);
+		cursorTemplate = transform.Find ("Cursors/FriendlyDecoy");
 		for (int i = 0; i < m_decoyCursors.Length; ++i) {
-			m_decoyCursors[i] = ((Transform)Instantiate(tran)).GetComponent<MapCursor>();
+			m_decoyCursors[i] = ((Transform)Instantiate(cursorTemplate)).GetComponent<MapCursor>();
 			m_decoyCursors[i].name = "FriendlyDecoy" + (i + 1);
-			m_decoyCursors[i].transform.parent = tran.parent;
-			m_decoyCursors[i].transform.localScale = tran.localScale;
+			m_decoyCursors[i].transform.parent = cursorTemplate.parent;
+			m_decoyCursors[i].transform.localScale = cursorTemplate.localScale;
 			m_decoyCursors[i].Reversed = m_reversed;
 		}
-		tran.gameObject.SetActive(false);
-		tran = transform.Find("Cursors/Enemy");
+		cursorTemplate.gameObject.SetActive(false);
+		cursorTemplate = transform.Find("Cursors/Enemy");
 		MapCursor[] cursorsToCheck = new MapCursor[]{ m_playerCursor, m_friendlyCursors[0], m_friendlyCursors[1], m_friendlyCursors[2] }; 
 		for (int i = 0; i < m_enemyCursors.Length; ++i) {
-			m_enemyCursors[i] = ((Transform)Instantiate(tran)).GetComponent<MapCursor>();
+			m_enemyCursors[i] = ((Transform)Instantiate(cursorTemplate)).GetComponent<MapCursor>();
 			m_enemyCursors[i].name = "Enemy" + (i + 1);
-			m_enemyCursors[i].transform.parent = tran.parent;
-			m_enemyCursors[i].transform.localScale = tran.localScale;
+			m_enemyCursors[i].transform.parent = cursorTemplate.parent;
+			m_enemyCursors[i].transform.localScale = cursorTemplate.localScale;
 			m_enemyCursors[i].CheckAgainst = cursorsToCheck;
 			m_enemyCursors[i].Reversed = m_reversed;
 		}
-		tran.gameObject.SetActive(false);
+		cursorTemplate.gameObject.SetActive(false);
   }
 	
 	// Update is called once per frame
