@@ -142,8 +142,8 @@ public class FiringSystemGenTool
             {
                 if (weaponEffectHolder == null)
                 {
-                    GameObject weh = new GameObject("WeaponEffect");
-                    weh.transform.parent = markHolder;
+                    GameObject newWeaponEffectHolder = new GameObject("WeaponEffect");
+                    newWeaponEffectHolder.transform.parent = markHolder;
                 } 
             }
             else if (newEffectCount == 0 && weaponEffectHolder)

@@ -109,7 +109,7 @@ public class VisualLoader : MonoBehaviour
         // Else load Visual and add it to list
 
         Transform prefab = null;
-        Transform visi = null;
+        Transform visualInstance = null;
 
         prefab = (_partID != 0 ? (Transform)Resources.Load(PathToVisuals[_dbPartType] + StatsManager.GetPart(_partID).PartVisualName, typeof(Transform)) : null);
 
@@ -131,9 +131,9 @@ public class VisualLoader : MonoBehaviour
                 partHolder = (new GameObject(_partID.ToString())).transform;
                 partHolder.parent = typeHolder;
             }
-            visi = (Transform)Instantiate(prefab);
-            visi.gameObject.AddComponent(typeof(LoadedVisual)); // Add Load Script
-            refVisuals.Add(visi.GetComponent<LoadedVisual>()); // Add Load script in List
+            visualInstance = (Transform)Instantiate(prefab);
+            visualInstance.gameObject.AddComponent(typeof(LoadedVisual)); // Add Load Script
+            refVisuals.Add(visualInstance.GetComponent<LoadedVisual>()); // Add Load script in List
             refVisuals[refVisuals.Count - 1].Init(_dbPartType, _partID, partHolder); // (it was just added last)
         }
 
@@ -145,7 +145,7 @@ public class VisualLoader : MonoBehaviour
             Destroy(root);
         }
         
-        return visi != null ? refVisuals[refVisuals.Count - 1].Load() : null;
+        return visualInstance != null ? refVisuals[refVisuals.Count - 1].Load() : null;
     }
 
     public void PutVisualBack(Transform _visual, int _partID, int _dbPartType)
