@@ -45,6 +45,22 @@ public class FxToolsTests : GameTest
 		Assert.False(sparks.gameObject.activeSelf);
 		Assert.False(glowObject.activeSelf);
 		Assert.Equal(Color.white, glowRenderer.material.GetColor("_TintColor"));
+
+		// Switched back on, its particle systems come back.
+		fx.SetParticleSystemsActive(true);
+		Assert.True(sparks.gameObject.activeSelf);
+
+		// A world effect that plays on enable starts where its holder is and plays on in the world.
+		var holder = new GameObject("Holder");
+		holder.transform.position = new Vector3(3, 0, 0);
+		GameObject worldGlowObject = Node(holder, "WorldGlow");
+		worldGlowObject.SetActive(false);
+		worldGlowObject.AddComponent<FXSystem>().World = true;
+		worldGlowObject.SetActive(true);
+		Host.Frames(5);
+		Assert.True(worldGlowObject.activeSelf);
+		Assert.Equal("FXWorld", worldGlowObject.transform.parent.name);
+		Assert.Equal(new Vector3(3, 0, 0), worldGlowObject.transform.position);
 	}
 
 	// J29 rule: a beam's lines, ray and hit explosion follow the hit point it is given each frame.
@@ -142,6 +158,12 @@ public class FxToolsTests : GameTest
 		WeaponGenHolder holder = generator.AddComponent<WeaponGenHolder>();
 		holder.FiringSystem.Aiming = false;
 		holder.CurrentFiringSystemEnum = FiringSystemGenTool.FiringSystemEnum.ProjectileLauncher;
+		// A copy made from what the scene stores (the chosen type, the tool's settings) is a launcher with those settings.
+		holder.FiringSystem.ShootOnce = true;
+		holder.WLS.Enemies = true;
+		var copy = (WeaponGenHolder)UnityEngine.Object.Instantiate(holder);
+		Assert.True(Assert.IsType<ProjectileLauncherGenTool>(copy.FiringSystem).ShootOnce);
+		Assert.True(copy.WLS.Enemies);
 		holder.UpdateFiringSystemType();
 		ProjectileLauncherGenTool tool = Assert.IsType<ProjectileLauncherGenTool>(holder.FiringSystem);
 		Assert.False(tool.Aiming);
@@ -420,6 +442,9 @@ public class FxToolsTests : GameTest
 		Assert.Equal("HEL", typer.Text.text);
 		Host.Frames(20);
 		Assert.Equal("HELLO", typer.Text.text);
+		typer.Play(false);
+		Host.Frames(30);
+		Assert.Equal("HELLO", typer.Text.text);
 
 		var fxObject = new GameObject("Effect");
 		fxObject.SetActive(false);
@@ -599,6 +624,14 @@ public class FxToolsTests : GameTest
 		boost.StopBoost(false);
 		Assert.False(projectile.activeInHierarchy || missile.IsFired);
 		Assert.False(boosts["BoostChargeFX"].activeSelf || boosts["BoostOtherFX"].activeSelf);
+
+		// A miss fired while a hit is still flying does not cancel that hit's impact.
+		bullets.SetLine(new Vector3(0, 0, 60), true);
+		bullets.SetActive(true);
+		bullets.SetLine(new Vector3(0, 0, 300), false);
+		bullets.SetActive(true);
+		Host.Frames(6);
+		Assert.Equal(new Vector3(0, 0, 60), impact.transform.position);
 	}
 
 	// J29: a mine's explosion waits its delay, then grows to its size with its collider on and particles playing, and
