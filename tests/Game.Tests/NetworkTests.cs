@@ -90,6 +90,9 @@ public class NetworkTests : GameTest
 		m_browser.JoinButton.SendMessage("OnClick");
 		Assert.Equal("The game is not available anymore", MessageBoxText());
 		Assert.True(m_browserElements.activeSelf);
+		Host.Frames(501);	// the 10 s a join may take: none was started, so none times out
+		Assert.Equal("The game is not available anymore", MessageBoxText());
+		Assert.True(m_browserElements.activeSelf);
 		m_browser.SelectServerRow(row.ServerName);
 		Host.Frame();
 		m_browser.JoinButton.SendMessage("OnClick");
@@ -136,6 +139,11 @@ public class NetworkTests : GameTest
 		Type("\b\b\b\b\b8081");
 		debugging.SendMessage("OnSaveConfigPressed");
 		Assert.Equal((Global.DataBaseMode.Dev, "8081", true), (Global.CurrentDBMode, Global.OnlineBDAccessPort, DatabaseManager.IsOnline));
+
+		// closed and opened again, the panel keeps the saved settings
+		debugging.ToggleDisplay();
+		debugging.ToggleDisplay();
+		Assert.Equal(("Network", Global.DataBaseMode.Dev, "8081"), (photonType.selection, Global.CurrentDBMode, Global.OnlineBDAccessPort));
 		m_master.ConnectToServers();
 		Assert.Equal("127.0.0.1", PhotonNetwork.PhotonServerSettings.ServerAddress);
 	}
@@ -246,6 +254,13 @@ public class NetworkTests : GameTest
 		fresh.SyncShips(DB_SHIPS, true);
 		fresh.ConvertShipIDToChosenShip(9, 2);
 		Assert.Equal(new[] { 0, 1 }, fresh.ChosenShipsIndex);
+
+		// scrapping the first ship keeps the second chosen one; a pilot with an empty hangar syncs
+		fresh.RemoveShipAt(0);
+		Assert.Equal(new[] { -1, 0 }, fresh.ChosenShipsIndex);
+		PlayerSystem empty = new GameObject("player2").AddComponent<PlayerSystem>();
+		empty.SyncShips(empty.ShipsInfoToString(new ShipInfo[0]), -1, -1);
+		Assert.Empty(empty.PlayerShipsHangar);
 	}
 
 	[Fact]
