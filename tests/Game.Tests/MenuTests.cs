@@ -217,6 +217,14 @@ public class MenuTests : GameTest
 		shortcut.gameObject.SendMessage("OnClick");
 		Assert.True(options.gameObject.activeSelf);
 		Assert.False(main.gameObject.activeSelf);
+
+		// the top bar's options button keeps the options shown when they already are
+		ScreenChange topOptions = Add<Button>(new GameObject("TopBar").transform, "OptionsButton").gameObject.AddComponent<ScreenChange>();
+		topOptions.DisplayedScreens = new[] { options.transform };
+		topOptions.HidenScreens = topOptions.ToggledScreens = new Transform[0];
+		Host.Frame();
+		topOptions.gameObject.SendMessage("OnMouseUpAsButton");
+		Assert.True(options.gameObject.activeSelf);
 	}
 
 	[Fact]
