@@ -269,6 +269,11 @@ public class ControlsTests : GameTest
 		Assert.Equal("Right Trigger", KeyShown(options, ControlsInput.Action.FIRE_MAIN, false));
 		Assert.Equal("None", KeyShown(options, ControlsInput.Action.FIRE_MAIN, true));
 
+		// A save of the second profile from a version with fewer actions and no alternate keys
+		string[] saved = PlayerPrefs.GetString("ProfileControl2").Split('~')[0].Split('*');
+		PlayerPrefs.SetString("ProfileControl2", string.Join("*", saved, 0, saved.Length - 3));
+		PlayerPrefs.Save();
+
 		// The next session loads the saved bindings
 		NextSession();
 		Assert.Equal("F", ControlsInput.CustomInputsManager.GetAltInputString((int)ControlsInput.Action.FIRE_MAIN));
