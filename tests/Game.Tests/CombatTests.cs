@@ -347,14 +347,17 @@ public class CombatTests : GameTest
 	}
 
 	// The match: after login (the hangar player), in a room with a team-mate and an enemy, all in the lobby; the master launches it
-	// (_prefabs changes the registered prefabs first)
-	void StartMatch(System.Action _prefabs = null)
+	// (_prefabs changes the registered prefabs first; _mates team-mates in all)
+	void StartMatch(System.Action _prefabs = null, int _mates = 1)
 	{
 		PhotonNetwork.offlineMode = true;
 		PhotonNetwork.player.name = "Pilot";
 		PhotonNetwork.CreateRoom("Match", true, true, 8);
 		m_mateOwner = PhotonNetwork.AddRemotePlayer("Mate");
 		m_enemyOwner = PhotonNetwork.AddRemotePlayer("Enemy");
+		List<PhotonPlayer> mates = new List<PhotonPlayer>();
+		for (int i = 2; i <= _mates; i++)
+			mates.Add(PhotonNetwork.AddRemotePlayer("Mate" + i));
 		RegisterShip();
 		RegisterCarrier();
 		_prefabs?.Invoke();
@@ -406,6 +409,8 @@ public class CombatTests : GameTest
 
 		m_local = LobbyPlayer(PhotonNetwork.player, 0, 1, hangarPlayer);
 		m_mate = LobbyPlayer(m_mateOwner, 1, 1, hangarPlayer);
+		for (int i = 0; i < mates.Count; i++)
+			LobbyPlayer(mates[i], 2 + i, 1, hangarPlayer);
 		m_enemy = LobbyPlayer(m_enemyOwner, Global.MAX_PLAYER_TEAM, 2, hangarPlayer);
 		Host.Frame();
 
@@ -413,7 +418,7 @@ public class CombatTests : GameTest
 		for (int i = 0; i < 200 && !(Global.Spawn && Global.Spawn.InitStepsComplete); i++)
 			Host.Frame();
 		// The other clients are ready too: their messages reach the master
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 1 + _mates; i++)
 			Global.use.photonView.RPC("SendPlayerReady", PhotonTargets.MasterClient);
 		Host.Frame();
 	}
@@ -539,15 +544,21 @@ public class CombatTests : GameTest
 	[Fact]
 	public void TeamMatesShareTheirShipsThroughRequestAcceptAndDeny()
 	{
-		StartMatch();
+		// A full team: the player and three mates
+		StartMatch(null, Global.MAX_PLAYER_TEAM - 1);
 		DockMenu menu = Global.HudCamera.DockMenuObj;
 		ShareShipManager sharing = GameObject.Find("SharingManager").GetComponent<ShareShipManager>();
 		DockPlayerSlot mateSlot = menu.PlayerSlots[1];
 		Assert.Equal(DockPlayerSlot.SharingState.ACCEPTED, menu.PlayerSlots[0].CurrentSharingState);
 		Assert.Equal(DockPlayerSlot.SharingState.ASK, mateSlot.CurrentSharingState);
 
-		// The dock's preview of the player's first ship (its loader is not in the project) selects that slot
+		// The dock's preview of the player's first ship (its loader is not in the project) selects that slot; up from it goes
+		// round to the last mate's second ship
 		menu.SetShipVisualToOverview(0, 0, new GameObject("Preview").transform);
+		Press(KeyCode.W);
+		Ship shown = Child(menu, "TopPanel/ShipOverview").GetComponent<ShipOverviewSmall>().CurrentDisplayedShip;
+		Assert.Equal("Mate3", shown.TheOwner.name);
+		Assert.Equal(Ship.ShipNumber.SECOND_SHIP, shown.ShipID);
 
 		// The mate asks to share: the request shows with its name; the player denies it
 		sharing.photonView.RPC("SendSharingRequestRPC", PhotonNetwork.player, m_mateOwner);
@@ -593,9 +604,11 @@ public class CombatTests : GameTest
 		Assert.Equal(Thrusters.SpeedState.SLOW, ship.GetSpeedState());
 		Host.Frames(30);
 		Assert.Equal(Thrusters.SpeedState.FAST, ship.GetSpeedState());
-		float fastVelocity = ship.rigidbody.velocity.magnitude;
+		float fastVelocity = ship.rigidbody.velocity.magnitude, fastSpeed = ship.CurrentSpeed;
 		Host.Frames(120);
 		Assert.Equal(Thrusters.SpeedState.BOOST, ship.GetSpeedState());
+		// The boost adds the ship's boost speed to its fast speed
+		Assert.Equal(fastSpeed + ship.ShipStats.BoostSpeed, ship.CurrentSpeed);
 		Assert.True(thrusters.EnergyAmount < ENERGY);
 		Assert.True(Vector3.Dot(ship.rigidbody.velocity, ship.transform.forward) > fastVelocity);
 		Input.ReleaseKey(KeyCode.W);
@@ -695,10 +708,14 @@ public class CombatTests : GameTest
 	[Fact]
 	public void MissileHomesOnItsTargetAndItsHitDamagesItButNotItsOwnShip()
 	{
-		Ship ship = Engage(out Ship enemy);
+		// Each shot sends two missiles at the target
+		Ship ship = Engage(out Ship enemy, () => ((ProjectileLauncher)((Transform)Resources.Load(StatsManager.PATH_WEAPONS + 1, typeof(Transform)))
+			.GetComponent<ShipMount>().MountedFS).YinNbProjectilesPerTarget = 2);
 		Host.Frames(10);
 		Press(KeyCode.Mouse0);
-		Missiles missile = System.Array.Find(GameObject.Find("Ship10's projectiles").GetComponentsInChildren<Missiles>(), m => m.IsShot);
+		Missiles[] shot = System.Array.FindAll(GameObject.Find("Ship10's projectiles").GetComponentsInChildren<Missiles>(), m => m.IsShot);
+		Assert.Equal(2, shot.Length);
+		Missiles missile = shot[0];
 		ProjectileCollision collision = missile.GetComponentInChildren<ProjectileCollision>();
 
 		// The enemy dodges aside: the missile turns towards it
@@ -718,13 +735,15 @@ public class CombatTests : GameTest
 		Assert.False(missile.IsShot || missile.IsExploding);
 	}
 
-	[Theory, InlineData("Beam"), InlineData("ShortTimeBeam"), InlineData("LinecastWeapon")]
+	[Theory, InlineData("Beam"), InlineData("SpreadBeam"), InlineData("ShortTimeBeam"), InlineData("LinecastWeapon")]
 	public void BeamsHitTheLockedEnemyOnEachShotUntilTheirAmmoRunsOut(string _kind)
 	{
 		Ship ship = Engage(out Ship enemy, () =>
 		{
 			if (_kind == "Beam")
 				MainWeapon<Beam>(BeamFXPrefab());
+			else if (_kind == "SpreadBeam")
+				MainWeapon<Beam>(BeamFXPrefab()).MountedFS.YinTargetManagement = FiringSystem.TargetManagements.SPREAD;
 			else if (_kind == "ShortTimeBeam")
 				MainWeapon<ShortTimeBeam>(BeamFXPrefab()).GetComponent<ShortTimeBeam>().ActiveTime = 0.5f;
 			else
