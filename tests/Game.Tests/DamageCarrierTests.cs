@@ -39,6 +39,14 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(1, Global.GameStatsMngr.GetStat(m_cid.ID, GameStatsManager.GameStats.Assists));
 		Assert.Equal(1, Global.GameStatsMngr.GetStat(m_bob.ID, GameStatsManager.GameStats.Deaths));
 		Assert.Contains("Player Bob has been destroyed", Alerts());
+
+		// A ship whose prefab takes no damage types still takes the gun's hits, frame after frame
+		ShipTargetableObject plain = NewShip(m_cid, 2, 1000);
+		plain.DamageTypesEnabled = false;
+		Host.Frame();
+		gun.Affect(plain, 100, m_ann.ID, 13);
+		Host.Frames(2);
+		Assert.Equal(900, plain.TargetHealth);
 	}
 
 	// J22: base types of two dealers make their combo (its damage, then its status effect); one dealer's types do not.
@@ -70,7 +78,8 @@ public class DamageCarrierTests : GameTest
 	// J25: each part of the enemy carrier destroyed takes its integrity points and changes the carrier: without its hull
 	// the other parts take 33% more damage, without its warehouse docked ships refill to 60% of their ammo, without its
 	// shield generator the core access shields fall and the parts lose 10%, without its support power source its ships
-	// recharge their shields slower; the core takes the last two points and the match ends.
+	// recharge their shields slower; the core takes the last two points and the match ends, and the cannon battery
+	// firing in its last seconds takes no more.
 	[Fact]
 	public void DestroyedPartsChangeTheCarrierUntilItsIntegrityEndsTheMatch()
 	{
@@ -95,12 +104,23 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(0.75f, bob.OwnerShip.ShipStats.ShieldRechargeRateModifier);
 		Assert.Equal(2, enemy.NbPartsAlive);
 
+		// The core falls just before the pilot's cannon battery fires at three minutes, which hits the fallen carrier in
+		// the match's last seconds (the pilot logged in on the local database keeps the match's result)
+		DatabaseManager.IsOnline = false;
+		StatsManager.StatsTrack = new float[(int)StatsManager.StatTrackColumns.COUNT];
+		while (Time.time < 178)
+			Host.Frame();
 		core.TargetObj.ReceiveDamage(1000, m_pilot.TheOwner.ID, 10);
 		for (int i = 0; i < 30 && m_status.GameState != GameStatusManager.GameStates.ENDED; i++)
 			Host.Frame();
 		Assert.False(core.gameObject.activeSelf);
 		Assert.Equal(0, enemy.NbPartsAlive);
 		Assert.Equal(GameStatusManager.GameStates.ENDED, m_status.GameState);
+		while (Time.time < 181)
+			Host.Frame();
+		Host.Frames(20);
+		Assert.InRange(ConnectedShipList.Carrier1.CannonBatteryFiringTimer, 179, 180);
+		Assert.Equal(0, enemy.NbPartsAlive);
 	}
 
 	// J25: without its com tower the pilot's own carrier no longer alerts of its damaged parts; without its radar the
@@ -211,13 +231,13 @@ public class DamageCarrierTests : GameTest
 
 	// J24: the traits of a fitted part come with it; while their condition holds (Critical: shield under 33%) the ship
 	// has their properties: a stat bonus (shield recharge +5), amplified damage (+50%), its shield restored (50 a
-	// second); once healed over the threshold it loses them.
+	// second); once healed over the threshold it loses them. A trait on two conditions acts once a frame.
 	[Fact]
 	public void PartTraitsGiveTheirPropertiesWhileTheirConditionHolds()
 	{
 		Match();
 		ShipTargetableObject ann = NewShip(m_ann, 1, 1000);
-		FitTraitPart(ann, 10, Trait.Condition.Type.CRITICAL,
+		FitTraitPart(ann, 10, new[] { Trait.Condition.Type.CRITICAL },
 			new Trait.Property { PropertyType = Trait.Property.Type.AUGMENTATION, Value1 = (int)Stats.StatName.ShieldRechargeRate, Value2 = 5 },
 			new Trait.Property { PropertyType = Trait.Property.Type.AMPLIFY, Value2 = 0.5f },
 			new Trait.Property { PropertyType = Trait.Property.Type.RESTORE, Value3 = 50 });
@@ -244,6 +264,15 @@ public class DamageCarrierTests : GameTest
 		shield = ann.TargetHealth;
 		Host.Frames(50);
 		Assert.Equal(shield, ann.TargetHealth);
+
+		// A trait on two conditions (Passive and Charged: shield over 70%) restores its instant 10 once a frame
+		FitTraitPart(ann, 0, new[] { Trait.Condition.Type.PASSIVE, Trait.Condition.Type.CHARGED },
+			new Trait.Property { PropertyType = Trait.Property.Type.RESTORE, Value2 = 10 });
+		ann.ReceiveDamage(-300, m_cid.ID, 12);
+		Host.Frames(2);
+		shield = ann.TargetHealth;
+		Host.Frame();
+		Assert.Equal(shield + 10, ann.TargetHealth);
 	}
 
 	// J23: a weapon's simple effects, applied by its firing system to Bob's half-shielded ship as a hit (fire rate 0)
@@ -275,6 +304,16 @@ public class DamageCarrierTests : GameTest
 			weapon.MountedFS.UpdateHit(bob, Vector3.zero, row.fireRate);
 			Assert.Equal(row.expected, row.value(bob));
 		}
+
+		// One boost disabler hitting two ships holds both until the effect stops, then frees both
+		ShipMount disabler = Ability<DisableBoost>(ann);
+		Ship bob1 = NewShip(m_bob, 2, 1000).OwnerShip, bob2 = NewShip(m_bob, 2, 1000).OwnerShip;
+		Host.Frame();
+		disabler.MountedFS.UpdateHit(bob1.TargetObj, Vector3.zero, 0);
+		disabler.MountedFS.UpdateHit(bob2.TargetObj, Vector3.zero, 0);
+		Assert.Equal(new[] { false, false }, new[] { bob1.BoostEnabled, bob2.BoostEnabled });
+		disabler.MountedFS.EffectList[0].StopEffect();
+		Assert.Equal(new[] { true, true }, new[] { bob1.BoostEnabled, bob2.BoostEnabled });
 
 		// Supplies on the pilot's ship (its owner is here): ammo refills its main weapon (40 shots) by half, energy its thrusters
 		Ship pilot = m_pilot.PlayerShips[0];
@@ -405,10 +444,16 @@ public class DamageCarrierTests : GameTest
 		}
 		Assert.Equal(new[] { 0, 2, 0 }, indexes);
 
+		// Her Yan mode's parts weigh twice its structure: its handling falls to nothing, not below
+		float[] yan = ann.OwnerShip.ShipStats.YanStats;
+		yan[(int)Stats.StatName.Weight] = 200;
+		yan[(int)Stats.StatName.StructuralCapacity] = 100;
+		yan[(int)Stats.StatName.Handling] = 70;
 		yinYang.MountedFS.UpdateHit(ann, Vector3.zero, 0);
 		Host.Frames(60);
 		Assert.Equal(Stats.PartMode.Yan, ann.OwnerShip.ShipStats.CurrentMode);
 		Assert.Equal(Color.red, energyLinks.EnergyLinkB.renderer.material.color);
+		Assert.Equal(0, ann.OwnerShip.ShipStats.Handling);
 
 		for (int i = 0; i < sabotages.Length; i++)
 		{
@@ -656,9 +701,9 @@ public class DamageCarrierTests : GameTest
 		return targetObj;
 	}
 
-	// A power core whose Yin mode holds a trait a property, all on one condition, fitted to the ship as
+	// A power core whose Yin mode holds a trait a property, all on the same conditions, fitted to the ship as
 	// Ship.InitShipParts fits it (its stats merged into the ship's, its traits given to the ship's traits manager)
-	void FitTraitPart(ShipTargetableObject _ship, float _shieldRecharge, Trait.Condition.Type _condition, params Trait.Property[] _properties)
+	void FitTraitPart(ShipTargetableObject _ship, float _shieldRecharge, Trait.Condition.Type[] _conditions, params Trait.Property[] _properties)
 	{
 		GameObject prefab = Host.NewPrefab(StatsManager.PATH_POWER_CORES + ++m_prefabs);
 		prefab.AddComponent<PhotonView>();
@@ -671,7 +716,7 @@ public class DamageCarrierTests : GameTest
 		mark.YinMode.Traits = System.Array.ConvertAll(_properties, property =>
 		{
 			Trait trait = Add<Trait>(prefab.transform, "Mark1/Yin/" + property.PropertyType);
-			trait.Conditions = new List<Trait.Condition.Type> { _condition };
+			trait.Conditions = new List<Trait.Condition.Type>(_conditions);
 			trait.Properties = new[] { property };
 			return trait;
 		});
