@@ -320,6 +320,12 @@ public class HangarTests : GameTest
 		Assert.Equal(new[] { 10002 }, guantri[(int)Part.PartTypeIDs.HULL]);
 		Assert.Equal(new[] { 13001, 13002 }, guantri[(int)Part.PartTypeIDs.THRUSTERS]);
 		Assert.Equal(new[] { 15002 }, guantri[(int)Part.PartTypeIDs.WING_WEAPON2]);
+		// a player without Chorion's only device: the catalogue, built again, has no device for Chorion and the rest as before
+		StatsManager.GetPart(20004).Available = false;
+		player.StartCoroutine(StatsManager.InitPlayerHangarCatalog());
+		Host.Frames(2);
+		Assert.Empty(StatsManager.PartCatalog[(int)Part.SpeciesID.CHORION][(int)Part.PartTypeIDs.DEVICE]);
+		Assert.Equal(new[] { 10002 }, guantri[(int)Part.PartTypeIDs.HULL]);
 
 		// Human Striker: weight 395 / structure 1400, power 116 / 120, heat 75 / 100
 		StatsModifier ship = MergeShip(player.PlayerShipsHangar[0], new GameObject("Ship"));
@@ -449,6 +455,19 @@ public class HangarTests : GameTest
 			Assert.Equal(new ShipInfo.PartID_Mark { ID = 16002, Mark = 2 }, saved.Parts[(int)Part.PartTypeIDs.POWER_CORE]);
 			Assert.Equal(new ShipInfo.PartID_Mark { ID = 13002, Mark = 2 }, saved.Parts[(int)Part.PartTypeIDs.THRUSTERS]);
 			Assert.Equal(new ShipInfo.PartID_Mark { ID = 12001, Mark = 1 }, saved.Parts[(int)Part.PartTypeIDs.WINGS]);
+
+			// back in the hangar, without its hull and wings the ship weighs far more than its cockpit holds: the overview
+			// shows no handling left (its line 10 is empty for 0), not a negative one
+			hangar.HangarElements.gameObject.SetActive(true);
+			Host.Frames(5);
+			foreach (Part.PartTypeIDs type in new[] { Part.PartTypeIDs.HULL, Part.PartTypeIDs.WINGS })
+			{
+				Click(PartTypeButton(hangar, type));
+				Host.Frame();
+				Click(equip);
+			}
+			Assert.Equal("[FFFFFF]215[FFFFFF]/[FFFFFF]150", Text(capacities, "Weight/ConsumptionText"));
+			Assert.Equal("[FFFFFF]", Text(shipDetails, "EnableItems/StatsText").Split('\n')[10]);
 		});
 	}
 
@@ -596,6 +615,17 @@ public class HangarTests : GameTest
 		holder.transform.Find("Marks/MarkButtons/mk4").GetComponent<MarkButtonHangar>().Press();
 		Assert.Equal("Plasma Drive IV", Text(holder.transform, "Title/Label"));
 		Assert.Contains("145\n253.75\n45.31", Text(holder.transform, "4Details/EnableItems/StatsText"));	// speed, boost speed, boost efficiency
+
+		// details open and settled: a part missing from the database shows no stats, the next part shows its own again
+		Transform details = holder.transform.Find("4Details");
+		foreach (string panel in new[] { "PanelDefault", "PanelWeapon", "ExtraPane/Panel" })
+			Add<BoxCollider>(details, panel);
+		details.GetComponent<PartDetailedStats>().ShowPanels(true);
+		Host.Frames(30);
+		holder.Init(99999);
+		Assert.False(details.Find("EnableItems").gameObject.activeSelf);
+		holder.Init(13002, 0);
+		Assert.True(details.Find("EnableItems").gameObject.activeSelf);
 	}
 
 	#endregion
