@@ -325,7 +325,7 @@ public class HangarTests : GameTest
 		player.StartCoroutine(StatsManager.InitPlayerHangarCatalog());
 		Host.Frames(2);
 		Assert.Empty(StatsManager.PartCatalog[(int)Part.SpeciesID.CHORION][(int)Part.PartTypeIDs.DEVICE]);
-		Assert.Equal(new[] { 10002 }, guantri[(int)Part.PartTypeIDs.HULL]);
+		Assert.Equal(new[] { 10002 }, StatsManager.PartCatalog[(int)Part.SpeciesID.GUANTRI][(int)Part.PartTypeIDs.HULL]);
 
 		// Human Striker: weight 395 / structure 1400, power 116 / 120, heat 75 / 100
 		StatsModifier ship = MergeShip(player.PlayerShipsHangar[0], new GameObject("Ship"));
