@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Match start, dock, flight, weapons, projectiles and target locking (J16-J21).
+// Match start, dock, flight, weapons, projectiles and target locking.
 // The GamePlay scene and the ship, part, projectile and carrier prefabs are editor assets that are not in the
 // project: the tests build the objects they hold, with the names, hierarchy and fields the scripts look for.
 public class CombatTests : GameTest
@@ -508,7 +508,7 @@ public class CombatTests : GameTest
 		DockMenu menu = Global.HudCamera.DockMenuObj;
 		DockShipSlot slot = menu.PlayerSlots[0].ShipSlots[0];
 		Assert.True(slot.IsShipAvailable);
-		// J30: the scene's VR camera
+		// The scene's VR camera
 		GameObject vr = new GameObject("OVRCameraController");
 		vr.SetActive(false);
 		OVRCameraController controller = vr.AddComponent<OVRCameraController>();
@@ -973,7 +973,7 @@ public class CombatTests : GameTest
 		Assert.All(missiles, m => Assert.Same(enemy.TargetObj, m.LookAtTarget));
 	}
 
-	// J18: the launched ship's parts in their places, its animated hull, the external forces on it, its transform sent and applied
+	// The launched ship's parts in their places, its animated hull, the external forces on it, its transform sent and applied
 	[Fact]
 	public void FlightPartsTakeTheirPlacesAndTheShipsMovesReachTheOtherClients()
 	{
@@ -1045,7 +1045,7 @@ public class CombatTests : GameTest
 		Assert.True(Quaternion.Angle(heading, enemy.transform.rotation) < 1f);
 	}
 
-	// J17: the dock's ship card (ShipSmallInfoDock under ShipOverviewSmall) shows the picked ship
+	// The dock's ship card (ShipSmallInfoDock under ShipOverviewSmall) shows the picked ship
 	[Fact]
 	public void DockShipCardShowsThePickedShipsStatsWeaponsAndAbilities()
 	{
@@ -1107,7 +1107,7 @@ public class CombatTests : GameTest
 		Assert.False(preview.gameObject.activeSelf);
 	}
 
-	// J28: TutorialShipStarter launches the first ship through the dock menu and places it
+	// TutorialShipStarter launches the first ship through the dock menu and places it
 	[Fact]
 	public void TutorialLaunchesTheFirstShipHalfASecondAfterTheGameStarts()
 	{

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J4 options, J5 key binding, J6 input
+// Options, key binding, input
 public class ControlsTests : GameTest
 {
 	#region scene building

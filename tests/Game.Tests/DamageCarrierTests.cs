@@ -5,7 +5,7 @@ using Xunit;
 using DamageTypes = DamageTypeManager.DamageTypes;
 using StatusEffects = DamageTypeManager.StatusEffects;
 
-// J22 damage and status effects, J23 weapon effects, J24 traits, J25 carrier: on the master client of a match.
+// Damage and status effects, weapon effects, traits, carrier: on the master client of a match.
 public class DamageCarrierTests : GameTest
 {
 	PlayerSystem m_pilot;
@@ -13,7 +13,7 @@ public class DamageCarrierTests : GameTest
 	PhotonPlayer m_bob, m_ann, m_cid;
 	int m_prefabs;
 
-	// J22: a hit goes through the ship's resistances; the health the master sends reaches zero, the ship is destroyed,
+	// A hit goes through the ship's resistances; the health the master sends reaches zero, the ship is destroyed,
 	// the last dealer gets the kill and the two before the assists, the owner the death, and the pilot the alert.
 	[Fact]
 	public void EnemyShipDiesAndItsDealersAreCredited()
@@ -49,7 +49,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(900, plain.TargetHealth);
 	}
 
-	// J22: base types of two dealers make their combo (its damage, then its status effect); one dealer's types do not.
+	// Base types of two dealers make their combo (its damage, then its status effect); one dealer's types do not.
 	// The EXPOSED status makes the ship take 25% more damage until it runs out over the frames.
 	[Fact]
 	public void TwoDealersTypesMakeAComboWhoseStatusRunsOut()
@@ -75,7 +75,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(375 - 100, bob.TargetHealth);
 	}
 
-	// J25: each part of the enemy carrier destroyed takes its integrity points and changes the carrier: without its hull
+	// Each part of the enemy carrier destroyed takes its integrity points and changes the carrier: without its hull
 	// the other parts take 33% more damage, without its warehouse docked ships refill to 60% of their ammo, without its
 	// shield generator the core access shields fall and the parts lose 10%, without its support power source its ships
 	// recharge their shields slower; the core takes the last two points and the match ends, and the cannon battery
@@ -123,7 +123,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(0, enemy.NbPartsAlive);
 	}
 
-	// J25: without its com tower the pilot's own carrier no longer alerts of its damaged parts; without its radar the
+	// Without its com tower the pilot's own carrier no longer alerts of its damaged parts; without its radar the
 	// pilot's ships see 100 far; its cannon battery fires at the enemy carrier every three minutes, one point a shot.
 	[Fact]
 	public void OwnCarrierLosesItsAlertsAndRadarAndItsCannonHitsTheEnemyCarrier()
@@ -146,7 +146,7 @@ public class DamageCarrierTests : GameTest
 		Assert.InRange(own.CannonBatteryFiringTimer, 179, 180);
 	}
 
-	// J23 and J25: Ann's ability, fired on her client, commands her carrier's core purge: the master applies it, the
+	// Ann's ability, fired on her client, commands her carrier's core purge: the master applies it, the
 	// core charges five seconds, then its shock wave grows and blasts the enemy ships it reaches, once each.
 	[Fact]
 	public void AbilityCommandsTheCorePurgeThatBlastsEnemyShips()
@@ -178,7 +178,7 @@ public class DamageCarrierTests : GameTest
 		Assert.False(shellCollider.enabled);
 	}
 
-	// J23: an absorbing ability soaks its share of each weapon hit on its ship (not collisions) up to its maximum.
+	// An absorbing ability soaks its share of each weapon hit on its ship (not collisions) up to its maximum.
 	[Fact]
 	public void AbsorbAbilitySoaksHitsUntilFull()
 	{
@@ -203,7 +203,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(500, ann.TargetHealth);
 	}
 
-	// J23: a burst ability blasts its area: the enemy ships in its radius take its damage, not its allies nor the far ships.
+	// A burst ability blasts its area: the enemy ships in its radius take its damage, not its allies nor the far ships.
 	[Fact]
 	public void BurstAbilityBlastsOnlyTheEnemiesInItsRadius()
 	{
@@ -229,7 +229,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(1000, ann.TargetHealth);
 	}
 
-	// J24: the traits of a fitted part come with it; while their condition holds (Critical: shield under 33%) the ship
+	// The traits of a fitted part come with it; while their condition holds (Critical: shield under 33%) the ship
 	// has their properties: a stat bonus (shield recharge +5), amplified damage (+50%), its shield restored (50 a
 	// second); once healed over the threshold it loses them. A trait on two conditions acts once a frame.
 	[Fact]
@@ -275,7 +275,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(shield + 10, ann.TargetHealth);
 	}
 
-	// J23: a weapon's simple effects, applied by its firing system to Bob's half-shielded ship as a hit (fire rate 0)
+	// A weapon's simple effects, applied by its firing system to Bob's half-shielded ship as a hit (fire rate 0)
 	// or a beam's frame (fire rate 0.5), change what their code says: his shield, his boost; an ammo supply refills.
 	// A two-type shot (Ignition and Decay, no amplifier) keeps its full damage, less the types' average resistance (20, 0).
 	[Fact]
@@ -328,7 +328,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(30, thrusters.EnergyAmount);
 	}
 
-	// J23: an area burst's blasts (three, 0.1 s apart) at the hit point, and a self burst's continuous blast hitting
+	// An area burst's blasts (three, 0.1 s apart) at the hit point, and a self burst's continuous blast hitting
 	// the enemies around its ship each 0.5 s until the effect stops
 	[Fact]
 	public void AreaAndContinuousBlastsHitTheirRadiusOverTime()
@@ -367,7 +367,7 @@ public class DamageCarrierTests : GameTest
 		Assert.Equal(550, bob.TargetHealth);
 	}
 
-	// J23: the Black Hole, Genesis and Nova abilities put their combo damage type on the ship they hit
+	// The Black Hole, Genesis and Nova abilities put their combo damage type on the ship they hit
 	[Fact]
 	public void ComboAbilitiesPutTheirDamageTypeOnTheShip()
 	{
@@ -390,7 +390,7 @@ public class DamageCarrierTests : GameTest
 		}
 	}
 
-	// J23: the effects on a special target: a weapon mod fills Bob's trigger until its status effect comes; a tractor
+	// The effects on a special target: a weapon mod fills Bob's trigger until its status effect comes; a tractor
 	// pulls the pilot's ship towards the weapon; a phase jump sets its multi-phase weapon back to its phase every other
 	// hit; Ann's yin-yang switch turns her ship to Yan mode and lights its Yan energy link; Ann's sabotages, fired on her client, shut the enemy carrier's force fields, slow its parts' regeneration
 	// and send its fake alert.
@@ -464,7 +464,7 @@ public class DamageCarrierTests : GameTest
 		}
 	}
 
-	// J25: the master spawns a perimeter turret at each placeholder of the carriers, active; without the main deck its
+	// The master spawns a perimeter turret at each placeholder of the carriers, active; without the main deck its
 	// turrets fire half as fast; a sabotage deactivates them; a turret destroyed damages its carrier's hull. Its core
 	// access doors open for the pilot's ship, stay open two seconds after it leaves and, closing on it, push it and
 	// hurt it. The dock's carrier overview shows the pilot's carrier (its integrity points, each part's shield bar,
@@ -642,7 +642,7 @@ public class DamageCarrierTests : GameTest
 			Add<GraphicFX>(supplies.transform, supply);
 
 		// The ship: its stats, traits, negative effects and target object with the HUD's indicators; its flight script
-		// (J18) stays off, the parts it flies with are not built here
+		// stays off, the parts it flies with are not built here
 		GameObject ship = Host.NewPrefab("_Ships/Ship");
 		ship.AddComponent<Rigidbody>();
 		ship.AddComponent<PhotonView>();
@@ -662,7 +662,7 @@ public class DamageCarrierTests : GameTest
 
 		Host.Frame();
 
-		// The HUD's bars and panels follow a fully fitted ship (J26): only its alerts are read here
+		// The HUD's bars and panels follow a fully fitted ship: only its alerts are read here
 		hud.enabled = false;
 		for (int i = 0; i < m_pilot.PlayerShips.Length; i++)
 			m_pilot.PlayerShips[i] = NewShip(PhotonNetwork.player, 1, 1000).OwnerShip;

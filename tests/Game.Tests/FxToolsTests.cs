@@ -6,7 +6,7 @@ using Xunit;
 
 public class FxToolsTests : GameTest
 {
-	// J29: a GraphicFX prefab turns on its graphics, particles and FXSystems, which then run their course and switch off.
+	// A GraphicFX prefab turns on its graphics, particles and FXSystems, which then run their course and switch off.
 	[Fact]
 	public void GraphicFxPlaysItsParticlesAndFxSystemThenSwitchesThemOff()
 	{
@@ -63,7 +63,7 @@ public class FxToolsTests : GameTest
 		Assert.Equal(new Vector3(3, 0, 0), worldGlowObject.transform.position);
 	}
 
-	// J29 rule: a beam's lines, ray and hit explosion follow the hit point it is given each frame.
+	// A beam's lines, ray and hit explosion follow the hit point it is given each frame.
 	[Fact]
 	public void BeamFxStretchesToTheHitPointAndExplodesOnlyOnHits()
 	{
@@ -97,7 +97,7 @@ public class FxToolsTests : GameTest
 		Assert.False(line.transform.parent.gameObject.activeSelf);
 	}
 
-	// J30: the keypad toggles the Oculus view: the OVR camera replaces the HUD camera and the HUD moves to its VR place.
+	// The keypad toggles the Oculus view: the OVR camera replaces the HUD camera and the HUD moves to its VR place.
 	[Fact]
 	public void OculusModeSwitchesTheCamerasAndPlacesTheHud()
 	{
@@ -143,7 +143,7 @@ public class FxToolsTests : GameTest
 		Assert.Equal(new Vector3(300, 0, 0), panel.transform.localPosition);
 	}
 
-	// J31: the weapon generator switches to the launcher tool, adds a chosen effect under the mark, writes its settings into
+	// The weapon generator switches to the launcher tool, adds a chosen effect under the mark, writes its settings into
 	// the weapon and reads them back, and removes the effect holder when no effect is left.
 	[Fact]
 	public void WeaponGeneratorBuildsALauncherWithItsEffects()
@@ -202,7 +202,7 @@ public class FxToolsTests : GameTest
 		Assert.Null(generator.transform.Find("Mark1/Yin/WeaponEffect"));
 	}
 
-	// J32: the developer tools follow, measure, survive a level load, count in a coroutine, and report timings.
+	// The developer tools follow, measure, survive a level load, count in a coroutine, and report timings.
 	[Fact]
 	public void DebugToolsReportWhatTheyMeasure()
 	{
@@ -254,7 +254,7 @@ public class FxToolsTests : GameTest
 		}
 	}
 
-	// J32: the hangar shortcut logs its user in from the local database and loads the part stats and the player's ships.
+	// The hangar shortcut logs its user in from the local database and loads the part stats and the player's ships.
 	[Fact]
 	public void DebugHangarLogsStraightIntoTheHangar()
 	{
@@ -282,7 +282,7 @@ public class FxToolsTests : GameTest
 		Assert.Contains(10002, StatsManager.PartCatalog[(int)Part.SpeciesID.GUANTRI][(int)Part.PartTypeIDs.HULL]);
 	}
 
-	// J32: the tutorial dummy arrives hidden as an enemy target with its health, and RestartDummy places, revives and shows it.
+	// The tutorial dummy arrives hidden as an enemy target with its health, and RestartDummy places, revives and shows it.
 	[Fact]
 	public void DummyShipJoinsTheEnemyTeamAndRestartsRevived()
 	{
@@ -324,7 +324,7 @@ public class FxToolsTests : GameTest
 		return gradient;
 	}
 
-	// J29: material drivers: instance colour and texture at start, a pulse fading back, a ping-pong colour cycle, a colour by
+	// Material drivers: instance colour and texture at start, a pulse fading back, a ping-pong colour cycle, a colour by
 	// camera distance, the planet's camera and light vectors and its atmosphere direction.
 	[Fact]
 	public void MaterialDriversSetTheirShaderValues()
@@ -373,7 +373,7 @@ public class FxToolsTests : GameTest
 		Assert.InRange(rainbow.renderer.material.GetColor("_TintColor").r, 0.78f, 0.86f);
 	}
 
-	// J29: particle drivers: a permanent system left in the world follows its holder and plays with it, a local trail bends
+	// Particle drivers: a permanent system left in the world follows its holder and plays with it, a local trail bends
 	// with a turn, a world-local system moves with its parent, an emptied system switches off, a system scales with the
 	// camera's distance, an effect's life-time and speed multipliers replace each other, and a text effect types its text.
 	[Fact]
@@ -460,7 +460,7 @@ public class FxToolsTests : GameTest
 		Global.MainCamera = null;
 	}
 
-	// J29: line drivers: a line's texture stretches with its distance; a lightning left in the world follows its holder,
+	// Line drivers: a line's texture stretches with its distance; a lightning left in the world follows its holder,
 	// jitters its head, fades out when still and comes back with the holder; a permanent trail follows its missile, fades
 	// once the missile is gone and restarts cleared with it.
 	[Fact]
@@ -509,7 +509,7 @@ public class FxToolsTests : GameTest
 		Assert.Equal(0.5f, trailRenderer.time);
 	}
 
-	// J29: transform drivers: a camera shake moves around its real place by its amplitude and settles back there after its
+	// Transform drivers: a camera shake moves around its real place by its amplitude and settles back there after its
 	// count; a cross-fade renders the second camera into its texture, fades it in and hands over to it.
 	[Fact]
 	public void CameraShakeAndCrossFadeMoveTheView()
@@ -545,7 +545,7 @@ public class FxToolsTests : GameTest
 		Assert.False(fadeTexture.gameObject.activeSelf);
 	}
 
-	// J29 weapon FX: bullets fly to the hit and explode there; a missile shows its projectile while fired; a line-cast shot
+	// Weapon FX: bullets fly to the hit and explode there; a missile shows its projectile while fired; a line-cast shot
 	// aims its line and ray and goes out after its time; the boost shows the local or the other player's effect; a satellite
 	// beam sits in the world with wide lines.
 	[Fact]
@@ -634,7 +634,7 @@ public class FxToolsTests : GameTest
 		Assert.Equal(new Vector3(0, 0, 60), impact.transform.position);
 	}
 
-	// J29: a mine's explosion waits its delay, then grows to its size with its collider on and particles playing, and
+	// A mine's explosion waits its delay, then grows to its size with its collider on and particles playing, and
 	// switches the collider off when grown; a loaded hangar visual sits on its holder, hidden, with the parent its type says.
 	[Fact]
 	public void ProgressiveExplosionGrowsAndLoadedVisualsWaitOnTheirHolder()

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J11 part database and ship stats, J12 hangar fitting, J13 3D-button hangar, J14 shop
+// Part database and ship stats, hangar fitting, 3D-button hangar, shop
 public class HangarTests : GameTest
 {
 	#region scene building
@@ -283,7 +283,7 @@ public class HangarTests : GameTest
 
 	#endregion
 
-	#region J11 part database and ship stats
+	#region part database and ship stats
 
 	// Ship stats as Ship.InitShipParts makes them: each part of the ship initialised on the ship's StatsModifier, then merged
 	static StatsModifier MergeShip(ShipInfo _ship, GameObject _owner)
@@ -388,7 +388,7 @@ public class HangarTests : GameTest
 
 	#endregion
 
-	#region J12 hangar fitting
+	#region hangar fitting
 
 	[Fact]
 	public void HangarFitsAShipAndSavesItOnClose()
@@ -535,7 +535,7 @@ public class HangarTests : GameTest
 
 	#endregion
 
-	#region J13 3D-button hangar
+	#region 3D-button hangar
 
 	[Fact]
 	public void InventoryListsPartsAndShowsThePickedOne()
@@ -630,7 +630,7 @@ public class HangarTests : GameTest
 
 	#endregion
 
-	#region J14 shop
+	#region shop
 
 	// A shop entry: name button, details opened by its button, mark buttons and the buy button
 	static PartDetails AddPartDetails(Transform _page, int _partID)

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J2 login, J3 register, J15 quarters, J33 menu framework
+// Login, register, quarters, menu framework
 public class MenuTests : GameTest
 {
 	#region scene building

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J7 connection and server list, J8 lobby, J9 player ships, J10 chat.
+// Connection and server list, lobby, player ships, chat.
 public class NetworkTests : GameTest
 {
 	// Pilot's hangar as the database sends it (shipID:name:specie from 1:id,mark;... 13 parts, the Vanguard has no cockpit)
@@ -337,7 +337,7 @@ public class NetworkTests : GameTest
 
 	#region Scene
 
-	// The Connection scene's persistent objects and the logged in player (J2); the level loader then loads the menus
+	// The Connection scene's persistent objects and the logged in player; the level loader then loads the menus
 	void Connect()
 	{
 		Pilot();
@@ -442,7 +442,7 @@ public class NetworkTests : GameTest
 		m_textBox.FunctionName = "OnMessageTextBoxReturn";
 		textBox.SetActive(true);
 
-		// the hangar screen (J12) registers itself when it wakes; here it stays closed and only lends its colours
+		// the hangar screen registers itself when it wakes; here it stays closed and only lends its colours
 		Hangar hangar = Root("Hangar").AddComponent<Hangar>();
 		hangar.SpecieColor = new[] { Color.red, Color.green, Color.blue, Color.yellow };
 		Global.HangarMenu = hangar;
