@@ -608,6 +608,10 @@ public class FxToolsTests : GameTest
 		Assert.Equal(new Vector3(0, 0, 50), laserLine.GetPosition(1));
 		Assert.True(hit.isPlaying);
 		Assert.Equal(Mathf.Sqrt(2495) / 5f, ray.startLifetime, 3);
+		// Retargeted to the side, the line turns and its hit sits on the new target.
+		lineCast.SetLine(new Vector3(50, 0, 0), true);
+		Assert.Equal(0f, Vector3.Distance(new Vector3(0, 0, 50), laserLine.GetPosition(1)), 3);
+		Assert.Equal(0f, Vector3.Distance(new Vector3(50, 0, 0), hit.transform.position), 3);
 		Assert.Equal(new[] { true, false, false, true }, new[] { boosts["BoostChargeFX"].activeSelf, boosts["BoostChargeOtherFX"].activeSelf, boosts["BoostFX"].activeSelf, boosts["BoostOtherFX"].activeSelf });
 		Assert.Same(fxWorld.transform, satellite.transform.parent);
 		Assert.Equal(new Vector2(10, 2), new Vector2(satelliteLine.startWidth, satelliteLine.endWidth));

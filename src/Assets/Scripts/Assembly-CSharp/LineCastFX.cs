@@ -94,11 +94,11 @@ public class LineCastFX : GraphicFX {
 	
 	public override void SetLine(Vector3 _position, bool _hitPoint){
 		
-		Vector3 localposition = transform.InverseTransformPoint(_position);
-		
 		Vector3 diff = _position - transform.position;
 		
 		transform.forward = diff;
+		
+		Vector3 localposition = transform.InverseTransformPoint(_position);
 		
 		m_line.SetPosition(1, localposition);
 		
