@@ -43,9 +43,9 @@ public class BlastContinuous : Blast
 
 	protected override void AffectTarget(TargetableObject _target)
 	{
-		if(!UseParentWeaponEffect || m_parentWeapon == null)
+		if(!UseParentWeaponEffect || m_parentWeapon != null)
 		{
-			foreach(WeaponEffect curEffect in m_effectList)
+			foreach(WeaponEffect curEffect in UseParentWeaponEffect ? m_parentWeapon.EffectList : m_effectList)
 			{
 				curEffect.Affect(_target, FireRate);
 			}

@@ -94,9 +94,9 @@ public class Blast : MonoBehaviour
 
 	protected virtual void AffectTarget(TargetableObject _target)
 	{
-		if(!UseParentWeaponEffect || m_parentWeapon == null)
+		if(!UseParentWeaponEffect || m_parentWeapon != null)
 		{
-			foreach(WeaponEffect curEffect in m_effectList)
+			foreach(WeaponEffect curEffect in UseParentWeaponEffect ? m_parentWeapon.EffectList : m_effectList)
 			{
 				curEffect.Affect(_target, 0);
 			}
